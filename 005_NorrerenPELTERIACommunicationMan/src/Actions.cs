@@ -98,7 +98,7 @@ namespace Norreren.PELTERIA.CommunicationManager
 				isConnectionAlive = true; 
 			}
 
-			if (uiMessage.Notification == ProcessingType.SyncInProcess)
+			if (uiMessage.Notification == ProcessingType.SyncFinished)
 			{
 				checkConnectionTimer.Stop();
 				updateSyncFinished(uiMessage);

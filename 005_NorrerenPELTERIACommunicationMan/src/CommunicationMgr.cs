@@ -282,6 +282,8 @@ namespace Norreren.PELTERIA.CommunicationManager
 						}
 					}
 
+					try
+					{
 					if (MessageQueue.Exists(pelteriaIncomingPath))
 					{
 						msgQueueIn = new MessageQueue(pelteriaIncomingPath);
@@ -302,7 +304,14 @@ namespace Norreren.PELTERIA.CommunicationManager
 						msgQueueIn.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
 						msgQueueIn.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
 					}
+					}
+					catch (NotImplementedException)
+					{
+						// Mono's System.Messaging (RabbitMQ) has no queue ACLs: SetPermissions is not implemented there.
+					}
 
+					try
+					{
 					if (MessageQueue.Exists(pelteriaOutcomingPath))
 					{
 						msgQueueOut = new MessageQueue(pelteriaOutcomingPath);
@@ -322,6 +331,11 @@ namespace Norreren.PELTERIA.CommunicationManager
 
 						msgQueueOut.SetPermissions(administratorsGroupName, MessageQueueAccessRights.FullControl);
 						msgQueueOut.SetPermissions(usersGroupName, MessageQueueAccessRights.FullControl);
+					}
+					}
+					catch (NotImplementedException)
+					{
+						// Mono's System.Messaging (RabbitMQ) has no queue ACLs: SetPermissions is not implemented there.
 					}
 					success = true;
 				}

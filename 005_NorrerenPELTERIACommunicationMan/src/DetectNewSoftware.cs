@@ -12,6 +12,7 @@ namespace Norreren.PELTERIA.CommunicationManager
     using Norreren.PELTERIA.ConfigurationManager.MUP;
     using Norreren.PELTERIA.Shared;
     using Norreren.PELTERIA.Shared.ConnectionManagement;
+    using Resources = Norreren.PELTERIA.Shared.Resources;
 
     /// <summary>
     /// Polls an update server, downloads and activates new releases, records the available version

@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 using System.Threading;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DomainModel.DAO;
 using Norreren.PELTERIA.DBManager;
 using System.Xml.Serialization;
 using System.Diagnostics;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.IO;
 using System.Text;
 
 using Norreren.PELTERIA.DBSyncLog;
@@ -8,6 +9,7 @@ using Norreren.PELTERIA.Shared;
 using Norreren.Logging;
 
 using FirebirdSql.Data.FirebirdClient;
+using FirebirdSql.Data.Isql;
 
 namespace Norreren.PELTERIA.DBSyncLog
 {
@@ -65,6 +67,11 @@ namespace Norreren.PELTERIA.DBSyncLog
         public override void Connect()
         {
             log.Debug("Connecting...");
+            // A fresh install has no sync log yet: it is created from the shipped schema script.
+            if (!File.Exists(new FbConnectionStringBuilder(this.ConnectionString).Database))
+            {
+                CreateDatabase(this.ConnectionString);
+            }
             connection = new FbConnection(this.ConnectionString);
             connection.Open();
 
@@ -78,6 +85,23 @@ namespace Norreren.PELTERIA.DBSyncLog
             builderOppProducts = new StringBuilder();
             builderSC = new StringBuilder();
             log.Debug("/Connected.");
+        }
+
+        /// <summary>
+        /// Creates the database file and runs PELTERIASyncLog.sql from the install directory on it.
+        /// </summary>
+        private void CreateDatabase(String connectionString)
+        {
+            log.Info("Creating the sync log database from PELTERIASyncLog.sql");
+            FbConnection.CreateDatabase(connectionString, 8192, true, false);
+            FbScript script = new FbScript(File.ReadAllText(Norreren.PELTERIA.Shared.GlobalUtils.getInstallDir() + "PELTERIASyncLog.sql"));
+            script.Parse();
+            using (FbConnection schemaConnection = new FbConnection(connectionString))
+            {
+                FbBatchExecution batch = new FbBatchExecution(schemaConnection);
+                batch.AppendSqlStatements(script);
+                batch.Execute();
+            }
         }
 
         public override void Disconnect()
@@ -1481,9 +1505,9 @@ namespace Norreren.PELTERIA.DBSyncLog
             {
                 log.Warn("Delete all data - Opp products - remove pk: " + e1.Message);
             }
-            // The subquery selects opportunity product IDs through SalesOpportunities, so it must
-            // run while the opportunities still exist.
-            deleteCmd = "DELETE FROM OpportunityProducts WHERE OpportunityProducts.opid in (SELECT OPID FROM SalesOpportunities inner join Contacts on SalesOpportunities.cid = Contacts.cid inner join Users on Contacts.uid = Users.uid inner join Databases on Users.dbid = Databases.dbid where (Users.userGUId = @userGUID) AND (Users.hhcusername = @pelteriaUserName) AND (Databases.dbname = @dbName))";
+            // The subquery selects the user's opportunity IDs, so it must run while the opportunities
+            // still exist.
+            deleteCmd = "DELETE FROM OpportunityProducts WHERE OpportunityProducts.soid in (SELECT SOID FROM SalesOpportunities inner join Contacts on SalesOpportunities.cid = Contacts.cid inner join Users on Contacts.uid = Users.uid inner join Databases on Users.dbid = Databases.dbid where (Users.userGUId = @userGUID) AND (Users.hhcusername = @pelteriaUserName) AND (Databases.dbname = @dbName))";
 
             myCommand.Parameters.Clear();
             myCommand.CommandText = deleteCmd;
@@ -2883,6 +2907,8 @@ namespace Norreren.PELTERIA.DBSyncLog
                                 ";Database=";
             paramDb = Norreren.PELTERIA.Shared.GlobalUtils.getInstallDir() + databaseName;
             connectionString += paramDb;
+            // Options from the setting fbConnectionOptions, e.g. the client library of the embedded engine.
+            connectionString += ConfigDataValues.FbConnectionOptions;
             return connectionString;
         }
 
@@ -3084,7 +3110,7 @@ namespace Norreren.PELTERIA.DBSyncLog
 
             myCommand.Parameters.Clear();
             myCommand.CommandText = commandText;
-            int result = (int)myCommand.ExecuteScalar();
+            int result = Convert.ToInt32(myCommand.ExecuteScalar());
             if (result > 0)
             {
                 return true;
@@ -3323,7 +3349,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             myCommand.CommandText = commandText;
             myCommand.Parameters.Add("@dbid", FbDbType.BigInt);
             myCommand.Parameters["@dbid"].Value = dbID;
-            int result = (int)myCommand.ExecuteScalar();
+            int result = Convert.ToInt32(myCommand.ExecuteScalar());
             log.Debug("\t/GetDBNoUsersSyncing");
             return result;
         }
@@ -3396,7 +3422,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             myCommand.CommandText = commandText;
             myCommand.Parameters.Add("@dbid", FbDbType.BigInt);
             myCommand.Parameters["@dbid"].Value = dbID;
-            int result = (int)myCommand.ExecuteScalar();
+            int result = Convert.ToInt32(myCommand.ExecuteScalar());
             log.Debug("\t/getUsersNotSynced");
             return result;
         }

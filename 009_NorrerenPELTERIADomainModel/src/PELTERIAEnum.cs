@@ -84,7 +84,55 @@ namespace Norreren.PELTERIA.DomainModel
         Profile,
         Process,
         Stage,
-        Product
+        Product,
+        ROOT_NODE_TYPE,
+        // The console's tree names: a database node lists the database's profiles.
+        DATABASE_NODE_TYPE = Database,
+        ProfileList = Database,
+        PROFILE_NODE_TYPE = Profile
+    }
+
+    /// <summary>
+    /// Log-on state of a database user.
+    /// </summary>
+    public enum UserStatus
+    {
+        Enabled,
+        Disabled,
+        NotDefined
+    }
+
+    /// <summary>
+    /// Request the console leaves for the engine's next sync of a user. Synchronize is the plain
+    /// request; the console and the engine use several names for the same requests.
+    /// </summary>
+    public enum SyncModeUIRequest
+    {
+        NoSync = 0,
+        SingleSync = 1,
+        DoubleSyncContacts = 2,
+        DoubleSyncContactsActivities = 3,
+        Synchronize = 4,
+        SendAllData = 5,
+        EraseAllData = 6,
+        NormalSync = Synchronize,
+        SyncEnd = Synchronize,
+        SendAll = SendAllData,
+        UpdateHoH = EraseAllData
+    }
+
+    /// <summary>
+    /// Mode the program runs in. MUP is 0, the value a missing PELTERIAMode registry value reads as.
+    /// </summary>
+    public enum PELTERIAPluginMode
+    {
+        MUP = 0,
+        SUP = 1,
+        MaxFocus = 2,
+        Standalone = 3,
+        PELTERIA = 4,
+        HandheldPlus = 5,
+        ProviderPlugin = 6
     }
 
 }

@@ -84,6 +84,9 @@ namespace Norreren.PELTERIA.Shared
         /// <summary>The connection timeout.</summary>
         private static int m_maxFbConnectionTimeout = -1;
 
+        /// <summary>Options appended to the sync log's connection string ("" when not set).</summary>
+        private static string m_fbConnectionOptions = null;
+
         // Properties
 
         /// <summary>Property that returns the maximum file size as int.</summary>
@@ -330,6 +333,19 @@ namespace Norreren.PELTERIA.Shared
             }
         }
 
+        /// <summary>Property that returns the options appended to the sync log's connection string.</summary>
+        public static string FbConnectionOptions
+        {
+            get
+            {
+                if (m_fbConnectionOptions == null)
+                {
+                    LoadConfigDataValues();
+                }
+                return m_fbConnectionOptions;
+            }
+        }
+
         /// <summary>
         /// Reads the values from the config file ConfigurationManager.dll.config and stores them into static fields.
         /// <exception cref="Exceptions.ConfigDataValueNotFoundException">The Exception to throw.</exception>
@@ -359,6 +375,7 @@ namespace Norreren.PELTERIA.Shared
             m_maxContactsToSyncNoBB10 = GetIntConfigValue(cfgReader, "maxContactsToSyncBB10");
             m_maxFbPoolConnectionsNo = GetIntConfigValue(cfgReader, "maxFbPoolConnectionsNo");
             m_maxFbConnectionTimeout = GetIntConfigValue(cfgReader, "maxFbConnectionTimeout");
+            m_fbConnectionOptions = (cfgReader["fbConnectionOptions"] != null) ? cfgReader["fbConnectionOptions"] : "";
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DBSyncLog.SyncTableClasses;
 namespace Norreren.PELTERIA.SyncEngine
 {
     /// <summary>

@@ -77,7 +77,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 msgDispatcherSDS.AddCallBackMethod("ReceiveDataFromMWare", "ReceiveDataFromMWare");
 
                 // The UI dispatcher has no callback target; it is used only to send.
-                msgDispatcherSDSToUI = new MessageDispatcher(SenderType.SUP, null, false);
+                msgDispatcherSDSToUI = new MessageDispatcher(SenderType.SYNC, null, false);
 
                 // Pending messages from an earlier run are discarded before any new work is
                 // accepted.
@@ -475,9 +475,9 @@ namespace Norreren.PELTERIA.SyncEngine
                         SendMessageToUI("SendAllData", ProcessingType.END, null);
                     }
 
-                    if (userXmlD.ExecuteSyncMode == SyncMode.Start.ToString())
+                    if (userXmlD.ExecuteSyncMode == SyncMode.SyncNow.ToString())
                     {
-                        syncMode = SyncMode.Start;
+                        syncMode = SyncMode.SyncNow;
                         SendMessageToUI("SyncNow", ProcessingType.END, null);
                     }
 

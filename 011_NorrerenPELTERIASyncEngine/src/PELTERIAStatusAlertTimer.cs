@@ -3,16 +3,9 @@ using System.Timers;
 using Norreren.Logging;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
-using Norreren.PELTERIA.SyncEngine.HHCDBControllers;
-using Norreren.PELTERIA.SyncEngine.Helpers;
-using Norreren.PELTERIA.SyncEngine.DBControllers;
-using Norreren.PELTERIA.SyncEngine.Logger;
-using Norreren.PELTERIA.DBManager.CFInterface;
 using Norreren.PELTERIA.CommunicationManager;
-using Norreren.PELTERIA.CommunicationManager.CFSvc;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Resources;
-using Norreren.PELTERIA.Shared.Counseling;
 using Norreren.PELTERIA.DBSyncLog;
 
 namespace Norreren.PELTERIA.SyncEngine
@@ -58,7 +51,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 log.Debug("LastTimeStatusAlertSent: " + appSettings.StatusAlerts.LastTimeStatusAlertSent.ToString());
 
                 // Saving persists the new LastTimeStatusAlertSent.
-                SyncInitializer.SyncManager.configMgr.SaveConfigurationFromSE(bFullSync: false, bStatusAlertChangedToEnable: false, pelteriaPlusType: PELTERIAPlusType.ENGLISH, bSyncSecondaryContacts: false);           
+                SyncInitializer.SyncManager.configMgr.SaveConfigurationFromSE(false, false, PELTERIAPlusType.ENGLISH, false);           
 
                 log.Info("/SendStatusAlert");
             }

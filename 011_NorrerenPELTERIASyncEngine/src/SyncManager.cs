@@ -1688,6 +1688,7 @@ namespace Norreren.PELTERIA.SyncEngine {
 
                     this.SetSyncStatus(pelteriaDBSettings.CurrentDatabase, pelteriaUser.ID, pelteriaReceivedDataHolder, pelteriaSendDataHolder, pelteriaUser.PELTERIAUserName);
 
+                    this.waitForSendingAllUserData(syncMode);
                     return;
                 }
 
@@ -1697,9 +1698,9 @@ namespace Norreren.PELTERIA.SyncEngine {
                     // state (the flag passed is false).
                     SyncMode syncModeForReview = SyncMode.SendAllData;
                     log.Info("\t\tRetrieve user data");
-                    ArrayList arrTypeData = this.dataProcessor.CreateUserSyncData(syncModeForReview, pelteriaDBSettings,
+                    ArrayList arrReviewData = this.dataProcessor.CreateUserSyncData(syncModeForReview, pelteriaDBSettings,
                                                                                         pelteriaUser, configMgr, dbGateway);
-                    pelteriaSendDataHolder = (PELTERIADataHolder)arrTypeData[0];
+                    pelteriaSendDataHolder = (PELTERIADataHolder)arrReviewData[0];
 
                     this.dataProcessor.SetUpdateTypeForEntities(syncModeForReview,
                                                     pelteriaSendDataHolder, pelteriaUser.ID,
@@ -1744,7 +1745,8 @@ namespace Norreren.PELTERIA.SyncEngine {
                 receivedUserXmlData = this.ReceiveUserData(pelteriaUser, configMgr.AppSettings.PELTERIAServer, acknowledgeSendUserXmlData);
                 // Keeps asking again, with an acknowledgement built from the last received holder,
                 // while nothing came back. It stops on errors it cannot recover from: session
-                // timeout, mWare unreachable, review limit exceeded, or a server security issue.
+                // timeout, mWare unreachable, review limit exceeded, a server security issue, or
+                // the server refusing the account (authorization, subscription, forbidden).
                 // If no error was recorded and the reply is still null, the loop has no exit apart
                 // from a non-null reply.
                 while (receivedUserXmlData == null
@@ -1753,6 +1755,9 @@ namespace Norreren.PELTERIA.SyncEngine {
                         && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.MwareCannotBeContacted)
                         && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.ContactsReviewExceeded)
                         && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.ServerSecurityIssue)
+                        && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.AuthorizationFailedException)
+                        && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.SubscriptionExpiredException)
+                        && !PELTERIADataSender.httpConnectionError.Category.Equals(SyncErrorCategory.ForbiddenException)
                         || receivedUserXmlData == null && PELTERIADataSender.httpConnectionError == null) {
                     log.Debug("No updates received from m-ware - return xml data is null. Trying again...");
                     // Acknowledge File Prepared and sent based on Acknowledge setting

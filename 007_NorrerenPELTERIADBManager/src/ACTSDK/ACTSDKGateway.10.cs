@@ -6,22 +6,17 @@ using System.Diagnostics;
 //ACT SDK specific references
 using Act.Framework;
 using Act.Framework.Database;
-using Act.Framework.Queries;
 using Act.Framework.Contacts;
 using Act.Framework.Groups;
-using Act.Framework.ComponentModel;
 using Act.Framework.MutableEntities;
 using Act.Framework.MetaData;
 using Act.Framework.PickLists;
 using Act.Framework.Activities;
-using Act.Framework.HistoryPad;
 using Act.Framework.Opportunities;
 
-using Norreren.PELTERIA.DBManager.ACTDB;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DBManager.ACTSDK.EventArgs;
 using Norreren.PELTERIA.DBSyncLog;
 
 using Norreren.Logging;

@@ -5,10 +5,7 @@ using Act.Framework.Opportunities;
 using Act.Framework.MutableEntities;
 using Act.Framework.Contacts;
 using Act.Framework.Entities;
-using Act.Framework.Emails;
-using Act.Framework.Groupings;
 using Act.Shared.Collections;
-using Act.Framework.Exceptions;
 using System.Collections.Generic;
 
 using Norreren.Logging;

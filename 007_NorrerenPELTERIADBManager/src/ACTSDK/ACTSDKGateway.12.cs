@@ -5,24 +5,17 @@ using Act.Framework.Contacts;
 using Act.Framework.Activities;
 using Act.Framework.Groups;
 using Act.Framework.Opportunities;
-using Act.Framework.Addresses;
-using Act.Framework.Accounts;
-using Act.Framework.UserDefinedFields;
-using Act.Framework.Events;
 using Act.Framework.MutableEntities;
-using Act.Framework.Tree;
 using Act.Framework.Users;
 using Act.Framework.Notes;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
+using Resources = Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.Logging;
-using Act.Framework.UserDefinedFieldTypes;
 using Act.Framework.Products;
 using Act.Framework.CustomEntities;
-using Act.Framework.UserDefinedTables;
 
-using Telephony;
 
 namespace Norreren.PELTERIA.DBManager.ACTSDK
 {

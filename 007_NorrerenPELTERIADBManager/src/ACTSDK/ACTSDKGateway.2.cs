@@ -446,6 +446,19 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
             return foundGroup;
         }
 
+        /// <summary>
+        /// Name of a user's auto-sync group, "-Auto-Sync-PELTERIA-" + full name; "" when there is no
+        /// name, so no group is made for it.
+        /// </summary>
+        private string GetAutoSyncGroupName(string fullUserName)
+        {
+            if (fullUserName == null || fullUserName.Equals(""))
+            {
+                return "";
+            }
+            return "-Auto-Sync-PELTERIA-" + fullUserName;
+        }
+
         public override void CreateAutoSyncGroupForPELTERIAUser(string fullUserName)
         {
             CreateActAutoSyncGroup(fullUserName);
@@ -743,7 +756,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
             SyncError syncError = null;
             Contact actContact;
             SortedList mappedFieldLst = filter.MappedFieldsList;
-            ArrayList opportunityMappedFieldList = filter.OpportunityMappedFieldsList;
+            SortedList opportunityMappedFieldList = filter.OpportunityMappedFieldsList;
             PELTERIAContact pelteriaContact;
 
             Object editDate;

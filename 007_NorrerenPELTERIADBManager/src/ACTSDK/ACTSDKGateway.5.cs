@@ -9,7 +9,6 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 
 	using Act.Framework;
 	using Act.Shared.Collections;
-	using Act.Framework.ComponentModel;
 	using Act.Framework.Entities;
 	using Act.Framework.MutableEntities;
 	using Act.Framework.Activities;
@@ -620,6 +619,20 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Read-side twin of SetExceptions: for a recurring activity, puts its exception dates into
+        /// "Exceptions" as an ArrayList of DateTime.
+        /// </summary>
+        private void GetExceptions(Activity actActivity, Hashtable properties)
+        {
+            if ((String)properties["Recurring"] == "None")
+            {
+                return;
+            }
+            DateTime[] exceptionDates = PELTERIAActFramework.Activities.GetActivityExceptions((IActivity)actActivity);
+            properties.Add("Exceptions", new ArrayList(exceptionDates));
         }
 
         // Get the recurring model fields

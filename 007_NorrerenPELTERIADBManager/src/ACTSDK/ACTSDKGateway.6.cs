@@ -6,20 +6,14 @@ using System.Windows.Forms;
 
 using Act.Framework;
 using Act.Framework.Activities;
-using Act.Framework.MutableActivities;
 using Act.Framework.Groups;
 using Act.Framework.Contacts;
 using Act.Framework.Opportunities;
 using Act.Framework.Phones;
 using Act.Framework.Entities;
-using Act.Framework.Filters;
-using Act.Framework.Opportunities.RollingForecast;
-using Act.Shared;
 using Act.Shared.Collections;
-using Act.Framework.MutableActivities.MutableActivityRecords;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
-using Norreren.PELTERIA.Shared.DBActions;
 using Norreren.Logging;
 using Norreren.PELTERIA.DBSyncLog;
 

@@ -7,7 +7,6 @@ using Act.Framework;
 using Act.Framework.ActDatabase;
 using Act.Framework.MutableEntities;
 using Act.Framework.Entities;
-using Act.Framework.Attachments;
 using Act.Shared.Collections;
 using Act.Framework.Contacts;
 using Act.Framework.Activities;
@@ -108,11 +107,12 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
             {
                 actFramework.LogOn(sDbFullPath, sUserName, sUserPassword);
                 // Browse and Restricted users can log on but cannot create groups, which the sync
-                // needs for its auto-sync group. They are rejected right after logon, while the
-                // session is still open.
+                // needs for its auto-sync group. They are rejected right after logon, and the
+                // session is closed again.
                 if (actFramework.CurrentUser.Role.Name == "Browse" || 
                     actFramework.CurrentUser.Role.Name == "Restricted")
                 {
+                    actFramework.LogOff();
                     // This plain Exception is not matched by the specific catches below, so it
                     // leaves this method as is. LogOn turns it into PELTERIAInvalidLogonException, and
                     // TestLoginConnection turns it into a false result.
@@ -183,6 +183,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                 if (actFramework.CurrentUser.Role.Name == "Browse" || 
                     actFramework.CurrentUser.Role.Name == "Restricted")
                 {
+                    actFramework.LogOff();
                     throw new Exception("Security role of this user is: " + 
                         actFramework.CurrentUser.Role.Name + 
                         ". User doesn't have permissions to create groups. "
@@ -258,6 +259,8 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                 {
                     logOn(PELTERIAActFramework,sUserName,sUserPassword,Path.GetFileNameWithoutExtension(sDbFullPath),sCurrentHost);
                 }
+                this.CurrentDatabaseName = PELTERIAActFramework.CurrentDatabase;
+                this.CurrentUserName = PELTERIAActFramework.CurrentUser.UserLogOn;
             }
             catch(Act.Framework.InvalidLogonException ile)
             {

@@ -12,11 +12,11 @@ using Act.Framework.Contacts;
 using Act.Framework.Opportunities;
 using Act.Framework.Lookups;
 using Act.Framework.MutableEntities;
-using Act.Framework.ComponentModel;
 using Act.Framework.Phones;
 using Act.Shared.Collections;
 
 using Norreren.PELTERIA.Shared;
+using Resources = Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.Shared.Exceptions;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.DBSyncLog;

@@ -27,9 +27,7 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 		{
 			DataTable dtUserAccounts = new DataTable(TableName);
 
-			// Type.GetType("System.Integer") returns null because no such type exists, so
-			// CreateTableColumn keeps the default string type for this column.
-			dtUserAccounts.Columns.Add(CreateTableColumn("SyncStatus", Type.GetType("System.Integer")));
+			dtUserAccounts.Columns.Add(CreateTableColumn("SyncStatus", Type.GetType("System.Int32")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("DBName", Type.GetType("System.String")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("DBUserName", Type.GetType("System.String")));
 			dtUserAccounts.Columns.Add(CreateTableColumn("PELTERIAUserName", Type.GetType("System.String")));

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.Logging;
-using Norreren.PELTERIA.Shared.Security;
 using Norreren.CommandManagement;
 
 

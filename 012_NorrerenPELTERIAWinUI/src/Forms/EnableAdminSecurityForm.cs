@@ -5,16 +5,12 @@ using System.Windows.Forms;
 
 using Norreren.PELTERIA.WinUI;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.Resources;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.DBManager;
-using Norreren.PELTERIA.DBManager.View;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DomainModel.Helpers;
-using Norreren.PELTERIA.Print;
 using Norreren.CommandManagement;
 
 namespace Norreren.PELTERIA.WinUI.Forms

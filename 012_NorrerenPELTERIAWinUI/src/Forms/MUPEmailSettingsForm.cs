@@ -7,7 +7,6 @@ using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
 using Norreren.PELTERIA.WinUI;
-using Norreren.PELTERIA.WinUI.Resources;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.Logging;
 using Norreren.PELTERIA.CommunicationManager;

@@ -1,13 +1,5 @@
-using Norreren.CommandManager;
-using Norreren.PELTERIA.Controllers.Managers;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DomainModel.Entities;
-using Norreren.PELTERIA.LocalDBManager;
-using Norreren.PELTERIA.Models;
-using Norreren.PELTERIA.Shared.Filters;
-using Norreren.PELTERIA.Shared.Utilities;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.Utilities;
 using Norreren.Logging;
 using System;
 using System.Collections.Generic;

@@ -9,8 +9,6 @@ using Norreren.PELTERIA.WinUI;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
 using Norreren.PELTERIA.DBManager;
-using Norreren.PELTERIA.Accessor;
-using Norreren.PELTERIA.Accessor.MUP;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.DomainModel;
@@ -18,7 +16,6 @@ using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Publisher;
 using Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.UserControls.SyncDisplay;
 using Norreren.PELTERIA.WinUI.Wizard;
 using Norreren.Logging;
 

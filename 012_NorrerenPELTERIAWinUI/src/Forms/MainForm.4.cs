@@ -12,18 +12,15 @@ using Norreren.CommandManagement;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.ConnectionManagement;
+using ConnectionState = Norreren.PELTERIA.Shared.ConnectionManagement.ConnectionState;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
-using Norreren.PELTERIA.WinUI.AboutUI;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.DataGridCellStyles;
-using Norreren.PELTERIA.WinUI.CommandUIFactories;
 using SteepValley.Windows.Forms.ThemedControls;
 using Norreren.PELTERIA.WinUI.Wizard;
 
 using Norreren.ControlLib;
-using Norreren.PELTERIA.DBManager.MSOutlook;
 using Norreren.PELTERIA.CommunicationManager;
 
 namespace Norreren.PELTERIA.WinUI.Forms

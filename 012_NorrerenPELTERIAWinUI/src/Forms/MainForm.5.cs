@@ -6,14 +6,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ServiceProcess;
 using System.Threading;
-using Norreren.CommandManager;
 using Norreren.ControlLib;
-using Norreren.PELTERIA.CommandUIManager;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
 using Norreren.PELTERIA.DomainModel;
-using Norreren.PELTERIA.DomainModel.DTOToEntityHelpers;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.Logging;
@@ -904,12 +901,12 @@ namespace Norreren.PELTERIA.WinUI.Forms
                                 tiptext = WinUIUtils.getResourceString("tooltip.sync.inprocess");
                             }
 
-                            if (dataItemText.Equals("7"))
+                            if (dataItemText.Equals("15"))
                             {
                                 tiptext = WinUIUtils.getResourceString("tooltip.user.doesnot.exist");
                             }
 
-                            if (dataItemText.Equals("8"))
+                            if (dataItemText.Equals("16"))
                             {
                                 tiptext = WinUIUtils.getResourceString("tooltip.invalid.logon");
                             }

@@ -16,11 +16,7 @@ using Norreren.PELTERIA.ConfigurationManager.MUP;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.CommandManagement;
-using Norreren.CommandManagement.CommandConcretes;
-using Norreren.PELTERIA.WinUI.Properties;
-using Norreren.PELTERIA.WinUI.Forms.MUP;
 using Norreren.Logging;
-using Norreren.PELTERIA.WinUI.Utilities;
 
 namespace Norreren.PELTERIA.WinUI.Forms
 {

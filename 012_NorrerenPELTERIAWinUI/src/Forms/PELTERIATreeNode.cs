@@ -6,8 +6,6 @@ using Norreren.PELTERIA.Shared.Publisher;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.WinUI.Forms;
 using Norreren.PELTERIA.Controllers;
-using Norreren.PELTERIA.Controllers.Faces;
-using Norreren.PELTERIA.Controllers.MUP;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.DBManager;
 using Norreren.PELTERIA.WinUI.ColumnStyles;

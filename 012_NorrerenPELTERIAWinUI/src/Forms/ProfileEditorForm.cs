@@ -8,7 +8,6 @@ using System.Data;
 using System.Drawing;
 
 using Norreren.Logging;
-using Norreren.DCF.Controls;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.Shared;

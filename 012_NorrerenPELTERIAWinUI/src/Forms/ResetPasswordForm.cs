@@ -11,7 +11,6 @@ using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.WinUI;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.CustomControls;
 using Norreren.PELTERIA.CommunicationManager;
 
 

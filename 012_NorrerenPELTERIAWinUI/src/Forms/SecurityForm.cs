@@ -5,7 +5,6 @@ using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.Logging;
 using Norreren.PELTERIA.Shared.Resources;
-using Norreren.PELTERIA.WinUI.FormValidator;
 
 namespace Norreren.PELTERIA.WinUI.Forms
 {

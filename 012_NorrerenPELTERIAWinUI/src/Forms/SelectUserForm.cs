@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Norreren.PELTERIA.DomainModel;
 
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.ComponentExtensions;
 
 using Norreren.CommandManagement;
 

@@ -4,9 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.Utilities;
 using Norreren.Logging;
-using FormValidator = Norreren.ControlLib.FormValidator;
+using FormValidator = Norreren.PELTERIA.WinUI.FormValidator;
 using Norreren.PELTERIA.Shared.Resources;
 
 namespace Norreren.PELTERIA.WinUI.Forms

@@ -9,16 +9,11 @@ using Norreren.ControlLib;
 
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.DBManager;
-using Norreren.PELTERIA.WinUI.Dialogs;
-using Norreren.PELTERIA.WinUI.Resources;
-using Norreren.PELTERIA.Shared.Diagnostic;
 
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.WinUI.BaseForms;
-using Norreren.PELTERIA.WinUI.Dialogs.Wizards;
-using Norreren.PELTERIA.WinUI.Dialogs.Wizards.Advanced;
 using Norreren.PELTERIA.DomainModel;
 
 namespace Norreren.PELTERIA.WinUI.Forms

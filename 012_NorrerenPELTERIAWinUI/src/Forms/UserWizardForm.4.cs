@@ -9,15 +9,12 @@ using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.Shared.Resources;
-using Norreren.PELTERIA.WinUI.Resources;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
-using Norreren.PELTERIA.WinUI.ControlExtensions;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.ControlLib;
 using Norreren.Logging;
-using Norreren.PELTERIA.WinUI.ControlExtensions.PELTERIAPropertyGrid;
 
 namespace Norreren.PELTERIA.WinUI.Forms
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using xpRadioButton = XPCommonControls.RadioButton;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.Shared;
@@ -10,7 +9,6 @@ using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
-using Norreren.CommandManager;
 using Norreren.Logging;
 
 namespace Norreren.PELTERIA.WinUI.Forms

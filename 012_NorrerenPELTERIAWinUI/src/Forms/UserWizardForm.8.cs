@@ -2,13 +2,12 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using Norreren.PELTERIA.Shared;
+using Norreren.PELTERIA.Shared.Resources;
 using Norreren.PELTERIA.WinUI.BaseForms;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
-using Norreren.PELTERIA.WinUI.Helper;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.Logging;
-using Norreren.PELTERIA.WinUI.UserControls;
 using Norreren.PELTERIA.ConfigurationManager.MUP;
 
 namespace Norreren.PELTERIA.WinUI.Forms
@@ -309,7 +308,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 // A next state of -1 makes Next act as Finish, matching the button caption set
                 // below.
                 Controller.CurrentState.NextStateId = -1;
-                btnOKNext.Text = Resources.ResourceMgr.getResourceString("wizard.button.finish");
+                btnOKNext.Text = ResourceMgr.getResourceString("wizard.button.finish");
 			}
 		}
 
@@ -323,7 +322,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 // Custom settings route Next to the admin settings view, undoing the -1 that the
                 // default option sets.
                 Controller.CurrentState.NextStateId = (int)WizardViews.ADMIN_SETTING;
-				btnOKNext.Text = Resources.ResourceMgr.getResourceString("wizard.button.next");
+				btnOKNext.Text = ResourceMgr.getResourceString("wizard.button.next");
 			}
 		}
 
@@ -379,7 +378,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 			if (cbUseProfile.Checked)
 			{
 				Controller.CurrentState.NextStateId = -1;
-				btnOKNext.Text = Resources.ResourceMgr.getResourceString("wizard.button.finish");
+				btnOKNext.Text = ResourceMgr.getResourceString("wizard.button.finish");
 
                 if (this.IsInWizardMode)
                 {
@@ -395,7 +394,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 			}
 			else
 			{
-                btnOKNext.Text = Resources.ResourceMgr.getResourceString("wizard.button.next");
+                btnOKNext.Text = ResourceMgr.getResourceString("wizard.button.next");
                 // Unchecking restores the normal step order, so the next step is the admin
                 // settings view again.
                 SetViewState((int)ViewStates.VIEW_WIZARD_PELTERIA_SETTINGS);

@@ -1,0 +1,559 @@
+using System;
+using System.Xml.Serialization;
+using Norreren.PELTERIA.Shared;
+
+namespace Norreren.PELTERIA.DomainModel
+{
+	/// <summary>
+	/// A database user synced to a handheld: his logins, his sync filter and the counters and
+	/// times of his last syncs. Saved in settings.pelteria by XmlSerializer; the element names
+	/// SyncActivites, FieldInfo and OpportunityFieldInfo are the ones ProfileLoader reads.
+	/// </summary>
+	public class PELTERIAUser : DomainObject, ISyncFilter
+	{
+		#region Fields
+		private string m_pelteriaUserName = "";
+		private Password m_pelteriaPassword;
+		private string m_dbUserName = "";
+		private Password m_dbPassword;
+		private string m_fullName = "";
+		private UserStatus m_userStatus = UserStatus.Enabled;
+
+		private int m_contactsSent;
+		private int m_contactsReceived;
+		private int m_activitiesSent;
+		private int m_activitiesReceived;
+		private int m_nhSent;
+		private int m_nhReceived;
+		private int m_opportunitiesSent;
+		private int m_opportunitiesReceived;
+		private int m_secondaryContactsSent;
+		private int m_secondaryContactsReceived;
+
+		private bool m_syncON;
+		private bool m_syncPrivateContacts = true;
+		private bool m_useProfile;
+		private string m_syncProfileID = "";
+		private bool m_isSetForSendAllData;
+		private bool m_isConfigSent;
+		private SyncModeUIRequest m_syncModeUIRequest = SyncModeUIRequest.NoSync;
+		private DateTime m_lastTimeSync;
+		private DateTime m_lastTimeDataReceived;
+		private DateTime m_lastTimeConfigSync;
+		private DateTime m_lastTimeConfigSaved;
+		private DateTime m_lastRemoteDBSyncTime;
+		private string m_lastTimeSyncedStatus = "";
+
+		// ISyncFilter; the allow flags start as in DTOUserProfileInfo.
+		private bool m_syncAllContacts;
+		private bool m_syncActivities;
+		private bool m_syncClearedActivities;
+		private bool m_oneWaySync;
+		private bool m_allowExport = true;
+		private bool m_allowSendAllData = true;
+		private bool m_allowImport = true;
+		private bool m_allowCalendarExport = true;
+		private PELTERIAActivityType[] m_activityTypesToSync = new PELTERIAActivityType[0];
+		private NumberHToSync m_numberHToSync;
+		private NumberNToSync m_numberNToSync;
+		private PELTERIANoteHistoryType[] m_nhTypesToSync = new PELTERIANoteHistoryType[0];
+		private SyncActivitiesFor m_syncActivitiesFor;
+		private SyncStartBefore m_syncActivitiesStarting;
+		private SyncEndAfter m_syncActivitiesEnding;
+		// Field lists stay null until set: ProfileLoader then falls back to the database's lists.
+		private PELTERIAFieldInfo[] m_fieldInfoList;
+		private DTOFieldInfo[] m_dtoFieldInfoList;
+		private bool m_syncSecondaryContacts;
+		private bool m_syncOpportunities;
+		private PELTERIAOpportunityFieldInfo[] m_opportunityFieldInfoList;
+		private DTOOpportunityFieldInfo[] m_dtoOpportunityFieldInfoList;
+		private PELTERIAProcess[] m_processesToSync = new PELTERIAProcess[0];
+		private string[] m_statusesToSync = new string[0];
+		private bool m_isSyncingScopeChanged;
+		private bool m_isOneWaySyncChanged;
+		private bool m_isAllowExportChanged;
+		private bool m_isAllowSendAllDataChanged;
+		private bool m_isAllowImportChanged;
+		private bool m_isAllowCalendarExportChanged;
+		private AccountTypeName m_accountTypeName;
+		private bool m_securityPurchased;
+		private PELTERIAPlusType m_pelteriaPlusType;
+		private DBUserInfo[] m_userInfoList = new DBUserInfo[0];
+		private DBOpportunityUserInfo[] m_opportunityUserInfoList = new DBOpportunityUserInfo[0];
+		private bool m_filterByActivitesStartDate;
+		private DateTime m_filterActivitiesStartDate;
+		private bool m_filterByOpenActivites;
+		private bool m_alwaysSyncContactsCreatedByPELTERIA;
+		private string[] m_groupsToSyncGUIDs = new string[0];
+		private string m_groupForNewContactsGUID = "";
+		#endregion
+
+		public PELTERIAUser()
+		{
+		}
+
+		#region Properties
+		public string PELTERIAUserName
+		{
+			get { return m_pelteriaUserName; }
+			set { m_pelteriaUserName = value; }
+		}
+
+		public Password PELTERIAPassword
+		{
+			get { return m_pelteriaPassword; }
+			set { m_pelteriaPassword = value; }
+		}
+
+		public string DBUserName
+		{
+			get { return m_dbUserName; }
+			set { m_dbUserName = value; }
+		}
+
+		public Password DBPassword
+		{
+			get { return m_dbPassword; }
+			set { m_dbPassword = value; }
+		}
+
+		public UserStatus UserStatus
+		{
+			get { return m_userStatus; }
+			set { m_userStatus = value; }
+		}
+
+		public int ContactsSent
+		{
+			get { return m_contactsSent; }
+			set { m_contactsSent = value; }
+		}
+
+		public int ContactsReceived
+		{
+			get { return m_contactsReceived; }
+			set { m_contactsReceived = value; }
+		}
+
+		public int ActivitiesSent
+		{
+			get { return m_activitiesSent; }
+			set { m_activitiesSent = value; }
+		}
+
+		public int ActivitiesReceived
+		{
+			get { return m_activitiesReceived; }
+			set { m_activitiesReceived = value; }
+		}
+
+		public int NHSent
+		{
+			get { return m_nhSent; }
+			set { m_nhSent = value; }
+		}
+
+		public int NHReceived
+		{
+			get { return m_nhReceived; }
+			set { m_nhReceived = value; }
+		}
+
+		public int OpportunitiesSent
+		{
+			get { return m_opportunitiesSent; }
+			set { m_opportunitiesSent = value; }
+		}
+
+		public int OpportunitiesReceived
+		{
+			get { return m_opportunitiesReceived; }
+			set { m_opportunitiesReceived = value; }
+		}
+
+		public int SecondaryContactsSent
+		{
+			get { return m_secondaryContactsSent; }
+			set { m_secondaryContactsSent = value; }
+		}
+
+		public int SecondaryContactsReceived
+		{
+			get { return m_secondaryContactsReceived; }
+			set { m_secondaryContactsReceived = value; }
+		}
+
+		public bool SyncON
+		{
+			get { return m_syncON; }
+			set { m_syncON = value; }
+		}
+
+		public bool SyncPrivateContacts
+		{
+			get { return m_syncPrivateContacts; }
+			set { m_syncPrivateContacts = value; }
+		}
+
+		public bool UseProfile
+		{
+			get { return m_useProfile; }
+			set { m_useProfile = value; }
+		}
+
+		public string SyncProfileID
+		{
+			get { return m_syncProfileID; }
+			set { m_syncProfileID = value; }
+		}
+
+		public bool IsSetForSendAllData
+		{
+			get { return m_isSetForSendAllData; }
+			set { m_isSetForSendAllData = value; }
+		}
+
+		public bool IsConfigSent
+		{
+			get { return m_isConfigSent; }
+			set { m_isConfigSent = value; }
+		}
+
+		public SyncModeUIRequest SyncModeUIRequest
+		{
+			get { return m_syncModeUIRequest; }
+			set { m_syncModeUIRequest = value; }
+		}
+
+		public DateTime LastTimeSync
+		{
+			get { return m_lastTimeSync; }
+			set { m_lastTimeSync = value; }
+		}
+
+		/// <summary>
+		/// The time a sync that is being finished counts as done at; it becomes LastTimeSync once
+		/// the user's data has been delivered.
+		/// </summary>
+		[XmlIgnore]
+		public DateTime CurrentTimeSync
+		{
+			get { return DateTime.Now; }
+		}
+
+		public DateTime LastTimeDataReceived
+		{
+			get { return m_lastTimeDataReceived; }
+			set { m_lastTimeDataReceived = value; }
+		}
+
+		public DateTime LastTimeConfigSync
+		{
+			get { return m_lastTimeConfigSync; }
+			set { m_lastTimeConfigSync = value; }
+		}
+
+		public DateTime LastTimeConfigSaved
+		{
+			get { return m_lastTimeConfigSaved; }
+			set { m_lastTimeConfigSaved = value; }
+		}
+
+		public DateTime LastRemoteDBSyncTime
+		{
+			get { return m_lastRemoteDBSyncTime; }
+			set { m_lastRemoteDBSyncTime = value; }
+		}
+
+		/// <summary>
+		/// Text shown in the console's last sync result column until a sync reports a new one.
+		/// </summary>
+		public string LastTimeSyncedStatus
+		{
+			get { return m_lastTimeSyncedStatus; }
+			set { m_lastTimeSyncedStatus = value; }
+		}
+		#endregion
+
+		#region ISyncFilter Members
+		public bool SyncAllContacts
+		{
+			get { return m_syncAllContacts; }
+			set { m_syncAllContacts = value; }
+		}
+
+		[XmlElement("SyncActivites")]
+		public bool SyncActivities
+		{
+			get { return m_syncActivities; }
+			set { m_syncActivities = value; }
+		}
+
+		public bool SyncClearedActivities
+		{
+			get { return m_syncClearedActivities; }
+			set { m_syncClearedActivities = value; }
+		}
+
+		public bool OneWaySync
+		{
+			get { return m_oneWaySync; }
+			set { m_oneWaySync = value; }
+		}
+
+		public bool AllowExport
+		{
+			get { return m_allowExport; }
+			set { m_allowExport = value; }
+		}
+
+		public bool AllowSendAllData
+		{
+			get { return m_allowSendAllData; }
+			set { m_allowSendAllData = value; }
+		}
+
+		public bool AllowImport
+		{
+			get { return m_allowImport; }
+			set { m_allowImport = value; }
+		}
+
+		public bool AllowCalendarExport
+		{
+			get { return m_allowCalendarExport; }
+			set { m_allowCalendarExport = value; }
+		}
+
+		public PELTERIAActivityType[] ActivityTypesToSync
+		{
+			get { return m_activityTypesToSync; }
+			set { m_activityTypesToSync = value; }
+		}
+
+		public NumberHToSync NumberHToSync
+		{
+			get { return m_numberHToSync; }
+			set { m_numberHToSync = value; }
+		}
+
+		public NumberNToSync NumberNToSync
+		{
+			get { return m_numberNToSync; }
+			set { m_numberNToSync = value; }
+		}
+
+		public PELTERIANoteHistoryType[] NHTypesToSync
+		{
+			get { return m_nhTypesToSync; }
+			set { m_nhTypesToSync = value; }
+		}
+
+		public SyncActivitiesFor SyncActivitiesFor
+		{
+			get { return m_syncActivitiesFor; }
+			set { m_syncActivitiesFor = value; }
+		}
+
+		public SyncStartBefore SyncActivitiesStarting
+		{
+			get { return m_syncActivitiesStarting; }
+			set { m_syncActivitiesStarting = value; }
+		}
+
+		public SyncEndAfter SyncActivitiesEnding
+		{
+			get { return m_syncActivitiesEnding; }
+			set { m_syncActivitiesEnding = value; }
+		}
+
+		public string FullName
+		{
+			get { return m_fullName; }
+			set { m_fullName = value; }
+		}
+
+		[XmlElement("FieldInfo")]
+		public PELTERIAFieldInfo[] FieldInfoList
+		{
+			get { return m_fieldInfoList; }
+			set { m_fieldInfoList = value; }
+		}
+
+		[XmlIgnore]
+		public DTOFieldInfo[] DTOFieldInfoList
+		{
+			get { return m_dtoFieldInfoList; }
+			set { m_dtoFieldInfoList = value; }
+		}
+
+		public bool SyncSecondaryContacts
+		{
+			get { return m_syncSecondaryContacts; }
+			set { m_syncSecondaryContacts = value; }
+		}
+
+		public bool SyncOpportunities
+		{
+			get { return m_syncOpportunities; }
+			set { m_syncOpportunities = value; }
+		}
+
+		[XmlElement("OpportunityFieldInfo")]
+		public PELTERIAOpportunityFieldInfo[] OpportunityFieldInfoList
+		{
+			get { return m_opportunityFieldInfoList; }
+			set { m_opportunityFieldInfoList = value; }
+		}
+
+		[XmlIgnore]
+		public DTOOpportunityFieldInfo[] DTOOpportunityFieldInfoList
+		{
+			get { return m_dtoOpportunityFieldInfoList; }
+			set { m_dtoOpportunityFieldInfoList = value; }
+		}
+
+		public PELTERIAProcess[] ProcessesToSync
+		{
+			get { return m_processesToSync; }
+			set { m_processesToSync = value; }
+		}
+
+		public string[] StatusesToSync
+		{
+			get { return m_statusesToSync; }
+			set { m_statusesToSync = value; }
+		}
+
+		public bool IsSyncingScopeChanged
+		{
+			get { return m_isSyncingScopeChanged; }
+			set { m_isSyncingScopeChanged = value; }
+		}
+
+		public bool IsOneWaySyncChanged
+		{
+			get { return m_isOneWaySyncChanged; }
+			set { m_isOneWaySyncChanged = value; }
+		}
+
+		public bool IsAllowExportChanged
+		{
+			get { return m_isAllowExportChanged; }
+			set { m_isAllowExportChanged = value; }
+		}
+
+		public bool IsAllowSendAllDataChanged
+		{
+			get { return m_isAllowSendAllDataChanged; }
+			set { m_isAllowSendAllDataChanged = value; }
+		}
+
+		public bool IsAllowImportChanged
+		{
+			get { return m_isAllowImportChanged; }
+			set { m_isAllowImportChanged = value; }
+		}
+
+		public bool IsAllowCalendarExportChanged
+		{
+			get { return m_isAllowCalendarExportChanged; }
+			set { m_isAllowCalendarExportChanged = value; }
+		}
+
+		public AccountTypeName AccountTypeName
+		{
+			get { return m_accountTypeName; }
+			set { m_accountTypeName = value; }
+		}
+
+		public bool SecurityPurchased
+		{
+			get { return m_securityPurchased; }
+			set { m_securityPurchased = value; }
+		}
+
+		public PELTERIAPlusType PELTERIAPlusType
+		{
+			get { return m_pelteriaPlusType; }
+			set { m_pelteriaPlusType = value; }
+		}
+
+		public DBUserInfo[] UserInfoList
+		{
+			get { return m_userInfoList; }
+			set { m_userInfoList = value; }
+		}
+
+		public DBOpportunityUserInfo[] OpportunityUserInfoList
+		{
+			get { return m_opportunityUserInfoList; }
+			set { m_opportunityUserInfoList = value; }
+		}
+
+		public bool FilterByActivitesStartDate
+		{
+			get { return m_filterByActivitesStartDate; }
+			set { m_filterByActivitesStartDate = value; }
+		}
+
+		public DateTime FilterActivitiesStartDate
+		{
+			get { return m_filterActivitiesStartDate; }
+			set { m_filterActivitiesStartDate = value; }
+		}
+
+		public bool FilterByOpenActivites
+		{
+			get { return m_filterByOpenActivites; }
+			set { m_filterByOpenActivites = value; }
+		}
+
+		public bool AlwaysSyncContactsCreatedByPELTERIA
+		{
+			get { return m_alwaysSyncContactsCreatedByPELTERIA; }
+			set { m_alwaysSyncContactsCreatedByPELTERIA = value; }
+		}
+
+		public string[] GroupsToSyncGUIDs
+		{
+			get { return m_groupsToSyncGUIDs; }
+			set { m_groupsToSyncGUIDs = value; }
+		}
+
+		public string GroupForNewContactsGUID
+		{
+			get { return m_groupForNewContactsGUID; }
+			set { m_groupForNewContactsGUID = value; }
+		}
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// The list boxes draw users by their database login.
+		/// </summary>
+		public override string ToString()
+		{
+			return DBUserName;
+		}
+
+		/// <summary>
+		/// Users are equal when both the database user ID and the handheld account name match,
+		/// so the same user read from two settings files is found again; anything that is not a
+		/// PELTERIAUser is unequal.
+		/// </summary>
+		public override bool Equals(object pelteriaUser)
+		{
+			PELTERIAUser user = pelteriaUser as PELTERIAUser;
+			if (user == null)
+				return false;
+			return this.ID == user.ID && this.PELTERIAUserName == user.PELTERIAUserName;
+		}
+
+		public override int GetHashCode()
+		{
+			return (this.ID == null) ? 0 : this.ID.GetHashCode();
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,358 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Xml;
+using FirebirdSql.Data.FirebirdClient;
+using Microsoft.Win32;
+using Norreren.PELTERIA.CommunicationManager;
+using Norreren.PELTERIA.ConfigurationManager;
+using Norreren.PELTERIA.DBSyncLog;
+using Norreren.PELTERIA.DomainModel;
+using Norreren.PELTERIA.Shared;
+using Norreren.PELTERIA.SyncEngine;
+using Xunit;
+
+namespace PELTERIA.Tests
+{
+    /// <summary>
+    /// The sync engine as the service starts it (SyncInitializer: sync manager and data sender over
+    /// MSMQ), driven like the console through its queues, against the ACT! stand-in's file, the
+    /// Firebird sync log and the PELTERIA server stand-in started here.
+    /// </summary>
+    public class SyncEngineFixture : IDisposable
+    {
+        public readonly string InstallDir = GlobalUtils.getInstallDir();
+        public readonly string ServerDir = Path.Combine(Path.GetTempPath(), "pelteria-server-" + Guid.NewGuid().ToString("N"));
+        public readonly int Port = FreePort();
+        public readonly ConsoleSide Console = new ConsoleSide();
+        private readonly Process server;
+        private readonly MessageDispatcher dispatcher;
+
+        public SyncEngineFixture()
+        {
+            server = Process.Start(new ProcessStartInfo("mono", "\"" + InstallDir + "PELTERIAServer.exe\" " + Port + " \"" + ServerDir + "\"")
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            new SyncInitializer();
+            while (SyncInitializer.SyncManager == null || SyncInitializer.SyncManager.SyncTimer == null) Thread.Sleep(100);
+            Thread.Sleep(1000);
+            dispatcher = new MessageDispatcher(SenderType.MUP, Console, true);
+            foreach (string action in ConsoleSide.Actions) dispatcher.AddCallBackMethod(action, action);
+            Console.Dispatcher = dispatcher;
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            dispatcher.Dispose();
+            server.Kill();
+        }
+    }
+
+    /// <summary>The console's side of the queues: sends commands, records the engine's notifications.</summary>
+    public class ConsoleSide
+    {
+        public static readonly string[] Actions = { "SyncInProcess", "SyncFailed", "SyncStatusInfo", "ReviewData", "ReviewInProcess", "ReviewFailed" };
+        public MessageDispatcher Dispatcher;
+        private readonly List<KeyValuePair<string, UIMessage>> seen = new List<KeyValuePair<string, UIMessage>>();
+
+        public void SyncInProcess(object body) { Add("SyncInProcess", body); }
+        public void SyncFailed(object body) { Add("SyncFailed", body); }
+        public void SyncStatusInfo(object body) { Add("SyncStatusInfo", body); }
+        public void ReviewData(object body) { Add("ReviewData", body); }
+        public void ReviewInProcess(object body) { Add("ReviewInProcess", body); }
+        public void ReviewFailed(object body) { Add("ReviewFailed", body); }
+
+        private void Add(string action, object body)
+        {
+            lock (seen) { seen.Add(new KeyValuePair<string, UIMessage>(action, (UIMessage)body)); Monitor.PulseAll(seen); }
+        }
+
+        public void Send(string action, object body)
+        {
+            lock (seen) seen.Clear();
+            IPCMessage message = new IPCMessage();
+            message.Action = action;
+            message.Body = body;
+            message.Sender = "HHCMUP";
+            message.Receiver = "PELTERIASyncManager";
+            message.SentTime = DateTime.Now;
+            Dispatcher.Send(message, false);
+        }
+
+        /// <summary>Waits for the first notification with one of the given actions other than a heartbeat.</summary>
+        public KeyValuePair<string, UIMessage> WaitFor(params string[] actions)
+        {
+            DateTime end = DateTime.Now.AddSeconds(120);
+            lock (seen)
+            {
+                while (DateTime.Now < end)
+                {
+                    foreach (KeyValuePair<string, UIMessage> pair in seen)
+                    {
+                        if (Array.IndexOf(actions, pair.Key) >= 0 && pair.Value.Notification != ProcessingType.Syncing
+                            && pair.Value.Notification != ProcessingType.Reviewing)
+                            return pair;
+                    }
+                    Monitor.Wait(seen, 1000);
+                }
+            }
+            throw new TimeoutException("no " + string.Join("/", actions));
+        }
+    }
+
+    [CollectionDefinition("SyncEngine", DisableParallelization = true)]
+    public class SyncEngineCollection : ICollectionFixture<SyncEngineFixture> { }
+
+    [Collection("SyncEngine")]
+    public class SyncEngineTests
+    {
+        private const string MyRecord = "11111111-1111-1111-1111-111111111111";
+        private const string Contact1 = "22222222-2222-2222-2222-222222222222";
+        private const string Contact2 = "33333333-3333-3333-3333-333333333333";
+        private readonly SyncEngineFixture env;
+        private readonly string name;
+        private readonly string actFile;
+
+        public SyncEngineTests(SyncEngineFixture env)
+        {
+            this.env = env;
+            name = "t" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            actFile = env.InstallDir + name + ".xml";
+            WriteActDatabase(DateTime.Now.AddDays(-2));
+        }
+
+        private static string D(DateTime t) { return t.ToString("yyyy-MM-ddTHH:mm:ss"); }
+
+        private void WriteActDatabase(DateTime edited)
+        {
+            string old = D(DateTime.Now.AddDays(-3));
+            File.WriteAllText(actFile,
+                "<ActDatabase Name=\"" + name + "\" Host=\"\" Culture=\"en-US\">"
+                + "<User><F n=\"ID\" t=\"g\">44444444-4444-4444-4444-444444444444</F><F n=\"UserLogOn\">Chris</F><F n=\"Password\">pw</F>"
+                + "<F n=\"Role\">Administrator</F><F n=\"ContactId\" t=\"g\">" + MyRecord + "</F></User>"
+                + "<ActivityType><F n=\"ID\" t=\"i\">1</F><F n=\"Name\">Call</F><F n=\"IsActive\" t=\"b\">true</F></ActivityType>"
+                + Contact(MyRecord, "Chris", "Sample", "User", old, old)
+                + Contact(Contact1, "Ann", "Archer", "Person", old, D(edited))
+                + Contact(Contact2, "Bob", "Baker", "Person", old, old)
+                + "<Activity><F n=\"ID\" t=\"g\">55555555-5555-5555-5555-555555555555</F><F n=\"TypeId\" t=\"i\">1</F>"
+                + "<F n=\"StartTime\" t=\"d\">" + D(DateTime.Today.AddDays(1).AddHours(9)) + "</F><F n=\"EndTime\" t=\"d\">" + D(DateTime.Today.AddDays(1).AddHours(10)) + "</F>"
+                + "<F n=\"Regarding\">Call Ann</F><F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old + "</F>"
+                + "<F n=\"OrganizeUserId\" t=\"g\">44444444-4444-4444-4444-444444444444</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Activity>"
+                + "<Note><F n=\"ID\" t=\"g\">66666666-6666-6666-6666-666666666666</F><F n=\"NoteText\">Met Ann</F><F n=\"DisplayDate\" t=\"d\">" + old + "</F>"
+                + "<F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Note>"
+                + "</ActDatabase>");
+        }
+
+        private static string Contact(string id, string first, string last, string type, string created, string edited)
+        {
+            return "<Contact><F n=\"ID\" t=\"g\">" + id + "</F><F n=\"ContactType\">" + type + "</F><F n=\"AccessType\">Public</F>"
+                + "<F n=\"TBL_CONTACT.FULLNAME\">" + first + " " + last + "</F><F n=\"TBL_CONTACT.FIRSTNAME\">" + first + "</F>"
+                + "<F n=\"TBL_CONTACT.LASTNAME\">" + last + "</F><F n=\"TBL_CONTACT.CREATEDATE\" t=\"d\">" + created + "</F>"
+                + "<F n=\"TBL_CONTACT.EDITDATE\" t=\"d\">" + edited + "</F></Contact>";
+        }
+
+        /// <summary>settings.pelteria (and review.pelteria) of the console: MUP, one ACT! database, one user.</summary>
+        private void WriteSettings(string server, Action<PELTERIAUser> change)
+        {
+            ConfigurationMgr config = ConfigurationMgr.Create(PELTERIAPluginMode.MUP, "1.0");
+            config.AppSettings.PELTERIAServer = server ?? "http://127.0.0.1:" + env.Port + "/PELTERIA2005/";
+            HHCDBSettings db = new HHCDBSettings(PELTERIAPluginMode.MUP);
+            db.CurrentDatabase = name;
+            db.DatabaseFileName = actFile;
+            PELTERIAUser user = new PELTERIAUser();
+            user.ID = MyRecord;
+            user.PELTERIAUserName = name;
+            user.PELTERIAPassword = new Password("secret");
+            user.DBUserName = "Chris";
+            user.DBPassword = new Password("pw");
+            user.SyncAllContacts = true;
+            user.SyncActivities = true;
+            user.ActivityTypesToSync = new[] { new PELTERIAActivityType() };
+            user.ActivityTypesToSync[0].ActivityTypeId = 1;
+            user.ActivityTypesToSync[0].ActivityTypeName = "Call";
+            user.NumberNToSync = (NumberNToSync)5;
+            user.NHTypesToSync = new[] { new PELTERIANoteHistoryType() };
+            user.NHTypesToSync[0].NHistoryTypeName = "Note";
+            user.FieldInfoList = PELTERIAAppSettings.getInitFieldList(false, null, user.AccountTypeName);
+            if (change != null) change(user);
+            db.UserList = new[] { user };
+            config.DBSettingsList = new[] { db };
+            Assert.True(config.SaveConfigurationToXML(env.InstallDir + "settings.pelteria"));
+            Assert.True(config.SaveConfigurationToXML(env.InstallDir + "review.pelteria"));
+        }
+
+        private static PELTERIAUser SavedUser()
+        {
+            return ConfigurationMgr.loadConfigurationFromXML(false).DBSettingsList[0].UserList[0];
+        }
+
+        private KeyValuePair<string, UIMessage> Run(string action)
+        {
+            SyncParams syncParams = new SyncParams();
+            syncParams.DatabaseNamesList = new ArrayList { name };
+            syncParams.PELTERIAUserNamesList = new ArrayList { name };
+            env.Console.Send(action, syncParams);
+            return env.Console.WaitFor(action == "MUPReviewData" ? new[] { "ReviewInProcess", "ReviewFailed" } : new[] { "SyncInProcess", "SyncFailed" });
+        }
+
+        private XmlDocument Handheld()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(env.ServerDir, name, "handheld.xml"));
+            return doc;
+        }
+
+        private object[] UserRow()
+        {
+            using (FbConnection connection = new FbConnection(new FbSyncLogger().ConnectionString))
+            {
+                connection.Open();
+                FbCommand command = new FbCommand("select u.contactsent, u.contactreceived, u.nsync, (select count(*) from contacts c where c.uid = u.uid) "
+                    + "from users u where u.hhcusername = @name", connection);
+                command.Parameters.AddWithValue("@name", name);
+                using (FbDataReader reader = command.ExecuteReader())
+                {
+                    if (!reader.Read()) return null;
+                    object[] row = new object[4];
+                    reader.GetValues(row);
+                    return row;
+                }
+            }
+        }
+
+        private void SendAll()
+        {
+            WriteSettings(null, null);
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+        }
+
+        [Fact]
+        public void SendAllData_UploadsContactsWithActivityAndNote_LogsThemAndSavesSettings()
+        {
+            SendAll();
+
+            XmlDocument copy = Handheld();
+            Assert.Equal(3, copy.SelectNodes("/handheld/ContactInfo").Count);
+            XmlElement ann = (XmlElement)copy.SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']");
+            Assert.NotNull(ann.SelectSingleNode("Activity"));
+            Assert.NotNull(ann.SelectSingleNode("NotesHistory"));
+            Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "config.xml")));
+            Assert.Equal(new object[] { 3, 0, 1, 3L }, UserRow());
+            Assert.True(SavedUser().IsConfigSent);
+        }
+
+        [Fact]
+        public void SyncNow_SendsOnlyTheChangedContact_AndAppliesTheHandheldChange()
+        {
+            SendAll();
+            int uploads = Directory.GetFiles(Path.Combine(env.ServerDir, name, "uploads")).Length;
+            WriteActDatabase(DateTime.Now.AddSeconds(1));
+            Thread.Sleep(1500);
+            File.WriteAllText(Path.Combine(env.ServerDir, name, "outbox", "1.xml"),
+                "<actsync><ContactInfo ID=\"M" + Contact2 + "\" ETime=\"" + GlobalUtils.ConvertToMWareDateFormat(DateTime.Now.AddMinutes(1).ToString())
+                + "\"><JobTitle>Buyer</JobTitle></ContactInfo></actsync>");
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
+
+            string[] sent = Directory.GetFiles(Path.Combine(env.ServerDir, name, "uploads"));
+            Assert.Equal(uploads + 1, sent.Length);
+            Array.Sort(sent);
+            XmlDocument chunk = new XmlDocument();
+            chunk.Load(sent[sent.Length - 1]);
+            XmlNodeList contacts = chunk.SelectNodes("/actsync/ContactInfo");
+            Assert.Single(contacts);
+            Assert.Equal("M" + Contact1, ((XmlElement)contacts[0]).GetAttribute("ID"));
+            Assert.Contains("Buyer", File.ReadAllText(actFile));
+            Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "outbox", "acknowledged", "1.xml")));
+            object[] row = UserRow();
+            Assert.Equal(new object[] { 1, 1, 2 }, new[] { row[0], row[1], row[2] });
+        }
+
+        [Fact]
+        public void EraseAllData_SendsAnEmptyFlushAndClearsTheUsersSyncLog()
+        {
+            SendAll();
+            ConfigurationMgr config = ConfigurationMgr.loadConfigurationFromXML(false);
+            config.DBSettingsList[0].UserList[0].SyncModeUIRequest = SyncModeUIRequest.EraseAllData;
+            config.SaveConfigurationToXML(env.InstallDir + "settings.pelteria");
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
+
+            Assert.Equal(0, Handheld().SelectNodes("/handheld/ContactInfo").Count);
+            Assert.Equal(0L, UserRow()[3]);
+            Assert.Equal(SyncModeUIRequest.Synchronize, SavedUser().SyncModeUIRequest);
+        }
+
+        [Fact]
+        public void ReviewData_ReportsCountsWithoutTouchingServerOrSyncLog()
+        {
+            WriteSettings(null, null);
+            KeyValuePair<string, UIMessage> done = Run("MUPReviewData");
+
+            Assert.Equal(ProcessingType.ReviewCompleted, done.Value.Notification);
+            Assert.Equal(3, done.Value.SyncSummary.ContactCount);
+            Assert.Equal(1, done.Value.SyncSummary.ActivityCount);
+            Assert.Equal(1, done.Value.SyncSummary.NoteHistoryCount);
+            Assert.False(Directory.Exists(Path.Combine(env.ServerDir, name)));
+            Assert.Null(UserRow());
+        }
+
+        [Fact]
+        public void Sync_RefusedByTheServersAccountAnswer_EndsInTheErrorNotification()
+        {
+            new WebClient().UploadString("http://127.0.0.1:" + env.Port + "/SetAccount?user=" + name + "&Password=secret&Expired=true", "");
+            WriteSettings(null, null);
+
+            KeyValuePair<string, UIMessage> done = Run("MUPSendAllData");
+
+            Assert.Equal("SyncFailed", done.Key);
+            Assert.Empty(Directory.GetFiles(Path.Combine(env.ServerDir, name, "uploads")));
+            Assert.Null(UserRow());
+        }
+
+        [Fact]
+        public void Sync_WithUnreachableServer_EndsInTheErrorNotification()
+        {
+            WriteSettings("http://127.0.0.1:" + SyncEngineFixture.FreePort() + "/PELTERIA2005/", null);
+
+            Assert.Equal("SyncFailed", Run("MUPSendAllData").Key);
+            Assert.False(SyncInitializer.SyncManager.SyncInProcess);
+        }
+
+        [Fact]
+        public void CancelSendAllData_StopsTheRunningSync()
+        {
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            WriteSettings("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/PELTERIA2005/", null);
+            SyncParams syncParams = new SyncParams();
+            syncParams.DatabaseNamesList = new ArrayList { name };
+            syncParams.PELTERIAUserNamesList = new ArrayList { name };
+            env.Console.Send("MUPSendAllData", syncParams);
+            while (!SyncInitializer.SyncManager.SyncInProcess) Thread.Sleep(100);
+            Thread.Sleep(2000);
+
+            env.Console.Send("CancelSendAllData", null);
+            KeyValuePair<string, UIMessage> done = env.Console.WaitFor("SyncInProcess", "SyncFailed");
+            silent.Stop();
+            Thread.Sleep(2000);
+
+            Assert.False(SyncInitializer.SyncManager.SyncInProcess);
+            Assert.Equal(0, Convert.ToInt32(GlobalUtils.getRegistryValue(@"Software\Norreren\PELTERIA", "SyncInProcess")));
+            Assert.Null(UserRow());
+        }
+    }
+}
