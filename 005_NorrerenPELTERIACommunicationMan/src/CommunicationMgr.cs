@@ -368,6 +368,8 @@ namespace Norreren.PELTERIA.CommunicationManager
 		{									
 			try
 			{
+				// A fresh message per send: Mono's System.Messaging sends a reused Message with its first body.
+				Message message = new Message();
 				message.Formatter = m_bmfMessageFormatter;
 
 				if (ipcMessage != null)
@@ -389,6 +391,8 @@ namespace Norreren.PELTERIA.CommunicationManager
 
 			try
 			{
+				// A fresh message per send: Mono's System.Messaging sends a reused Message with its first body.
+				Message message = new Message();
 				message.Formatter = m_bmfMessageFormatter;
 				message.Body = ipcMessage;
 				message.Label = "";
@@ -411,6 +415,8 @@ namespace Norreren.PELTERIA.CommunicationManager
 		{
 			try
 			{
+				// A fresh message per send: Mono's System.Messaging sends a reused Message with its first body.
+				Message message = new Message();
 				message.Formatter = m_bmfMessageFormatter;
 				message.CorrelationId = ipcMessage.MessageID;
 				message.Label = "Correlated";

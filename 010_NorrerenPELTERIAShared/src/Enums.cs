@@ -1,16 +1,20 @@
+using System.Xml.Serialization;
+
 namespace Norreren.PELTERIA.Shared
 {
     /// <summary>The type of a mapped field's data.</summary>
     public enum PELTERIADataType
     {
         Label,
-        STRING,
-        String = STRING,
-        TYPE_STRING = STRING,
-        Character = STRING,
+        [XmlEnum("Character")]
+        String,
+        Character = String,
+        STRING = String,
+        TYPE_STRING = String,
         Text,
         Memo,
         MEMO = Memo,
+        [XmlEnum("Number")]
         NUMBER,
         Int = NUMBER,
         SmallInt = NUMBER,
@@ -24,30 +28,37 @@ namespace Norreren.PELTERIA.Shared
         CURRENCY = Currency,
         Money = Currency,
         AnnualRevenue = Currency,
+        [XmlEnum("Date")]
         DATE,
         Date = DATE,
         AnnualEvent = DATE,
         DateTime,
         DATETIME = DateTime,
+        [XmlEnum("Time")]
         TIME,
         Time = TIME,
         TIMESTAMP,
+        [XmlEnum("YesNo")]
         BOOLEAN,
         YesNo = BOOLEAN,
         Bit = BOOLEAN,
         CheckBox = BOOLEAN,
         Email,
         EMAIL = Email,
+        [XmlEnum("Phone")]
         PHONE,
         Phone = PHONE,
         PhoneNumber = PHONE,
+        [XmlEnum("Url")]
         URL,
         Url = URL,
         Picture,
         Image = Picture,
         Calculated,
         InitialCaps,
+        [XmlEnum("Lowercase")]
         LowerCase,
+        [XmlEnum("Uppercase")]
         UpperCase,
         RecordId,
         EntityRecordId,
@@ -57,6 +68,7 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>A user's access to a mapped field.</summary>
     public enum FieldSecurityAccess
     {
+        [XmlEnum("FullAccess")]
         All,
         Grant = All,
         FullAccess = All,
@@ -64,11 +76,12 @@ namespace Norreren.PELTERIA.Shared
         Read_Write = All,
         ReadOnly,
         READ_ONLY = ReadOnly,
-        Deny,
-        None = Deny,
-        DENY = Deny,
-        No_Access = Deny,
-        NOT_ACCESSIBILE = Deny
+        [XmlEnum("Deny")]
+        None,
+        Deny = None,
+        DENY = None,
+        No_Access = None,
+        NOT_ACCESSIBILE = None
     }
 
     /// <summary>The PELTERIA Plus option bought for an account.</summary>
@@ -80,9 +93,11 @@ namespace Norreren.PELTERIA.Shared
         Outlook,
         ENGLISH,
         SiberPELTERIAPlus,
+        [XmlEnum("plus1")]
         PELTERIAPlus15,
         PELTERIAPlus15K = PELTERIAPlus15,
         plus1 = PELTERIAPlus15,
+        [XmlEnum("plus2")]
         PELTERIAPlus30,
         plus2 = PELTERIAPlus30,
         PELTERIAPlus30K = PELTERIAPlus30
@@ -95,11 +110,14 @@ namespace Norreren.PELTERIA.Shared
         INFORMATION,
         Warning,
         Partial,
+        [XmlEnum("Medium")]
         MODERATE,
         Medium = MODERATE,
+        [XmlEnum("High")]
         SEVERITY_HIGH,
         MAJOR = SEVERITY_HIGH,
         High = SEVERITY_HIGH,
+        [XmlEnum("Error")]
         ERROR,
         Error = ERROR,
         Critical
@@ -108,6 +126,7 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>What a sync error did to the sync.</summary>
     public enum SyncingStatus
     {
+        [XmlEnum("Continuous")]
         Continuum,
         Continuous = Continuum,
         Interruption,
@@ -117,6 +136,7 @@ namespace Norreren.PELTERIA.Shared
         ItemError,
         WithError,
         COMPLETED_WITH_ERRORS = WithError,
+        [XmlEnum("Error")]
         ERROR,
         ERROR_SYNCING = ERROR,
         Error = ERROR,
@@ -128,11 +148,13 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>The kind of sync a run does.</summary>
     public enum SyncMode
     {
+        [XmlEnum("SyncNow")]
         SendUpdates,
         SyncNow = SendUpdates,
         SendAllData,
         SendAllDatabase = SendAllData,
         ReviewData,
+        [XmlEnum("EraseAllData")]
         EraseData,
         EraseAllData = EraseData,
         Start,
@@ -150,6 +172,7 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>How many notes to sync per contact (EnumValue of ResourceUtils.createNoNToSyncList).</summary>
     public enum NumberNToSync
     {
+        [XmlEnum("None")]
         ZERO,
         NO_N = ZERO,
         None = ZERO,
@@ -168,6 +191,7 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>How many histories to sync per contact (EnumValue of ResourceUtils.createNoHToSyncList).</summary>
     public enum NumberHToSync
     {
+        [XmlEnum("None")]
         ZERO,
         NO_H = ZERO,
         None = ZERO,
@@ -211,11 +235,12 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>Whose activities are synced (ResourceUtils.createScheduledForList).</summary>
     public enum SyncActivitiesFor
     {
-        All,
-        UserAndRecipient = All,
+        [XmlEnum("All")]
+        CorporateUser,
+        UserAndRecipient = CorporateUser,
+        All = CorporateUser,
         Single,
-        Organizer = Single,
-        CorporateUser
+        Organizer = Single
     }
 
     /// <summary>How the SMTP server is logged on to (ResourceUtils.createSMTPAuthenticationModesList).</summary>

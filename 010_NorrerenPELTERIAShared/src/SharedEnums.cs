@@ -1,8 +1,10 @@
+using System.Xml.Serialization;
+
 namespace Norreren.PELTERIA.Shared
 {
     /// <summary>
     /// The account edition of a PELTERIA user (and the other kinds the gateways reach through this
-    /// name). Spellings of one edition are aliases, ordered so that ToString gives the name ending
+    /// name). Spellings of one edition are aliases; ToString and the XML text give the name ending
     /// in Entry/Basic/Pro that SyncManager.IsAccountUpgraded/IsAccountDowngraded test.
     /// </summary>
     public enum AccountTypeName
@@ -24,17 +26,23 @@ namespace Norreren.PELTERIA.Shared
         ACCOUNTTYPE_NATIVE_IPHONE_BASIC = BlackBerryiPhoneBasic,
         BlackBerryiPhonePro,
         ACCOUNTTYPE_NATIVE_IPHONE_PROFESSIONAL = BlackBerryiPhonePro,
+        [XmlEnum("Android")]
         ANDROID,
         ACCOUNTTYPE_ANDROID = ANDROID,
         Android = ANDROID,
+        [XmlEnum("iPad")]
         ACCOUNTTYPE_NATIVE_IPAD,
         iPad = ACCOUNTTYPE_NATIVE_IPAD,
+        [XmlEnum("PlayBook")]
         ACCOUNTTYPE_NATIVE_PLAYBOOK,
         PlayBook = ACCOUNTTYPE_NATIVE_PLAYBOOK,
+        [XmlEnum("BlackBerryQnx")]
         ACCOUNTTYPE_NATIVE_BLACKBERRY_QNX_PROFESSIONAL,
         BlackBerryQnx = ACCOUNTTYPE_NATIVE_BLACKBERRY_QNX_PROFESSIONAL,
+        [XmlEnum("Outlook")]
         OUTLOOK,
         Outlook = OUTLOOK,
+        [XmlEnum("Palm")]
         PALM,
         Palm = PALM,
         ACCOUNTTYPE_NATIVE_BLACKBERRY_PROFESSIONAL,
@@ -144,6 +152,7 @@ namespace Norreren.PELTERIA.Shared
     public enum SyncErrorCategory
     {
         UnknownCategory,
+        [XmlEnum("ContactCountLimitExceeded")]
         DB_Contacts_Limit_Exceeded,
         ContactCountLimitExceeded = DB_Contacts_Limit_Exceeded,
         MSMQInitializationFailed,
@@ -251,7 +260,7 @@ namespace Norreren.PELTERIA.Shared
     /// <summary>
     /// The notifications of the sync engine to the UI. The engine's names are aliases of the names
     /// the UI (Actions, MainForm) waits for, e.g. ProcessingStarted = SyncStarted, Syncing =
-    /// SyncIsAlive, ProcessingContinues = SyncInProcess, ProcessingAborted = SyncFailed.
+    /// SyncIsAlive, ProcessingContinues = SyncFinished, ProcessingAborted = SyncFailed.
     /// </summary>
     public enum ProcessingType
     {
@@ -259,37 +268,44 @@ namespace Norreren.PELTERIA.Shared
         ProcessingStarted = SyncStarted,
         UserSyncStarted,
         SyncingUser = UserSyncStarted,
+        [XmlEnum("SyncModeChanged")]
         SwitchingToEraseSyncMode,
         SyncModeChanged = SwitchingToEraseSyncMode,
         ConfigurationDataIsSent,
         ConfigDataSending = ConfigurationDataIsSent,
         DataIsSent,
         DataSending = DataIsSent,
+        [XmlEnum("DataIsRetrieved")]
         RetrievingUserData,
         DataIsRetrieved = RetrievingUserData,
         ReviewFinished = RetrievingUserData,
+        [XmlEnum("DataIsProcessed")]
         OptimizingData,
         DataIsProcessed = OptimizingData,
         DataIsRetrievedFromBB,
         ReceivingDataFromMWare = DataIsRetrievedFromBB,
         DataUpdatesAreAppliedToACT,
         ApplyingUpdates = DataUpdatesAreAppliedToACT,
+        [XmlEnum("UserSyncEnded")]
         UserSyncCompleted,
         UserSyncEnded = UserSyncCompleted,
         END = UserSyncCompleted,
+        [XmlEnum("SyncFailedForUser")]
         UserSynchronizationFailed,
         SyncFailedForUser = UserSynchronizationFailed,
         ERROR = UserSynchronizationFailed,
+        [XmlEnum("SyncFailedForDatabase")]
         SynchronizationFailed,
         SyncFailedForDatabase = SynchronizationFailed,
         SyncIsAlive,
         Syncing = SyncIsAlive,
         ReviewIsAlive,
         Reviewing = ReviewIsAlive,
+        [XmlEnum("ReviewInProcess")]
         ReviewCompleted,
         ReviewInProcess = ReviewCompleted,
-        SyncInProcess,
-        ProcessingContinues = SyncInProcess,
+        SyncFinished,
+        ProcessingContinues = SyncFinished,
         SyncFinishedWithProblems,
         ProcessingStopped = SyncFinishedWithProblems,
         SyncFailedNotAlive = SyncFinishedWithProblems,
@@ -300,7 +316,7 @@ namespace Norreren.PELTERIA.Shared
         DatabaseConnectionFailed,
         END2,
         ReviewFailed,
-        SyncFinished,
+        SyncInProcess,
         UserDataEmpty
     }
 }

@@ -179,12 +179,12 @@ namespace Norreren.PELTERIA.SyncEngine
             {
                 filter.Groups = new PELTERIAGroup[0];
             }
-            filter.ActivityStartTime = DateTime.MinValue;
-            filter.ActivityEndTime = DateTime.MaxValue;
+            filter.ActivityStartTime = WindowDate(syncFilter.SyncActivitiesStarting.ToString(), DateTime.MinValue);
+            filter.ActivityEndTime = WindowDate(syncFilter.SyncActivitiesEnding.ToString(), DateTime.MaxValue);
             filter.ActivityTypes = syncFilter.ActivityTypesToSync;
             filter.NHistoryTypes = syncFilter.NHTypesToSync == null ? new PELTERIANoteHistoryType[0] : syncFilter.NHTypesToSync;
-            filter.HistoryNumber = (int)syncFilter.NumberHToSync;
-            filter.NotesNumber = (int)syncFilter.NumberNToSync;
+            filter.HistoryNumber = Count(syncFilter.NumberHToSync.ToString());
+            filter.NotesNumber = Count(syncFilter.NumberNToSync.ToString());
             filter.SendAllData = syncMode == SyncMode.SendAllData;
             filter.SyncClearedActivities = syncFilter.SyncClearedActivities;
             filter.SyncActivitiesFor = syncFilter.SyncActivitiesFor;
@@ -215,6 +215,33 @@ namespace Norreren.PELTERIA.SyncEngine
             filter.Processes = syncFilter.ProcessesToSync;
             filter.Statuses = syncFilter.StatusesToSync;
             return filter;
+        }
+
+        /// <summary>
+        /// The number a NumberNToSync/NumberHToSync value names ("_5" is 5; None is 0).
+        /// </summary>
+        private static int Count(string name)
+        {
+            int count;
+            return int.TryParse(name.TrimStart('_'), out count) ? count : 0;
+        }
+
+        /// <summary>
+        /// The day a SyncStartBefore/SyncEndAfter value names, or the given date for "any".
+        /// </summary>
+        private static DateTime WindowDate(string name, DateTime any)
+        {
+            switch (name)
+            {
+                case "Yesterday": return DateTime.Today.AddDays(-1);
+                case "LastWeek": return DateTime.Today.AddDays(-7);
+                case "LastMonth": return DateTime.Today.AddMonths(-1);
+                case "ThisDay": return DateTime.Today;
+                case "Tomorrow": return DateTime.Today.AddDays(1);
+                case "NextWeek": return DateTime.Today.AddDays(7);
+                case "NextMonth": return DateTime.Today.AddMonths(1);
+                default: return any;
+            }
         }
 
         /// <summary>
@@ -690,6 +717,12 @@ namespace Norreren.PELTERIA.SyncEngine
                 return;
             }
 
+            // Notes and histories are looked up without the sync's date window: one dated before
+            // the last sync still exists and must not be reported deleted.
+            DTOFilter noteHistoryFilter = new DTOFilter();
+            noteHistoryFilter.Visibility = filter.Visibility;
+            noteHistoryFilter.NHistoryTypes = filter.NHistoryTypes;
+
             ArrayList deletedContactGUIDs = new ArrayList();
             PELTERIAContact[] deletedContacts = dbGateway.GetDeletedContacts(contactGUIDs);
             if (deletedContacts != null)
@@ -736,7 +769,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 string[] noteHistoryGUIDs = m_syncLogger.GetNHistoryGUIDs(contactGUID, user, db, name);
                 if (noteHistoryGUIDs != null && noteHistoryGUIDs.Length > 0)
                 {
-                    PELTERIANoteHistory[] deleted = dbGateway.GetDeletedNoteHistories(contactGUID, noteHistoryGUIDs, filter);
+                    PELTERIANoteHistory[] deleted = dbGateway.GetDeletedNoteHistories(contactGUID, noteHistoryGUIDs, noteHistoryFilter);
                     if (deleted != null)
                     {
                         foreach (PELTERIANoteHistory noteHistory in deleted)

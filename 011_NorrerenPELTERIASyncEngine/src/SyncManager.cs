@@ -2703,10 +2703,10 @@ namespace Norreren.PELTERIA.SyncEngine {
             for (int i = 0; i < dataHolder.ContactsList.Length; i++) {
                 PELTERIAContact pelteriaContact = dataHolder.ContactsList[i];
                 contactSize = pelteriaContact.getSize();
-                contactActivityCount = pelteriaContact.ActivityList.Length;
-                contactNHistoryCount = pelteriaContact.NHistoryList.Length;
-                contactOpportunityCount = pelteriaContact.OpportunityList.Length;
-                contactSecondaryContactCount = pelteriaContact.SecondaryContactsList.Length;
+                contactActivityCount = pelteriaContact.ActivityList == null ? 0 : pelteriaContact.ActivityList.Length;
+                contactNHistoryCount = pelteriaContact.NHistoryList == null ? 0 : pelteriaContact.NHistoryList.Length;
+                contactOpportunityCount = pelteriaContact.OpportunityList == null ? 0 : pelteriaContact.OpportunityList.Length;
+                contactSecondaryContactCount = pelteriaContact.SecondaryContactsList == null ? 0 : pelteriaContact.SecondaryContactsList.Length;
 
                 // A chunk closes when adding this contact would push it past 65536 bytes, or when
                 // it already holds 50 contacts. With contacts of 2000 bytes each, the 50-contact
@@ -3263,6 +3263,11 @@ namespace Norreren.PELTERIA.SyncEngine {
                 case SyncErrorCategory.ContactsReviewExceeded:
                     sb.Append(syncError.ErrorMessage);         
                     break;
+                case SyncErrorCategory.AuthorizationFailedException:
+                case SyncErrorCategory.SubscriptionExpiredException:
+                case SyncErrorCategory.ForbiddenException:
+                case SyncErrorCategory.SendDataToMWareError:
+                case SyncErrorCategory.SendConfigDataToMWareError:
                 case SyncErrorCategory.MwareCannotBeContacted:
                     sb.Append(syncError.ErrorMessage);
                     break;
@@ -3465,6 +3470,11 @@ namespace Norreren.PELTERIA.SyncEngine {
 						case SyncErrorCategory.ContactsReviewExceeded:
 							err = syncError.ErrorMessage + crlf;
 							break;
+						case SyncErrorCategory.AuthorizationFailedException:
+						case SyncErrorCategory.SubscriptionExpiredException:
+						case SyncErrorCategory.ForbiddenException:
+						case SyncErrorCategory.SendDataToMWareError:
+						case SyncErrorCategory.SendConfigDataToMWareError:
 						case SyncErrorCategory.MwareCannotBeContacted:
 							err = syncError.ErrorMessage + crlf;
 							break;

@@ -95,6 +95,62 @@ class MakeResources
 		find["ColumnHeader3.Text"] = "Database";
 		find["ColumnHeader3.Width"] = 138;
 		Write("Norreren.PELTERIA.WinUI.Forms.FindUserForm", find);
+
+		Dialogs();
+	}
+
+	// the dialogs of the e-mail alerts and the administrator password, laid out label over field
+	static void Dialogs()
+	{
+		Hashtable addEmail = new Hashtable();
+		Layout(addEmail, "$this", 0, 0, 0, 0, "Add E-mail Address");
+		addEmail["$this.ClientSize"] = new Size(368, 110);
+		Buttons(addEmail, 70);
+		Layout(addEmail, "lblNewEmail", 16, 12, 336, 18, "&E-mail address:");
+		Layout(addEmail, "txtEMail", 16, 32, 336, 20, null);
+		Write("Norreren.PELTERIA.WinUI.Forms.MUPAddEmailForm", addEmail);
+
+		Hashtable email = new Hashtable();
+		Layout(email, "$this", 0, 0, 0, 0, "E-mail Server");
+		email["$this.ClientSize"] = new Size(368, 300);
+		Buttons(email, 260);
+		string[][] rows = {
+			new string[] { "SMTPServer", "&SMTP server:" }, new string[] { "SMTPPort", "P&ort:" },
+			new string[] { "Authentication", "&Authentication:" }, new string[] { "UserName", "&User name:" },
+			new string[] { "Password", "&Password:" }, new string[] { "FromName", "Sent from &name:" },
+			new string[] { "FromEMail", "Sent from &e-mail:" } };
+		string[] fields = { "txtSMTPServer", "txtSMTPPort", "cmbSMTPAuthenticationMode", "txtUsername", "txtPassword", "txtFromName", "txtFromEMail" };
+		for (int i = 0; i < rows.Length; i++)
+		{
+			Layout(email, "lbl" + rows[i][0], 16, 14 + 28 * i, 110, 18, rows[i][1]);
+			Layout(email, fields[i], 130, 12 + 28 * i, 222, 20, null);
+		}
+		email["txtPassword.PasswordChar"] = '*';
+		Layout(email, "btnTestEMail", 16, 214, 110, 23, "&Test E-mail");
+		Layout(email, "txtTestStatus", 130, 215, 222, 20, null);
+		email["btnTestEMail.ToolTip"] = "Sends a test e-mail to the sender address";
+		Write("Norreren.PELTERIA.WinUI.Forms.MUPEmailSettingsForm", email);
+
+		Hashtable password = new Hashtable();
+		Layout(password, "$this", 0, 0, 0, 0, "Administrator Password");
+		password["$this.ClientSize"] = new Size(368, 160);
+		Buttons(password, 120);
+		string[][] pwRows = { new string[] { "OldPassword", "&Old password:" }, new string[] { "NewPassword", "&New password:" }, new string[] { "ConfirmNewPassword", "&Confirm password:" } };
+		for (int i = 0; i < pwRows.Length; i++)
+		{
+			Layout(password, "lbl" + pwRows[i][0], 16, 16 + 30 * i, 110, 18, pwRows[i][1]);
+			Layout(password, "txt" + pwRows[i][0], 130, 14 + 30 * i, 222, 20, null);
+			password["txt" + pwRows[i][0] + ".PasswordChar"] = '*';
+		}
+		Write("Norreren.PELTERIA.WinUI.Forms.MUPAdminChangePasswordForm", password);
+	}
+
+	static void Buttons(Hashtable t, int top)
+	{
+		Layout(t, "pnlButtons", 0, top, 368, 40, null);
+		t["pnlButtons.Dock"] = DockStyle.Bottom;
+		Layout(t, "btnOKNext", 192, 8, 75, 23, "&OK");
+		Layout(t, "btnCancel", 272, 8, 75, 23, "&Cancel");
 	}
 
 	static Hashtable One(string key, object value)
@@ -148,8 +204,8 @@ class MakeResources
 		w.Write((ushort)count); w.Write((ushort)count); w.Write((ushort)4); w.Write((ushort)size); w.Write((ushort)size);
 		w.Write(-1); w.Write((ushort)0x21);
 		for (int i = 0; i < 4; i++) w.Write((short)-1);
-		Bmp(w, size * 4, size * rows);
-		Bmp(w, size * 4, size * rows);
+		Bmp(w, size * 4, size * rows, 0);
+		Bmp(w, size * 4, size * rows, 0xFF);
 		w.Flush();
 		byte[] raw = ms.ToArray();
 		MemoryStream rle = new MemoryStream();
@@ -165,14 +221,17 @@ class MakeResources
 		return new SerializedImageStream(rle.ToArray());
 	}
 
-	// a blank 32-bit BMP file whose size field holds the header length, as the image list reader expects
-	static void Bmp(BinaryWriter w, int width, int height)
+	// a 32-bit BMP file of one byte value (the mask: 0xFF = transparent) whose size field holds the
+	// header length, as the image list reader expects
+	static void Bmp(BinaryWriter w, int width, int height, byte fill)
 	{
 		int data = width * height * 4;
 		w.Write((byte)'B'); w.Write((byte)'M'); w.Write(54); w.Write(0); w.Write(54);
 		w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)32);
 		w.Write(0); w.Write(data); w.Write(0); w.Write(0); w.Write(0); w.Write(0);
-		w.Write(new byte[data]);
+		byte[] pixels = new byte[data];
+		for (int i = 0; i < data; i++) pixels[i] = fill;
+		w.Write(pixels);
 	}
 
 	[Serializable]

@@ -79,6 +79,10 @@ namespace Norreren.Logging
             foreach (LoggerConfig config in loggerConfigs)
             {
                 Logger logger = (Logger)GetLogger(config.LoggerName);
+                foreach (ILogAppender appender in config.Appenders)
+                {
+                    appender.Activate();
+                }
                 logger.Configure(config.Appenders, config.Extensive);
             }
         }

@@ -37,7 +37,8 @@ namespace Norreren.Logging
             get { return m_filePath; }
         }
 
-        public void Append(string line)
+        /// <summary>Creates the log file (and its directory) when it does not exist yet.</summary>
+        public void Activate()
         {
             lock (m_lock)
             {
@@ -46,12 +47,24 @@ namespace Norreren.Logging
                 {
                     Directory.CreateDirectory(dir);
                 }
+                if (!File.Exists(m_filePath))
+                {
+                    File.WriteAllText(m_filePath, "");
+                }
+            }
+        }
+
+        public void Append(string line)
+        {
+            lock (m_lock)
+            {
+                Activate();
                 FileInfo file = new FileInfo(m_filePath);
                 if (m_maxBytes > 0 && file.Exists && file.Length >= m_maxBytes)
                 {
                     Roll();
                 }
-                File.AppendAllText(m_filePath, line + Environment.NewLine, Encoding.UTF8);
+                File.AppendAllText(m_filePath, line + Environment.NewLine, new UTF8Encoding(false));
             }
         }
 

@@ -29,11 +29,11 @@ namespace PELTERIA.Tests
         {
             Rec("User", "ID", Chris, "g", "UserLogOn", "Chris", "", "Password", "secret", "", "Role", "Administrator", "");
             Rec("User", "ID", Betty, "g", "UserLogOn", "Betty", "", "Password", "b", "", "Role", "Browse", "");
-            Rec("Contact", "ID", Chris, "g", "ContactType", "User", "", "TBL_CONTACT.FULLNAME", "Chris Huffman", "");
+            string created = "TBL_CONTACT.CREATEDATE", date = "2025-01-01T10:00:00";
+            Rec("Contact", "ID", Chris, "g", "TBL_CONTACT.FULLNAME", "Chris Huffman", "", created, date, "d");
             Rec("Contact", "ID", Alice, "g", "TBL_CONTACT.FIRSTNAME", "Alice", "", "TBL_CONTACT.LASTNAME", "Adams", "",
-                "TBL_CONTACT.FULLNAME", "Alice Adams", "", "TBL_CONTACT.BUSINESS_PHONE", "(555) 555-0100", "p",
-                "TBL_CONTACT.CREATEDATE", "2025-01-01T10:00:00", "d", "TBL_CONTACT.EDITDATE", "2025-01-02T10:00:00", "d");
-            Rec("Contact", "ID", Carl, "g", "TBL_CONTACT.FULLNAME", "Carl Cole", "", "TBL_CONTACT.FIRSTNAME", "Carl", "");
+                "TBL_CONTACT.FULLNAME", "Alice Adams", "", "TBL_CONTACT.BUSINESS_PHONE", "(555) 555-0100", "p", created, date, "d");
+            Rec("Contact", "ID", Carl, "g", "TBL_CONTACT.FULLNAME", "Carl Cole", "", "TBL_CONTACT.FIRSTNAME", "Carl", "", created, date, "d");
             Rec("Group", "ID", Customers, "g", "TBL_GROUP.NAME", "Customers", "", "Members", Alice, "gl");
             Rec("ActivityType", "ID", "1", "i", "Name", "Call", "");
             Rec("ActivityType", "ID", "2", "i", "Name", "Meeting", "");
@@ -46,7 +46,10 @@ namespace PELTERIA.Tests
             Rec("History", "HistoryTypeId", "101", "i", "Regarding", "Called Alice", "", "StartTime", "2025-02-01T09:00:00", "d", "Contacts", Alice, "gl");
             Rec("History", "HistoryTypeId", "201", "i", "Regarding", "Met Alice", "", "StartTime", "2025-02-02T09:00:00", "d", "Contacts", Alice, "gl");
             Rec("Note", "NoteText", "Likes widgets", "", "DisplayDate", "2025-02-03T09:00:00", "d", "Contacts", Alice, "gl");
-            Rec("Opportunity", "TBL_OPPORTUNITY.NAME", "Widgets deal", "", "Contacts", Alice, "gl",
+            Rec("Process", "ID", Customers.Replace('3', '4'), "g", "Name", "Sales", "");
+            Rec("Stage", "ID", Customers.Replace('3', '5'), "g", "ProcessId", Customers.Replace('3', '4'), "g", "Name", "Prospect", "");
+            Rec("Opportunity", "TBL_OPPORTUNITY.NAME", "Widgets deal", "", "Contacts", Alice, "gl", "StageId", Customers.Replace('3', '5'), "g",
+                "TBL_OPPORTUNITY.MANAGEUSERID", Chris, "g", "TBL_OPPORTUNITY.STATUSNUM", "0", "i",
                 "TBL_OPPORTUNITY.CREATEDATE", "2025-01-05T10:00:00", "d", "TBL_OPPORTUNITY.EDITDATE", "2025-01-05T10:00:00", "d");
             File.WriteAllText(path, "<ActDatabase Name=\"TestDB\" Culture=\"en-US\">" + db + "</ActDatabase>");
         }
@@ -104,29 +107,42 @@ namespace PELTERIA.Tests
             Assert.False(gateway.IsConnectionLive);
         }
 
-        [Fact]
-        public void GetContacts_ForOneUser_ReturnsGroupContactsWithTheirItems()
+        /// <summary>A first sync of handheld user hh1 of Chris, as the engine runs it, with the sync log.</summary>
+        private PELTERIAContact[] GetContacts(Action<DTOFilter> scope)
         {
-            Norreren.Logging.LogManager.GetInstance().ConfigureLogging("/tmp/h4log.config"); //H4DEBUG
             DBGateway gateway = LogOn();
             ConfigDataValues.LoadConfigDataValues();
             FbSyncLogger syncLogger = new TestFbSyncLogger(logFile);
             syncLogger.Connect();
             DTOFilter filter = new DTOFilter();
             filter.MappedFieldsList = Mapped();
-            filter.OpportunityMappedFieldsList = new SortedList();
-            filter.Groups = new[] { new PELTERIAGroup { ID = Customers } };
+            filter.OpportunityMappedFieldsList = new SortedList { { "Name", new Hashtable { { "NAME", PELTERIADataType.String } } } };
             filter.ActivityTypes = new[] { new PELTERIAActivityType { ActivityTypeName = "Call", ActivityTypeId = 1 } };
             filter.NHistoryTypes = new[] { new PELTERIANoteHistoryType { NHistoryTypeName = "Note" },
                 new PELTERIANoteHistoryType { NHistoryTypeName = "Call Completed", NHistoryTypeId = 101 } };
             filter.HistoryNumber = filter.NotesNumber = 10;
             filter.SendAllData = filter.SyncOpportunities = true;
             filter.MaxContactsToSyncNo = 100;
+            filter.ActivityEndTime = DateTime.MaxValue;
+            filter.UserInfoList.Add(Chris, "Chris Huffman");
+            filter.OpportunityUserInfoList.Add(Chris, "Chris Huffman");
             filter.CurrentSyncTime = DateTime.Now;
+            scope(filter);
             PELTERIAUser user = new PELTERIAUser { PELTERIAUserName = "hh1" };
+            try
+            {
+                return gateway.GetContacts(filter, true, syncLogger, false, false, user, gateway.CurrentDatabaseName);
+            }
+            finally
+            {
+                syncLogger.Disconnect();
+            }
+        }
 
-            PELTERIAContact[] contacts = gateway.GetContacts(filter, true, syncLogger, false, true, user, gateway.CurrentDatabaseName);
-            syncLogger.Disconnect();
+        [Fact]
+        public void GetContacts_ForOneUser_ReturnsGroupContactsWithTheirItems()
+        {
+            PELTERIAContact[] contacts = GetContacts(f => f.Groups = new[] { new PELTERIAGroup { ID = Customers } });
 
             Assert.DoesNotContain(contacts, c => c.ID == Carl);
             PELTERIAContact alice = contacts.Single(c => c.ID == Alice);
@@ -138,9 +154,20 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
+        public void GetContacts_OfAllPublicContacts_SkipsPrivateOnes()
+        {
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<F n=\"TBL_CONTACT.FIRSTNAME\">Carl</F>",
+                "<F n=\"TBL_CONTACT.ISPRIVATE\" t=\"b\">True</F>"));
+            PELTERIAContact[] contacts = GetContacts(f => { f.IncludeAllContacts = true; f.Visibility = Visibility.Public; });
+            Assert.Contains(contacts, c => c.ID == Alice);
+            Assert.DoesNotContain(contacts, c => c.ID == Carl);
+        }
+
+        [Fact]
         public void HandheldChanges_CreateAndUpdateContactAndActivity_InTheSavedFile()
         {
             DBGateway gateway = LogOn();
+            gateway.AddIsCreatedByPELTERIAFieldToContactTable();
             PELTERIAContact contact = new PELTERIAContact(new Hashtable { { "FirstName", "Dora" }, { "LastName", "Diaz" },
                 { "BusinessPhone", "[1](555)555-0199" }, { "BBID", 7 } });
             gateway.InsertContact(ref contact, null, Mapped());
@@ -158,6 +185,7 @@ namespace PELTERIA.Tests
 
             XElement saved = XElement.Load(path).Elements("Contact").Single(e => e.Elements().Any(f => f.Value == contact.ID));
             Assert.Equal("Diaz-Ortiz", saved.Elements().Single(f => (string)f.Attribute("n") == "TBL_CONTACT.LASTNAME").Value);
+            Assert.Equal("True", saved.Elements().Single(f => ((string)f.Attribute("n")).StartsWith("TBL_CONTACT.CUST_IsCreatedByPELTERIA")).Value);
             PELTERIAContact read = LogOn().GetPELTERIAContact(contact.ID, Mapped());
             Assert.Equal("Dora", read.Properties["FirstName"]);
             Assert.Equal("[1]5555550199", read.Properties["BusinessPhone"]);

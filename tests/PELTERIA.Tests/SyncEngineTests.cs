@@ -92,6 +92,11 @@ namespace PELTERIA.Tests
             Dispatcher.Send(message, false);
         }
 
+        public UIMessage Seen(string action)
+        {
+            lock (seen) return seen.Find(pair => pair.Key == action).Value;
+        }
+
         /// <summary>Waits for the first notification with one of the given actions other than a heartbeat.</summary>
         public KeyValuePair<string, UIMessage> WaitFor(params string[] actions)
         {
@@ -136,21 +141,21 @@ namespace PELTERIA.Tests
 
         private static string D(DateTime t) { return t.ToString("yyyy-MM-ddTHH:mm:ss"); }
 
-        private void WriteActDatabase(DateTime edited)
+        private void WriteActDatabase(DateTime edited, bool withBob = true)
         {
             string old = D(DateTime.Now.AddDays(-3));
             File.WriteAllText(actFile,
                 "<ActDatabase Name=\"" + name + "\" Host=\"\" Culture=\"en-US\">"
-                + "<User><F n=\"ID\" t=\"g\">44444444-4444-4444-4444-444444444444</F><F n=\"UserLogOn\">Chris</F><F n=\"Password\">pw</F>"
+                + "<User><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"UserLogOn\">Chris</F><F n=\"Password\">pw</F>"
                 + "<F n=\"Role\">Administrator</F><F n=\"ContactId\" t=\"g\">" + MyRecord + "</F></User>"
                 + "<ActivityType><F n=\"ID\" t=\"i\">1</F><F n=\"Name\">Call</F><F n=\"IsActive\" t=\"b\">true</F></ActivityType>"
                 + Contact(MyRecord, "Chris", "Sample", "User", old, old)
                 + Contact(Contact1, "Ann", "Archer", "Person", old, D(edited))
-                + Contact(Contact2, "Bob", "Baker", "Person", old, old)
+                + (withBob ? Contact(Contact2, "Bob", "Baker", "Person", old, old) : "")
                 + "<Activity><F n=\"ID\" t=\"g\">55555555-5555-5555-5555-555555555555</F><F n=\"TypeId\" t=\"i\">1</F>"
                 + "<F n=\"StartTime\" t=\"d\">" + D(DateTime.Today.AddDays(1).AddHours(9)) + "</F><F n=\"EndTime\" t=\"d\">" + D(DateTime.Today.AddDays(1).AddHours(10)) + "</F>"
                 + "<F n=\"Regarding\">Call Ann</F><F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old + "</F>"
-                + "<F n=\"OrganizeUserId\" t=\"g\">44444444-4444-4444-4444-444444444444</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Activity>"
+                + "<F n=\"OrganizeUserId\" t=\"g\">" + MyRecord + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Activity>"
                 + "<Note><F n=\"ID\" t=\"g\">66666666-6666-6666-6666-666666666666</F><F n=\"NoteText\">Met Ann</F><F n=\"DisplayDate\" t=\"d\">" + old + "</F>"
                 + "<F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Note>"
                 + "</ActDatabase>");
@@ -170,7 +175,6 @@ namespace PELTERIA.Tests
             ConfigurationMgr config = ConfigurationMgr.Create(PELTERIAPluginMode.MUP, "1.0");
             config.AppSettings.PELTERIAServer = server ?? "http://127.0.0.1:" + env.Port + "/PELTERIA2005/";
             HHCDBSettings db = new HHCDBSettings(PELTERIAPluginMode.MUP);
-            db.CurrentDatabase = name;
             db.DatabaseFileName = actFile;
             PELTERIAUser user = new PELTERIAUser();
             user.ID = MyRecord;
@@ -183,7 +187,11 @@ namespace PELTERIA.Tests
             user.ActivityTypesToSync = new[] { new PELTERIAActivityType() };
             user.ActivityTypesToSync[0].ActivityTypeId = 1;
             user.ActivityTypesToSync[0].ActivityTypeName = "Call";
-            user.NumberNToSync = (NumberNToSync)5;
+            user.SyncActivitiesFor = SyncActivitiesFor.CorporateUser;
+            user.UserInfoList = new[] { new DBUserInfo() };
+            user.UserInfoList[0].UserID = MyRecord;
+            user.UserInfoList[0].UserName = "Chris Sample";
+            user.NumberNToSync = NumberNToSync._5;
             user.NHTypesToSync = new[] { new PELTERIANoteHistoryType() };
             user.NHTypesToSync[0].NHistoryTypeName = "Note";
             user.FieldInfoList = PELTERIAAppSettings.getInitFieldList(false, null, user.AccountTypeName);
@@ -263,7 +271,7 @@ namespace PELTERIA.Tests
             Thread.Sleep(1500);
             File.WriteAllText(Path.Combine(env.ServerDir, name, "outbox", "1.xml"),
                 "<actsync><ContactInfo ID=\"M" + Contact2 + "\" ETime=\"" + GlobalUtils.ConvertToMWareDateFormat(DateTime.Now.AddMinutes(1).ToString())
-                + "\"><JobTitle>Buyer</JobTitle></ContactInfo></actsync>");
+                + "\"><Title>Buyer</Title></ContactInfo></actsync>");
 
             Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
 
@@ -278,7 +286,20 @@ namespace PELTERIA.Tests
             Assert.Contains("Buyer", File.ReadAllText(actFile));
             Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "outbox", "acknowledged", "1.xml")));
             object[] row = UserRow();
-            Assert.Equal(new object[] { 1, 1, 2 }, new[] { row[0], row[1], row[2] });
+            Assert.Equal(new object[] { 4, 1, 2 }, new[] { row[0], row[1], row[2] });
+        }
+
+        [Fact]
+        public void SyncNow_SendsAContactDeletedInACT_AsADelete()
+        {
+            SendAll();
+            WriteActDatabase(DateTime.Now.AddDays(-2), false);
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
+
+            Assert.Null(Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact2 + "']"));
+            Assert.NotNull(Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']/NotesHistory"));
+            Assert.Equal(2L, UserRow()[3]);
         }
 
         [Fact]
@@ -303,9 +324,10 @@ namespace PELTERIA.Tests
             KeyValuePair<string, UIMessage> done = Run("MUPReviewData");
 
             Assert.Equal(ProcessingType.ReviewCompleted, done.Value.Notification);
-            Assert.Equal(3, done.Value.SyncSummary.ContactCount);
-            Assert.Equal(1, done.Value.SyncSummary.ActivityCount);
-            Assert.Equal(1, done.Value.SyncSummary.NoteHistoryCount);
+            SyncSummary summary = env.Console.Seen("ReviewData").SyncSummary;
+            Assert.Equal(3, summary.ContactCount);
+            Assert.Equal(1, summary.ActivityCount);
+            Assert.Equal(1, summary.NoteHistoryCount);
             Assert.False(Directory.Exists(Path.Combine(env.ServerDir, name)));
             Assert.Null(UserRow());
         }
@@ -319,6 +341,7 @@ namespace PELTERIA.Tests
             KeyValuePair<string, UIMessage> done = Run("MUPSendAllData");
 
             Assert.Equal("SyncFailed", done.Key);
+            Assert.Contains("402", done.Value.FormattedErrorDescription);
             Assert.Empty(Directory.GetFiles(Path.Combine(env.ServerDir, name, "uploads")));
             Assert.Null(UserRow());
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.PELTERIA.Shared;
+using Norreren.PELTERIA.Shared.Resources;
 using Xunit;
 
 namespace PELTERIA.Tests
@@ -131,11 +132,12 @@ namespace PELTERIA.Tests
 
             Assert.Equal(new[] { "u2" }, log.getUserGUIDsNotSynced(Db));
             String text = log.GetSyncStatus(true);
-            Assert.Contains("45", text);
+            Assert.Contains(String.Format(ResourceMgr.getResourceString("status.alerts.contactSent"), 45), text);
+            Assert.Contains(String.Format(ResourceMgr.getResourceString("status.alerts.nSyncs"), 2), text);
 
             log.ResetSyncStatus(true);
             Assert.Equal(2, log.getUserGUIDsNotSynced(Db).Length);
-            Assert.DoesNotContain("45", log.GetSyncStatus(true));
+            Assert.Contains(String.Format(ResourceMgr.getResourceString("status.alerts.contactSent"), 0), log.GetSyncStatus(true));
         }
     }
 }

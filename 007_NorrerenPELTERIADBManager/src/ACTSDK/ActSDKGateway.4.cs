@@ -178,7 +178,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                 {
                     CriteriaColumn cc;
                     ContactLookup contactLookup;
-                    ValueEnum value = ValueEnum.True;
+                    ValueEnum value = ValueEnum.False;
                     string tableName = GetTableName("ISPRIVATE");
                     cc = PELTERIAActFramework.Lookups.GetCriteriaColumn(tableName, "ISPRIVATE", true);
                     contactLookup = PELTERIAActFramework.Lookups.LookupContactsReplace(value, OperatorEnum.Equals,cc, true, true);

@@ -40,15 +40,18 @@ namespace Norreren.PELTERIA.WinUI.BaseForms
 			this.btnBack.Click += new EventHandler(OnBack_Click);
 			this.pnlButtons.Controls.Add(this.btnBack);
 
-			this.lblWizardStepName.Dock = DockStyle.Fill;
+			// the step name lies on the banner as a child of the form itself (the wizards'
+			// designer code orders both among the form's controls)
+			this.lblWizardStepName.BackColor = Color.White;
 			this.lblWizardStepName.Font = new Font(Font, FontStyle.Bold);
+			this.lblWizardStepName.Location = new Point(12, 11);
 			this.lblWizardStepName.Name = "lblWizardStepName";
 			this.lblWizardStepName.TextAlign = ContentAlignment.MiddleLeft;
 			this.pnlWizardBanner.BackColor = Color.White;
-			this.pnlWizardBanner.Controls.Add(this.lblWizardStepName);
 			this.pnlWizardBanner.Dock = DockStyle.Top;
 			this.pnlWizardBanner.Name = "pnlWizardBanner";
 			this.pnlWizardBanner.Height = 40;
+			this.Controls.Add(this.lblWizardStepName);
 			this.Controls.Add(this.pnlWizardBanner);
 
 			this.btnOKNext.DialogResult = DialogResult.None;

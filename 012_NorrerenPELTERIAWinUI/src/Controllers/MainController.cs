@@ -229,11 +229,69 @@ namespace Norreren.PELTERIA.Controllers
 				dbCache.FieldStructTable = PELTERIAAppSettings.getMapOptions(true, customFields, accountTypeName);
 				dbCache.OpportunityFieldInfoList = PELTERIAAppSettings.getOpportunityInitFieldList(true, opportunityCustomFields, accountTypeName);
 				dbCache.OpportunityFieldStructTable = PELTERIAAppSettings.getOpportunityMapOptions(true, opportunityCustomFields, accountTypeName);
+				dbCache.DTOFieldInfoList = CreateDTOFieldInfoList(dbCache.FieldInfoList, dbCache.FieldStructTable);
+				dbCache.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+				// the wizards and the main window take the new user's field maps from its cached user
+				for (int i = 0; dbCache.UserList != null && i < dbCache.UserList.Length; i++)
+				{
+					if (dbCache.UserList[i].DBUserName.ToUpper() == dbUserName.ToUpper())
+					{
+						dbCache.UserList[i].FieldInfoList = FieldMapUtil.CloneFieldInfoList(dbCache.FieldInfoList);
+						dbCache.UserList[i].DTOFieldInfoList = FieldMapUtil.CreateNewFieldMappingDataSource(dbCache.DTOFieldInfoList);
+						dbCache.UserList[i].OpportunityFieldInfoList = FieldMapUtil.CloneOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList);
+						dbCache.UserList[i].DTOOpportunityFieldInfoList = FieldMapUtil.CreateNewOpportunityFieldMappingDataSource(dbCache.DTOOpportunityFieldInfoList);
+					}
+				}
 			}
 			finally
 			{
 				gateway.LogOff();
 			}
+		}
+
+		/// <summary>
+		/// The mapping rows of the fields: each field with the map options of its handheld name.
+		/// </summary>
+		private static DTOFieldInfo[] CreateDTOFieldInfoList(PELTERIAFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		{
+			DTOFieldInfo[] dtoList = new DTOFieldInfo[fieldInfoList.Length];
+			for (int i = 0; i < fieldInfoList.Length; i++)
+			{
+				PELTERIAFieldInfo fi = fieldInfoList[i];
+				dtoList[i] = new DTOFieldInfo(mapOptions[fi.HHName] as ArrayList ?? new ArrayList());
+				dtoList[i].RecNo = i + 1;
+				dtoList[i].HHName = fi.HHName;
+				dtoList[i].DBName = fi.DBName;
+				dtoList[i].DisplayName = fi.DBName;
+				dtoList[i].UserDefinedName = fi.UserDefinedName;
+				dtoList[i].SyncDropDown = fi.SyncDropDown;
+				dtoList[i].FieldAccess = fi.FieldAccess;
+				dtoList[i].PELTERIADataType = fi.PELTERIADataType;
+				dtoList[i].AllowEmpty = fi.AllowEmpty;
+				dtoList[i].AllowMultiSelect = fi.AllowMultiSelect;
+			}
+			return dtoList;
+		}
+
+		private static DTOOpportunityFieldInfo[] CreateDTOOpportunityFieldInfoList(PELTERIAOpportunityFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		{
+			DTOOpportunityFieldInfo[] dtoList = new DTOOpportunityFieldInfo[fieldInfoList.Length];
+			for (int i = 0; i < fieldInfoList.Length; i++)
+			{
+				PELTERIAOpportunityFieldInfo fi = fieldInfoList[i];
+				dtoList[i] = new DTOOpportunityFieldInfo(mapOptions[fi.HHName] as ArrayList ?? new ArrayList());
+				dtoList[i].RecNo = i + 1;
+				dtoList[i].HHName = fi.HHName;
+				dtoList[i].DBName = fi.DBName;
+				dtoList[i].DisplayName = fi.DBName;
+				dtoList[i].UserDefinedName = fi.UserDefinedName;
+				dtoList[i].SyncDropDown = fi.SyncDropDown;
+				dtoList[i].FieldAccess = fi.FieldAccess;
+				dtoList[i].PELTERIADataType = fi.PELTERIADataType;
+				dtoList[i].AllowEmpty = fi.AllowEmpty;
+				dtoList[i].AllowMultiSelect = fi.AllowMultiSelect;
+			}
+			return dtoList;
 		}
 
 		public DBLoginInfo GetLastLoginInfo()

@@ -4,6 +4,7 @@ using System.Collections;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared.Publisher;
+using Norreren.PELTERIA.Shared.Resources;
 
 namespace Norreren.PELTERIA.Controllers
 {
@@ -46,6 +47,7 @@ namespace Norreren.PELTERIA.Controllers
 		private object m_data;
 		private State[] m_states;
 		private State m_currentState;
+		private EventChannel m_eventChannel = new EventChannel();
 
 		public event DelegateControllerDataUpdated ControllerDataUpdated;
 		public event EventHandler StateChanged;
@@ -98,14 +100,25 @@ namespace Norreren.PELTERIA.Controllers
 			return m_mainController.GetDBCache(dbName);
 		}
 
+		/// <summary>
+		/// Logs on to the database with its admin login and caches it, telling the attached progress
+		/// window; the window closes when the cache is built (a failure is thrown to the wizard,
+		/// which closes it itself).
+		/// </summary>
 		public void LoadDBCache(HHCDBSettings dbSettings)
 		{
+			m_eventChannel.PublishEvent(new ProgressEvent(dbSettings.CurrentDatabase,
+				ResourceMgr.getResourceString("loginform.logging.on"), ProgressFormState.Update));
 			m_mainController.LoadDBCache(dbSettings);
+			m_eventChannel.PublishEvent(new ProgressEvent(dbSettings.CurrentDatabase, null, ProgressFormState.Displayed));
 		}
 
+		/// <summary>
+		/// The wizard's progress window hears of this wizard's database work.
+		/// </summary>
 		public void AttachSubscriber(ISubscriber subscriber)
 		{
-			m_mainController.AttachSubscriber(subscriber);
+			m_eventChannel.AttachSubscriber(subscriber);
 		}
 	}
 

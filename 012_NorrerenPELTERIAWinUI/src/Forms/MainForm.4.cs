@@ -571,7 +571,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 				DataGridColumnStyle[] columnStyles = new DataGridColumnStyle[15];
 				DataGridTableStyle tableStyle = dgUserAccounts.TableStyles["PELTERIAUsers"];
-				if ((regPELTERIACols != null) && (tableStyle != null))
+				// A Columns key without values (saved while the grid had no table style) restores nothing.
+				if ((regPELTERIACols != null) && (tableStyle != null) && (regPELTERIACols.ValueCount > 0))
 				{
 					foreach (DataGridColumnStyle column in tableStyle.GridColumnStyles)
 					{

@@ -564,8 +564,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
             }
 
             // Setting SelectedItem can raise OnDatabase_SelectedIndexChanged. That refills the
-            // admin name and password from this setting.
-            lbActDatabases.SelectedItem = dtoUserWizardData.CurrentDBSetting;
+            // admin name and password from this setting. A new user has none yet and keeps the
+            // database selected on the first page.
+            if (dtoUserWizardData.CurrentDBSetting != null)
+                lbActDatabases.SelectedItem = dtoUserWizardData.CurrentDBSetting;
 
 			if (dtoUserWizardData.CurrentFilter is PELTERIAUser)
 			{

@@ -374,6 +374,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
                 // Probe failures are only logged and validation goes on, so a network error never
                 // blocks the wizard at this step.
+                ProgressForm.CloseForm();
                 log.Error("Error detecting if account exists in both servers: " + ex.Message, ex);
             }
 

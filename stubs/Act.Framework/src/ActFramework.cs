@@ -25,8 +25,8 @@
 // Record kinds and the fields they use:
 //   User         ID (the same ID as the user's own contact, its "My Record"), UserLogOn, Password,
 //                Role (e.g. Administrator, Standard, Browse, Restricted), Status (LoggedOn/LoggedOff)
-//   Contact      ID, ContactType (Person/User), AccessType (Public/Private), ParentId (set on secondary
-//                contacts: the primary contact), and the columns "TBL_CONTACT.<COLUMN>" (FULLNAME, FIRSTNAME,
+//   Contact      ID (a user's contact has the user's ID), ParentId (set on secondary contacts: the primary
+//                contact), LastSyncDBID g (the remote-sync database that last changed it), and the columns "TBL_CONTACT.<COLUMN>" (FULLNAME, FIRSTNAME,
 //                LASTNAME, CREATEDATE d, EDITDATE d, CREATEUSERNAME, ISPRIVATE b, phone columns p, ...)
 //   Group        ID, ParentId, Members gl, TBL_GROUP.NAME, TBL_GROUP.DESCRIPTION, TBL_GROUP.CREATEDATE/EDITDATE
 //   Activity     ID, TypeId i, PriorityId i, StartTime d, EndTime d, Regarding, Details, Location, IsTimeless b,
@@ -39,7 +39,7 @@
 //   Note         ID, NoteText, DisplayDate d, CreateDate d, EditDate d, Contacts gl
 //   Opportunity  ID, "TBL_OPPORTUNITY.<COLUMN>" (NAME, TOTAL m, PROBABILITY i, OPENDATE d, ESTIMATEDCLOSEDATE d,
 //                ACTUALCLOSEDATE d, STATUSNUM i (0 Open, 1 Inactive, 2 ClosedLost, 3 ClosedWon), CREATEDATE d,
-//                EDITDATE d, custom columns), StageId g, RecordManagerId g, Contacts gl
+//                EDITDATE d, MANAGEUSERID g (record manager, a user ID), custom columns), StageId g, Contacts gl
 //   OpportunityProduct  ID, OpportunityId g, ProductId g, Name, ItemNumber, Quantity m, Cost m, Price m,
 //                Discount m, CreateDate d, EditDate d
 //   Product      ID, Name, ItemNumber, Cost m, Price m
@@ -53,7 +53,8 @@
 //                (custom fields; the standard columns are built in, see MetaData.cs)
 //   PickList     Name, Items (values separated by '|')
 //   Delegation   GrantorId g (the user who grants), GranteeId g (the user granted), Level (AddEdit/ReadOnly)
-//   SyncDB       ID, LastSuccessSyncDate d, IsLocal b (remote-sync databases; optional)
+//   SyncDB       ID, LastSuccessSyncDate d, IsLocal b, IsSubscriber b (remote-sync databases; optional)
+//   Lock         Host, UserName, LockReason (present while the database is locked; logons are then refused)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -435,7 +436,7 @@ namespace Act.Framework
 
         bool IRecFilter.Matches(Rec r)
         {
-            object v = r[m_field.Key];
+            object v = m_field.Read(r);
             return v != null && m_values.Any(x => string.Equals(x.ToString(), v.ToString(), StringComparison.OrdinalIgnoreCase));
         }
     }
@@ -454,8 +455,8 @@ namespace Act.Framework
 
         bool IRecFilter.Matches(Rec r)
         {
-            DateTime d = r.D(m_field.Key);
-            return d >= m_from && d <= m_to;
+            object d = m_field.Read(r);
+            return d is DateTime && (DateTime)d >= m_from && (DateTime)d <= m_to;
         }
     }
 

@@ -202,14 +202,13 @@ namespace Act.Framework.Activities
             m_activityContacts = activityContacts;
             foreach (Guid id in activityContacts)
             {
-                Rec contact = store.Find("Contact", id);
-                Items.Add(new ActivityContact(id, contact != null && contact.S("ContactType") == "User" ? ContactType.User : ContactType.Person));
+                Items.Add(new ActivityContact(id, store.Find("User", id) != null ? ContactType.User : ContactType.Person));
             }
         }
 
         public void Add(Contact contact)
         {
-            Items.Add(new ActivityContact(contact.ID, contact.ContactType));
+            Items.Add(new ActivityContact(contact.ID, contact.IsUser ? ContactType.User : ContactType.Person));
             if (m_activityContacts != null && !m_activityContacts.Contains(contact.ID)) m_activityContacts.Add(contact.ID);
         }
 

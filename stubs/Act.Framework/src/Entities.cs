@@ -151,9 +151,17 @@ namespace Act.Framework.MutableEntities
         public string DisplayName { get; private set; }
         internal string Key { get { return TableName == "" ? ColumnName : TableName + "." + ColumnName; } }
 
+        /// <summary>Reads the column's value from a record; a few columns are worked out from others.</summary>
+        internal Func<Rec, object> Reader;
+
+        internal object Read(Rec r)
+        {
+            return Reader == null ? r[Key] : Reader(r);
+        }
+
         public object GetValue(object entity)
         {
-            return ((Entity)entity).Rec[Key];
+            return Read(((Entity)entity).Rec);
         }
 
         public void SetValue(object entity, object value)
@@ -190,10 +198,13 @@ namespace Act.Framework.Contacts
         public DateTime Created { get { return Rec.D("TBL_CONTACT.CREATEDATE"); } }
         public DateTime LastModified { get { return Rec.D("TBL_CONTACT.EDITDATE"); } }
 
+        /// <summary>Every contact of the stand-in is a person; a user's contact is told by ActivityContact.</summary>
         public ContactType ContactType
         {
-            get { return Rec.S("ContactType") == "User" ? ContactType.User : ContactType.Person; }
+            get { return ContactType.Person; }
         }
+
+        internal bool IsUser { get { return Store.Find("User", ID) != null; } }
 
         public AccessType AccessType
         {
@@ -259,7 +270,6 @@ namespace Act.Framework.Contacts
         public object AddNew()
         {
             Rec r = new Rec("Contact");
-            r["ContactType"] = "Person";
             if (m_parent != null) r["ParentId"] = m_parent.ID;
             Contact c = new Contact(m_store, r);
             m_items.Add(c);
@@ -333,7 +343,7 @@ namespace Act.Framework.Contacts
 
         public ContactList GetContactsUsers(SortCriteria[] sort)
         {
-            return List(Primary.Where(r => r.S("ContactType") == "User"), sort);
+            return List(Primary.Where(r => Store.Find("User", r.Id) != null), sort);
         }
 
         public ContactList GetSecondaryContacts(SortCriteria[] sort, Contact contact)
@@ -358,9 +368,7 @@ namespace Act.Framework.Contacts
 
         public Contact CreateContact()
         {
-            Rec r = new Rec("Contact");
-            r["ContactType"] = "Person";
-            return new Contact(Store, r);
+            return new Contact(Store, new Rec("Contact"));
         }
 
         /// <summary>Deletes the contact and its secondary contacts.</summary>
@@ -580,7 +588,8 @@ namespace Act.Framework.Lookups
     public enum ValueEnum
     {
         Checked,
-        True
+        True,
+        False
     }
 
     public class CriteriaColumn
@@ -595,7 +604,7 @@ namespace Act.Framework.Lookups
         internal bool Matches(Rec r, object value)
         {
             object v = r[Key];
-            if (value is ValueEnum) return v is bool && (bool)v;
+            if (value is ValueEnum) return (v is bool && (bool)v) == ((ValueEnum)value != ValueEnum.False);
             return v != null && value != null && string.Equals(v.ToString(), value.ToString(), StringComparison.OrdinalIgnoreCase);
         }
     }
@@ -697,8 +706,8 @@ namespace Act.Framework.Lookups
         }
 
         /// <summary>
-        /// Contacts changed by synchronization with the given remote database inside the range; the stand-in
-        /// database records no synchronization, so the contact source is left empty.
+        /// Contacts that synchronization with the given remote database changed inside the range: those whose
+        /// LastSyncDBID names it and whose EDITDATE (local time) lies in the range (UTC).
         /// </summary>
         public void LastSyncLookup(System.Data.DataSet dataSet, out IGroupSource groups, out ICompanySource companies,
             out IContactSource contacts, string lookupType, string entityType, Guid syncDBID, DateTime from, DateTime to,
@@ -706,7 +715,8 @@ namespace Act.Framework.Lookups
         {
             groups = null;
             companies = null;
-            contacts = new ContactLookup(m_store, Enumerable.Empty<Rec>());
+            contacts = new ContactLookup(m_store, new ContactManager(m_store).Primary.Where(r => r.G("LastSyncDBID") == syncDBID
+                && r.D("TBL_CONTACT.EDITDATE").ToUniversalTime() >= from.ToUniversalTime() && r.D("TBL_CONTACT.EDITDATE").ToUniversalTime() <= to.ToUniversalTime()));
         }
     }
 }

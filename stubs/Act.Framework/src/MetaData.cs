@@ -23,7 +23,7 @@ namespace Act.Framework
             new[] { "Contact", "TBL_CONTACT", "Bit", "ISPRIVATE" },
             new[] { "Group", "TBL_GROUP", "Text", "NAME DESCRIPTION" },
             new[] { "Group", "TBL_GROUP", "DateTime", "CREATEDATE EDITDATE" },
-            new[] { "Opportunity", "TBL_OPPORTUNITY", "Text", "NAME" },
+            new[] { "Opportunity", "TBL_OPPORTUNITY", "Text", "NAME CREATEUSERNAME" },
             new[] { "Opportunity", "TBL_OPPORTUNITY", "DateTime", "CREATEDATE EDITDATE OPENDATE ESTIMATEDCLOSEDATE ACTUALCLOSEDATE" },
             new[] { "Opportunity", "TBL_OPPORTUNITY", "Int", "PROBABILITY STATUSNUM" },
             new[] { "Opportunity", "TBL_OPPORTUNITY", "Currency", "TOTAL" },
@@ -66,9 +66,11 @@ namespace Act.Framework
             }
         }
 
-        internal static MutableEntityFieldDescriptor Find(ActStore store, string tableDotColumn)
+        /// <summary>The column named "TABLE.COLUMN", or "COLUMN" of the given table.</summary>
+        internal static MutableEntityFieldDescriptor Find(ActStore store, string name, string table = null)
         {
-            Rec f = Fields(store).FirstOrDefault(r => string.Equals(r.S("Table") + "." + r.S("Column"), tableDotColumn, StringComparison.OrdinalIgnoreCase));
+            if (table != null && !name.Contains(".")) name = table + "." + name;
+            Rec f = Fields(store).FirstOrDefault(r => string.Equals(r.S("Table") + "." + r.S("Column"), name, StringComparison.OrdinalIgnoreCase));
             return f == null ? null : Descriptor(f);
         }
 

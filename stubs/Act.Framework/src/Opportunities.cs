@@ -16,12 +16,18 @@ using Act.Shared.Collections;
 
 namespace Act.Framework.Opportunities
 {
+    /// <summary>
+    /// The values are those kept in STATUSNUM. A closed status prints as "Won" or "Lost" (checked
+    /// under Mono 6.8, which prints the alias declared second).
+    /// </summary>
     public enum OpportunityStatus
     {
-        Open,
-        Inactive,
-        ClosedLost,
-        ClosedWon
+        Open = 0,
+        ClosedWon = 1,
+        Won = ClosedWon,
+        ClosedLost = 2,
+        Lost = ClosedLost,
+        Inactive = 3
     }
 
     public enum ProcessStatus
@@ -58,11 +64,11 @@ namespace Act.Framework.Opportunities
                 .Select(r => new OpportunityProduct(Store, r)).ToList());
         }
 
-        public Guid RecordManagerID { get { return Rec.G("RecordManagerId"); } }
+        public Guid RecordManagerID { get { return Rec.G("TBL_OPPORTUNITY.MANAGEUSERID"); } }
 
         public void SetRecordManager(User user)
         {
-            Rec["RecordManagerId"] = user.ID;
+            Rec["TBL_OPPORTUNITY.MANAGEUSERID"] = user.ID;
         }
 
         public Stage Stage
@@ -76,7 +82,6 @@ namespace Act.Framework.Opportunities
         public DateTime EstimatedCloseDate { get { return Rec.D("TBL_OPPORTUNITY.ESTIMATEDCLOSEDATE"); } set { Rec["TBL_OPPORTUNITY.ESTIMATEDCLOSEDATE"] = value; } }
         public DateTime ActualCloseDate { get { return Rec.D("TBL_OPPORTUNITY.ACTUALCLOSEDATE"); } set { Rec["TBL_OPPORTUNITY.ACTUALCLOSEDATE"] = value; } }
 
-        /// <summary>Kept in STATUSNUM as the number of the status (Open 0, Inactive 1, ClosedLost 2, ClosedWon 3).</summary>
         public OpportunityStatus Status
         {
             get { return (OpportunityStatus)Rec.I("TBL_OPPORTUNITY.STATUSNUM"); }
@@ -282,17 +287,25 @@ namespace Act.Framework.Opportunities
 
         public MutableEntityFieldDescriptor GetMutableEntityFieldDescriptor(string name)
         {
-            return Schema.Find(Store, name);
+            return Schema.Find(Store, name, "TBL_OPPORTUNITY");
         }
 
         public MutableEntityFieldDescriptor GetMutableEntityFieldDescriptor(string name, bool realName)
         {
-            return Schema.Find(Store, name);
+            return Schema.Find(Store, name, "TBL_OPPORTUNITY");
         }
 
+        /// <summary>The opportunity's sales process, read as the process name.</summary>
         public MutableEntityFieldDescriptor GetProcessFieldDescriptor()
         {
-            return Schema.Find(Store, "TBL_OPPORTUNITY.PROCESSID");
+            MutableEntityFieldDescriptor field = Schema.Find(Store, "TBL_OPPORTUNITY.PROCESSID");
+            ActStore store = Store;
+            field.Reader = r =>
+            {
+                Stage stage = new Opportunity(store, r).Stage;
+                return stage == null || stage.Process == null ? null : stage.Process.Name;
+            };
+            return field;
         }
 
         public MutableEntityFieldDescriptor GetUserFieldDescriptor()
