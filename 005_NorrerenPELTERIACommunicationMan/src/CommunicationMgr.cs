@@ -152,6 +152,8 @@ namespace Norreren.PELTERIA.CommunicationManager
 				{
 					try
 					{
+						try
+						{
 						if (MessageQueue.Exists(pelteriaIncomingPath))
 						{
 							msgQueueIn = new MessageQueue(pelteriaIncomingPath);
@@ -192,7 +194,14 @@ namespace Norreren.PELTERIA.CommunicationManager
                                 msgQueueIn.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
                             }						
 						}
+						}
+						catch (NotImplementedException)
+						{
+							// Mono's System.Messaging (RabbitMQ) has no queue ACLs: SetPermissions is not implemented there.
+						}
 
+						try
+						{
 						if (MessageQueue.Exists(pelteriaOutcomingPath))
 						{
 							msgQueueOut = new MessageQueue(pelteriaOutcomingPath);
@@ -232,6 +241,11 @@ namespace Norreren.PELTERIA.CommunicationManager
                                 msgQueueOut.SetPermissions("Users", System.Messaging.MessageQueueAccessRights.FullControl);
                                 msgQueueOut.SetPermissions(currentPrincipalName, MessageQueueAccessRights.FullControl);
 							}						
+						}
+						}
+						catch (NotImplementedException)
+						{
+							// Mono's System.Messaging (RabbitMQ) has no queue ACLs: SetPermissions is not implemented there.
 						}
 
 						success = true;

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using Norreren.PELTERIA.Shared;
+using Norreren.PELTERIA.WinUI.Forms;
 
 namespace Norreren.MSMQInstaller
 {

@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
-using Microsoft.Win32;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.DBSyncLog;
@@ -207,12 +206,17 @@ namespace PELTERIA.Tests
             return ConfigurationMgr.loadConfigurationFromXML(false).DBSettingsList[0].UserList[0];
         }
 
-        private KeyValuePair<string, UIMessage> Run(string action)
+        private void Send(string action)
         {
             SyncParams syncParams = new SyncParams();
             syncParams.DatabaseNamesList = new ArrayList { name };
             syncParams.PELTERIAUserNamesList = new ArrayList { name };
             env.Console.Send(action, syncParams);
+        }
+
+        private KeyValuePair<string, UIMessage> Run(string action)
+        {
+            Send(action);
             return env.Console.WaitFor(action == "MUPReviewData" ? new[] { "ReviewInProcess", "ReviewFailed" } : new[] { "SyncInProcess", "SyncFailed" });
         }
 
@@ -361,15 +365,12 @@ namespace PELTERIA.Tests
             TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
             silent.Start();
             WriteSettings("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/PELTERIA2005/", null);
-            SyncParams syncParams = new SyncParams();
-            syncParams.DatabaseNamesList = new ArrayList { name };
-            syncParams.PELTERIAUserNamesList = new ArrayList { name };
-            env.Console.Send("MUPSendAllData", syncParams);
+            Send("MUPSendAllData");
             while (!SyncInitializer.SyncManager.SyncInProcess) Thread.Sleep(100);
             Thread.Sleep(2000);
 
             env.Console.Send("CancelSendAllData", null);
-            KeyValuePair<string, UIMessage> done = env.Console.WaitFor("SyncInProcess", "SyncFailed");
+            Assert.Equal("SyncFailed", env.Console.WaitFor("SyncInProcess", "SyncFailed").Key);
             silent.Stop();
             Thread.Sleep(2000);
 

@@ -43,7 +43,7 @@ namespace Norreren.PELTERIA.Controllers
 		private HHCDBSettings m_currentDBSetting;
 		private ISyncFilter m_currentFilter = new PELTERIAUser();
 		private string m_dbAdminUserName = "";
-		private Password m_dbAdminPassword = new Password();
+		private Password m_dbAdminPassword = new Password("");
 
 		public HHCDBSettings CurrentDBSetting
 		{
@@ -77,7 +77,7 @@ namespace Norreren.PELTERIA.Controllers
 	{
 		private string m_databaseFileName = "";
 		private string m_adminUserName = "";
-		private Password m_adminPassword = new Password();
+		private Password m_adminPassword = new Password("");
 		private int m_weekdayMorn;
 		private int m_weekdayEve;
 		private int m_weekend;

@@ -585,10 +585,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 cmbDatabases.Enabled = true;
                 cmbDatabases.DataSource = dbSettingsList;
                 cmbDatabases.DisplayMember = "CurrentDatabase";
-                // SelectedItem is given a file name while the items are HHCDBSettings, so the
-                // selection may not change. The admin fields then show whatever item the data
-                // binding selected first.
-                cmbDatabases.SelectedItem = wizData.DatabaseFileName;
+                // The saved database of the wizard's file is selected; without one the admin
+                // fields show whatever item the data binding selected first.
+                foreach (HHCDBSettings dbSettings in dbSettingsList)
+                    if (dbSettings.DatabaseFileName == wizData.DatabaseFileName) cmbDatabases.SelectedItem = dbSettings;
                 tbAdmin.Text = ((HHCDBSettings)cmbDatabases.SelectedValue).AdminUserName;
                 tbAdminPassword.Text = ((HHCDBSettings)cmbDatabases.SelectedValue).AdminPassword.getDecryptedText();
             }
@@ -1245,12 +1245,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
         private void RunLoadDBCacheThread()
         {
             HHCDBSettings dbSettings = null;
-            // In change-admin mode the settings object held by the combo box is edited in place.
-            // The new admin name and password stay on that object even when the cache load that
-            // follows fails.
+            // In change-admin mode a copy of the settings held by the combo box takes the new
+            // admin login, so a login that fails leaves the saved database as it was.
             if (IsChangedDBAdminLogin == true)
             {
-                dbSettings = (HHCDBSettings)cmbDatabases.SelectedValue;
+                dbSettings = ((HHCDBSettings)cmbDatabases.SelectedValue).Clone();
                 // The file name is assigned to itself and has no effect; the name is kept as
                 // stored.
                 dbSettings.DatabaseFileName = dbSettings.DatabaseFileName;

@@ -305,7 +305,7 @@ namespace Norreren.PELTERIA.WinUI.Forms{
         private void OnCommandSyncDataInfo(Command cmd) {
             log.Info("OnCommandSyncDataInfo");
             MainController mc = ((UserWizardController)Controller).GetMainController();
-            DTOUserWizardData data = ((DTOUserWizardData)GetWizardData());
+            DTOUserWizardData data = (DTOUserWizardData)Controller.Data;
             ISyncFilter syncFilter = data.CurrentFilter;
             HHCDBSettings dbSettings = data.CurrentDBSetting; 
             DBDetailsForm dbdf = new DBDetailsForm(IsFormDirty, m_syncSummaryDTO, mc, tbPELTERIAUserName.Text, dbSettings );
@@ -320,7 +320,7 @@ namespace Norreren.PELTERIA.WinUI.Forms{
             log.Info("OnCommandAdvanced");
             MainController m = ((UserWizardController)Controller).GetMainController();
             DTODBCache dbCache = GetDatabaseCache();
-            DTOUserWizardData data = ((DTOUserWizardData)GetWizardData());
+            DTOUserWizardData data = (DTOUserWizardData)Controller.Data;
             ISyncFilter syncFilter = data.CurrentFilter;
             // GetDatabaseCache must return a cache here. A null result would fail on this line.
             DBUserInfo[] dbUsers = dbCache.DBUserInfoList;
@@ -342,7 +342,7 @@ namespace Norreren.PELTERIA.WinUI.Forms{
             log.Info("OnCommandAdvancedCalendar");
             MainController m = ((UserWizardController)Controller).GetMainController();
             DTODBCache dbCache = GetDatabaseCache();
-            DTOUserWizardData data = ((DTOUserWizardData)GetWizardData());
+            DTOUserWizardData data = (DTOUserWizardData)Controller.Data;
             ISyncFilter syncFilter = data.CurrentFilter;
             DBUserInfo[] dbUsers = dbCache.DBUserInfoList;
             HHCDBSettings dbSettings = data.CurrentDBSetting; 
@@ -363,7 +363,7 @@ namespace Norreren.PELTERIA.WinUI.Forms{
             log.Info("OnCommandAdvancedOpportunity");
             MainController m = ((UserWizardController)Controller).GetMainController();
             DTODBCache dbCache = GetDatabaseCache();
-            DTOUserWizardData data = ((DTOUserWizardData)GetWizardData());
+            DTOUserWizardData data = (DTOUserWizardData)Controller.Data;
             ISyncFilter syncFilter = data.CurrentFilter;
             // This uses the opportunity user list, not the general user list the other advanced
             // dialogs receive.

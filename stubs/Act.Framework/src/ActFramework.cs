@@ -2,8 +2,9 @@
 // It offers only the types and members that the DBManager gateway (007) calls, over a plain in-memory CRM
 // database that is loaded from, and saved back to, one XML file.
 //
-// ActFramework.LogOn(path, user, password) opens the file named by the path; LogOn(user, password, host, name)
-// opens "<name>.xml" (or the name itself if it already names a file) in the current directory. Every Update(),
+// ActFramework.LogOn(path, user, password) opens the file named by the path (an ACT! database is named "*.pad"; the
+// name is matched without regard to case, as on Windows); LogOn(user, password, host, name) opens "<name>.pad" in
+// the current directory. Every Update(),
 // Delete...() and field/group/lock change saves the whole file again.
 //
 // File format (see also README.md beside this file):
@@ -277,23 +278,34 @@ namespace Act.Framework
 
         public void LogOn(string databasePath, string userName, string password)
         {
-            if (!File.Exists(databasePath))
+            string path = FindFile(databasePath);
+            if (path == null)
             {
                 throw new InvalidLogonException("Database not found: " + databasePath);
             }
-            Open(ActStore.Load(databasePath), userName, password);
+            Open(ActStore.Load(path), userName, password);
         }
 
         public void LogOn(string userName, string password, string host, string databaseName)
         {
-            string path = File.Exists(databaseName) ? databaseName : databaseName + ".xml";
-            if (!File.Exists(path))
+            string path = FindFile(databaseName + ".pad");
+            if (path == null)
             {
                 throw new InvalidLogonException("Database " + databaseName + " not found on host " + host);
             }
             ActStore store = ActStore.Load(path);
             Open(store, userName, password);
             store.Host = host;
+        }
+
+        /// <summary>The file, its name matched without regard to case as on Windows; null when there is none.</summary>
+        private static string FindFile(string path)
+        {
+            if (File.Exists(path)) return path;
+            string dir = Path.GetDirectoryName(path);
+            if (dir == "") dir = ".";
+            if (!Directory.Exists(dir)) return null;
+            return Directory.GetFiles(dir).FirstOrDefault(f => string.Equals(Path.GetFileName(f), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase));
         }
 
         private void Open(ActStore store, string userName, string password)
