@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Norreren.PELTERIA.DomainModel;
 
 namespace Norreren.ControlLib
 {
@@ -48,6 +49,16 @@ namespace Norreren.ControlLib
 			m_source = source;
 			m_rowNum = rowNum;
 			m_isFilling = true;
+			// a mapping row offers its own map options (the database fields it may take)
+			DTOFieldInfo row = source.List[rowNum] as DTOFieldInfo;
+			if (row != null && row.getMappedOptions() != null)
+			{
+				m_comboBox.Items.Clear();
+				m_comboBox.Items.Add(m_dto.DoNotMapText);
+				foreach (object option in row.getMappedOptions())
+					if (!m_comboBox.Items.Contains(option))
+						m_comboBox.Items.Add(option);
+			}
 			m_comboBox.Bounds = bounds;
 			m_comboBox.SelectedItem = Convert.ToString(GetColumnValueAtRow(source, rowNum));
 			m_isFilling = false;
@@ -84,6 +95,9 @@ namespace Norreren.ControlLib
 				m_isChangeConfirmed = true;
 			}
 			SetColumnValueAtRow(m_source, m_rowNum, m_comboBox.SelectedItem);
+			// the picked name is the database field the row maps to
+			if (m_source.List[m_rowNum] is DTOFieldInfo)
+				((DTOFieldInfo)m_source.List[m_rowNum]).DBName = Convert.ToString(m_comboBox.SelectedItem);
 			TextBox.Text = Convert.ToString(m_comboBox.SelectedItem);
 			OnDataChanged();
 		}

@@ -394,6 +394,17 @@ namespace Norreren.PELTERIA.SyncEngine
                 groupForNewContacts = dbGateway.GetPELTERIAGroup(syncFilter.GroupForNewContactsGUID);
             }
 
+            // Contacts created on the handheld are marked in the database's IsCreatedByPELTERIA
+            // field, which is added to the contact table when missing.
+            foreach (PELTERIAContact contact in pelteriaReceivedDataHolder.ContactsList)
+            {
+                if (contact.UpdateType == PELTERIAEntity.UPDATETYPE_New)
+                {
+                    dbGateway.AddIsCreatedByPELTERIAFieldToContactTable();
+                    break;
+                }
+            }
+
             for (int i = 0; i < pelteriaReceivedDataHolder.ContactsList.Length; i++)
             {
                 PELTERIAContact contact = pelteriaReceivedDataHolder.ContactsList[i];

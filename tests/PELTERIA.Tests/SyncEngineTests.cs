@@ -31,12 +31,13 @@ namespace PELTERIA.Tests
         public readonly ConsoleSide Console = new ConsoleSide();
         private readonly Process server;
         private readonly MessageDispatcher dispatcher;
+        private readonly SyncInitializer engine;
 
         public SyncEngineFixture()
         {
             server = Process.Start(new ProcessStartInfo("mono", "\"" + InstallDir + "PELTERIAServer.exe\" " + Port + " \"" + ServerDir + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
-            new SyncInitializer();
+            engine = new SyncInitializer();
             while (SyncInitializer.SyncManager == null || SyncInitializer.SyncManager.SyncTimer == null) Thread.Sleep(100);
             Thread.Sleep(1000);
             dispatcher = new MessageDispatcher(SenderType.MUP, Console, true);
@@ -56,6 +57,7 @@ namespace PELTERIA.Tests
         public void Dispose()
         {
             dispatcher.Dispose();
+            engine.Dispose();
             server.Kill();
         }
     }

@@ -24,7 +24,6 @@ namespace Norreren.PELTERIA.WinUI.BaseForms
 		private bool m_isInWizardMode = true;
 		private int m_initialState;
 		private Stack m_history = new Stack();
-		private bool m_isGoingBack;
 
 		public BaseWizardForm()
 		{

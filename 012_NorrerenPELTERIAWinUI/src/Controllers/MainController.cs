@@ -242,6 +242,15 @@ namespace Norreren.PELTERIA.Controllers
 						dbCache.UserList[i].DTOOpportunityFieldInfoList = FieldMapUtil.CreateNewOpportunityFieldMappingDataSource(dbCache.DTOOpportunityFieldInfoList);
 					}
 				}
+				// a configured user read from the settings file has its field maps but not their grid rows
+				for (int i = 0; dbSettings.UserList != null && i < dbSettings.UserList.Length; i++)
+				{
+					PELTERIAUser user = dbSettings.UserList[i];
+					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.DTOFieldInfoList == null && user.FieldInfoList != null)
+						user.DTOFieldInfoList = CreateDTOFieldInfoList(user.FieldInfoList, dbCache.FieldStructTable);
+					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.DTOOpportunityFieldInfoList == null && user.OpportunityFieldInfoList != null)
+						user.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(user.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+				}
 			}
 			finally
 			{
@@ -252,7 +261,7 @@ namespace Norreren.PELTERIA.Controllers
 		/// <summary>
 		/// The mapping rows of the fields: each field with the map options of its handheld name.
 		/// </summary>
-		private static DTOFieldInfo[] CreateDTOFieldInfoList(PELTERIAFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		internal static DTOFieldInfo[] CreateDTOFieldInfoList(PELTERIAFieldInfo[] fieldInfoList, Hashtable mapOptions)
 		{
 			DTOFieldInfo[] dtoList = new DTOFieldInfo[fieldInfoList.Length];
 			for (int i = 0; i < fieldInfoList.Length; i++)
@@ -273,7 +282,7 @@ namespace Norreren.PELTERIA.Controllers
 			return dtoList;
 		}
 
-		private static DTOOpportunityFieldInfo[] CreateDTOOpportunityFieldInfoList(PELTERIAOpportunityFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		internal static DTOOpportunityFieldInfo[] CreateDTOOpportunityFieldInfoList(PELTERIAOpportunityFieldInfo[] fieldInfoList, Hashtable mapOptions)
 		{
 			DTOOpportunityFieldInfo[] dtoList = new DTOOpportunityFieldInfo[fieldInfoList.Length];
 			for (int i = 0; i < fieldInfoList.Length; i++)

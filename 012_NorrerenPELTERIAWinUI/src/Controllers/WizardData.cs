@@ -45,6 +45,14 @@ namespace Norreren.PELTERIA.Controllers
 		private string m_dbAdminUserName = "";
 		private Password m_dbAdminPassword = new Password("");
 
+		/// <summary>
+		/// The wizard shows the handheld login of its user: empty for a new one.
+		/// </summary>
+		public DTOMultipleUsersWizardData()
+		{
+			((PELTERIAUser)m_currentFilter).PELTERIAPassword = new Password("");
+		}
+
 		public HHCDBSettings CurrentDBSetting
 		{
 			get { return m_currentDBSetting; }

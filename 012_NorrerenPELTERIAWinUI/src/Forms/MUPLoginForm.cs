@@ -259,7 +259,6 @@ namespace Norreren.PELTERIA.WinUI.Forms {
 			this.Name = "MUPLoginForm";
 			this.ShowInTaskbar = true;
 			this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.OnForm_Closing);
 			this.Controls.SetChildIndex(this.lblDbName, 0);
 			this.Controls.SetChildIndex(this.progressBar, 0);
 			this.Controls.SetChildIndex(this.lblPassword, 0);

@@ -354,7 +354,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 dgUserAccounts.CurrentCellChanged += OnUserAccounts_CurrentCellChanged;
             }
 
-            if (dgUserAccounts.CurrentRowIndex >= 0)
+            // Mono's grid reports row 0 as current even when the table is empty.
+            if (dgUserAccounts.CurrentRowIndex >= 0 && m_userAccountsTable.Rows.Count > 0)
             {
                 m_selectedPELTERIAUser = GetSelectedUser();
                 dgUserAccounts.Select(dgUserAccounts.CurrentRowIndex);

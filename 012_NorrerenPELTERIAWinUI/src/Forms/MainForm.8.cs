@@ -981,8 +981,9 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
                 if (prevRowIndex >= 0) //Right click done on a row
                 {
-                    // The clicked row is stored so that the menu commands act on it.
+                    // The clicked row becomes the current one, so that the menu commands act on it.
                     rowIndex = prevRowIndex;
+                    dgUserAccounts.CurrentRowIndex = prevRowIndex;
 
                     contextMenuStripRightClick.Show(dgUserAccounts, e.Location);
                     contextMenuStripRightClick.Show(Cursor.Position);

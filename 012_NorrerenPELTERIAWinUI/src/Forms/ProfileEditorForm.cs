@@ -304,6 +304,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 new Command.UpdateHandler(UpdateCommandRemoveProfile)));
 
             CommandManager.Commands.Add(
+                new Command("AddProfile",
+                new Command.ExecuteHandler(OnCommandAddProfile),
+                new Command.UpdateHandler(UpdateCommandAddProfile)));
+
+            CommandManager.Commands.Add(
                 new Command("RenameProfile",
                 new Command.ExecuteHandler(OnCommandRenameProfile),
                 new Command.UpdateHandler(UpdateCommandRenameProfile)));
@@ -332,6 +337,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 new Command.ExecuteHandler(OnCommandAbout), null));
 
             
+            this.mnuDB.MenuItems.Add("Add Profile");
+            CommandManager.Commands["AddProfile"].CommandInstances.Add(new object[] { this.mnuDB.MenuItems[0] });
             CommandManager.Commands["RemoveProfile"].CommandInstances.Add(new object[] { this.mnuItemRemoveProfile, this.mainMenuItemRemoveProfile });
             CommandManager.Commands["RenameProfile"].CommandInstances.Add(new object[] { this.mnuItemRenameProfile, this.mainMenuItemRenameProfile });
             CommandManager.Commands["AddUserToProfile"].CommandInstances.Add(new object[] { this.mnuItemAddUserToProfile, this.mainMenuItemAddUsersToProfile });
@@ -1457,9 +1464,9 @@ namespace Norreren.PELTERIA.WinUI.Forms
         if (m_createdNode != null)
         {
             // FindCreatedNode returns null when no profile under m_currentDBName carries
-            // m_createdNode's name. The cast on the next line needs a non-null selection.
+            // m_createdNode's name (the wizard's empty node); nothing is selected then.
             this.tvProfiles.SelectedNode = this.FindCreatedNode();
-            if (((PELTERIATreeNode)this.tvProfiles.SelectedNode).NodeType.Equals(PELTERIANodeType.PROFILE_NODE_TYPE))
+            if (this.tvProfiles.SelectedNode != null && ((PELTERIATreeNode)this.tvProfiles.SelectedNode).NodeType.Equals(PELTERIANodeType.PROFILE_NODE_TYPE))
             {
                 SyncProfile profile = (SyncProfile)this.tvProfiles.SelectedNode.Tag;
                 profile.OneWaySync = ((SyncProfile)m_createdNode.Tag).OneWaySync;
@@ -1804,6 +1811,12 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
                 profile.DTOFieldInfoList = ((SyncProfile)m_createdNode.Tag).DTOFieldInfoList;
             }
+            if (profile.DTOFieldInfoList == null && dbCache != null)
+            {
+                // a profile read from the settings file has its field map but not its grid rows
+                m_mainController.CreateFieldInfoListDataForUser(dbSettings, dbSettings.AdminUserName, dbSettings.AdminPassword.getDecryptedText(), dbCache, false, profile.AccountTypeName);
+                profile.DTOFieldInfoList = MainController.CreateDTOFieldInfoList(profile.FieldInfoList ?? dbCache.FieldInfoList, dbCache.FieldStructTable);
+            }
 
             FieldMappingForm fmForm = new FieldMappingForm(dbCache, profile);
             DialogResult res = fmForm.ShowDialog();
@@ -2049,6 +2062,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
 
                 profile.DTOOpportunityFieldInfoList = ((SyncProfile)m_createdNode.Tag).DTOOpportunityFieldInfoList;
+            }
+            if (profile.DTOOpportunityFieldInfoList == null && dbCache != null)
+            {
+                m_mainController.CreateFieldInfoListDataForUser(dbSettings, dbSettings.AdminUserName, dbSettings.AdminPassword.getDecryptedText(), dbCache, false, profile.AccountTypeName);
+                profile.DTOOpportunityFieldInfoList = MainController.CreateDTOOpportunityFieldInfoList(profile.OpportunityFieldInfoList ?? dbCache.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
             }
 
             OpportunityFieldMappingForm fmForm = new OpportunityFieldMappingForm(dbCache, profile);
@@ -2796,8 +2814,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 }
                 profile.SyncAllContacts = pelteriaUser.SyncAllContacts;
                 profile.UserInfoList = pelteriaUser.UserInfoList;
-                // The GUID list is rebuilt from the group lookup. GUIDs with no matching group are
-                // dropped.
+                // The GUID list is rebuilt from the group lookup: the GUIDs of the groups found are
+                // kept, GUIDs with no matching group are dropped.
                 Hashtable htGroups = new Hashtable();
                 this.GetGroupsInfoFromGuids(profile.GroupsToSyncGUIDs, this.GetDatabaseCache().GroupList, htGroups, profile);
                 ArrayList groups = new ArrayList();
@@ -2814,7 +2832,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                             // it. The only effect of this branch is that the group is left out.
                             htGroups.Remove(name);
                         }
-                        else groups.Add((string)name);
+                        else groups.Add(id);
                     }
                 }
                 profile.GroupsToSyncGUIDs = (string[])groups.ToArray(typeof(string));

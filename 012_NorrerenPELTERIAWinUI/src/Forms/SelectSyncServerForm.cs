@@ -397,6 +397,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if ( m_isFormInitialized )
             {
                 setControlValues();
+                m_isServerChanged = true;
                 IsFormDirty = true;
             }
         }
@@ -477,6 +478,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 // Whatever is typed becomes the result URL right away, even while a built-in
                 // server is selected and the box is disabled.
                 m_serverUrl = tbOtherServerUrl.Text;
+                m_isServerChanged = true;
                 IsFormDirty = true;
             }
         }

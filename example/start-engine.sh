@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# Starts the sync engine as a user would, from the install directory that `bash .ci/run` (or
+# `dotnet build PELTERIA.sln`) fills: RabbitMQ (MSMQ under Mono), the PELTERIA server stand-in on
+# 127.0.0.1:8085, and PELTERIAService.exe under mono-service. A missing settings.pelteria is taken from
+# example/settings.pelteria (one ACT! database, install/ACTData/ACTDemo.pad, and one PELTERIA user, "demo").
+# Stop: kill -TERM $(cat /tmp/pelteria-service.lock)
+set -e
+cd "$(dirname "$0")/.."
+inst="$PWD/install/"
+export MONO_IOMAP=all
+[ -f "$inst/settings.pelteria" ] || sed "s#@INSTALL@#$inst#" example/settings.pelteria > "$inst/settings.pelteria"
+if ! rabbitmqctl status >/dev/null 2>&1; then
+  (rabbitmq-server > /tmp/rabbitmq.log 2>&1 &)
+  for i in $(seq 1 60); do rabbitmqctl status >/dev/null 2>&1 && break; sleep 2; done
+fi
+(mono "$inst/PELTERIAServer.exe" 8085 "$inst/PELTERIAServerData" > /tmp/pelteria-server.log 2>&1 &)
+# The engine turns note RTF into text with a WinForms control, which needs an X display.
+if [ -z "$DISPLAY" ]; then
+  (Xvfb :87 > /dev/null 2>&1 &)
+  export DISPLAY=:87
+fi
+mono-service -l:/tmp/pelteria-service.lock -d:"$inst" PELTERIAService.exe
+echo "PELTERIAService started (pid $(sleep 1; cat /tmp/pelteria-service.lock)); logs in $inst/Log/"
