@@ -424,6 +424,10 @@ namespace Norreren.PELTERIA.SyncEngine
                     }
                     pelteriaReceivedDataHolder.ContactsList[i] = contact;
                     ApplyChildren(enableGenericCommand, pelteriaUser, contact, oppMappedFieldsList, dbGateway);
+                    if (pelteriaSendDataHolder != null && IsCreatedOnHandheld(contact))
+                    {
+                        AddToSendData(pelteriaSendDataHolder, contact);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -516,6 +520,40 @@ namespace Norreren.PELTERIA.SyncEngine
                         dbGateway.DeleteSecondaryContact(secondaryContact, contact);
                 }
             }
+        }
+
+        /// <summary>
+        /// True when the contact or one of its records came new from the handheld (has a BBID):
+        /// the handheld learns the database IDs given to them only from the next upload.
+        /// </summary>
+        private bool IsCreatedOnHandheld(PELTERIAContact contact)
+        {
+            if (contact.BBID != -1)
+            {
+                return true;
+            }
+            foreach (PELTERIAEntity child in GetChildren(contact))
+            {
+                if (child.BBID != -1)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private void AddToSendData(PELTERIADataHolder pelteriaSendDataHolder, PELTERIAContact contact)
+        {
+            foreach (PELTERIAContact sent in pelteriaSendDataHolder.ContactsList)
+            {
+                if (sent.ID == contact.ID)
+                {
+                    return;
+                }
+            }
+            ArrayList contacts = new ArrayList(pelteriaSendDataHolder.ContactsList);
+            contacts.Add(contact);
+            pelteriaSendDataHolder.ContactsList = (PELTERIAContact[])contacts.ToArray(typeof(PELTERIAContact));
         }
 
         #endregion

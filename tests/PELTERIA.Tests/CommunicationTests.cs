@@ -177,7 +177,8 @@ namespace PELTERIA.Tests
             settings.UpgradeAlerts.SendAlerts = true;
             settings.UpgradeAlerts.SendToList = new string[] { "admin@localhost" };
 
-            DetectNewSoftware detect = DetectNewSoftware.GetInstance(settings);
+            DetectNewSoftware detect = new DetectNewSoftware(settings);
+            detect.Start();
             try
             {
                 string mail = ReceiveOneMail(smtp);

@@ -277,7 +277,7 @@ namespace PELTERIA.Tests
             Thread.Sleep(1500);
             File.WriteAllText(Path.Combine(env.ServerDir, name, "outbox", "1.xml"),
                 "<actsync><ContactInfo ID=\"M" + Contact2 + "\" ETime=\"" + GlobalUtils.ConvertToMWareDateFormat(DateTime.Now.AddMinutes(1).ToString())
-                + "\"><Title>Buyer</Title></ContactInfo></actsync>");
+                + "\"><Title>Buyer</Title></ContactInfo><ContactInfo BBID=\"N17\"><FirstName>Dana</FirstName><LastName>Hand</LastName></ContactInfo></actsync>");
 
             Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
 
@@ -287,12 +287,16 @@ namespace PELTERIA.Tests
             XmlDocument chunk = new XmlDocument();
             chunk.Load(sent[sent.Length - 1]);
             XmlNodeList contacts = chunk.SelectNodes("/actsync/ContactInfo");
-            Assert.Single(contacts);
+            Assert.Equal(2, contacts.Count);
             Assert.Equal("M" + Contact1, ((XmlElement)contacts[0]).GetAttribute("ID"));
+            Assert.Equal("N17", ((XmlElement)contacts[1]).GetAttribute("BBID"));
+            Assert.StartsWith("U", ((XmlElement)contacts[1]).GetAttribute("ID"));
             Assert.Contains("Buyer", File.ReadAllText(actFile));
+            Assert.Contains("Dana", File.ReadAllText(actFile));
+            Assert.Single(Handheld().SelectNodes("/handheld/ContactInfo[FirstName='Dana']"));
             Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "outbox", "acknowledged", "1.xml")));
             object[] row = UserRow();
-            Assert.Equal(new object[] { 4, 1, 2 }, new[] { row[0], row[1], row[2] });
+            Assert.Equal(new object[] { 5, 2, 2, 4L }, row);
         }
 
         [Fact]

@@ -72,7 +72,9 @@ namespace PELTERIA.Tests
         {
             controller.Dispose();
             server.Kill();
+            server.WaitForExit();
             File.Delete(actFile);
+            Directory.Delete(serverDir, true);
         }
 
         private static T Get<T>(object form, string field)

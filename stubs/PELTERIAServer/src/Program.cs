@@ -241,17 +241,20 @@ namespace PELTERIAServer
         /// <summary>
         /// Applies one item (contact or child record) to the copy: D removes it, N and M replace
         /// it, U keeps its fields and applies its child records. IDs are stored without the type
-        /// letter.
+        /// letter; an item the handheld created is stored under its BBID until the engine sends it
+        /// back with its database ID.
         /// </summary>
         private static void Merge(XmlElement parent, XmlElement item)
         {
             string typed = item.GetAttribute("ID").Length > 0 ? item.GetAttribute("ID") : item.GetAttribute("BBID");
             string type = typed.Length > 0 ? typed.Substring(0, 1) : "N";
             string id = BareID(item);
+            string bbid = item.GetAttribute("BBID").Length > 1 ? item.GetAttribute("BBID").Substring(1) : null;
             XmlElement existing = null;
             foreach (XmlNode node in parent.ChildNodes)
             {
-                if (node is XmlElement && node.Name == item.Name && ((XmlElement)node).GetAttribute("ID") == id)
+                if (node is XmlElement && node.Name == item.Name
+                    && (((XmlElement)node).GetAttribute("ID") == id || ((XmlElement)node).GetAttribute("ID") == bbid))
                 {
                     existing = (XmlElement)node;
                 }
@@ -266,6 +269,7 @@ namespace PELTERIAServer
             }
             if (type == "U" && existing != null)
             {
+                existing.SetAttribute("ID", id);
                 foreach (XmlNode child in item.ChildNodes)
                 {
                     if (child is XmlElement && ((XmlElement)child).HasAttribute("ID"))
