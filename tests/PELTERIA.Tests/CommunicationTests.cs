@@ -57,10 +57,13 @@ namespace PELTERIA.Tests
         [Fact]
         public void SyncNowFromConsoleReachesEngineCallback()
         {
+            using (MessageDispatcher purge = new MessageDispatcher(SenderType.MUP, null, false))
+            {
+                purge.ClearQueues(); // commands left unread by earlier tests
+            }
             EngineSide engine = new EngineSide();
             MessageDispatcher sync = new MessageDispatcher(SenderType.Client, engine, true);
             sync.AddCallBackMethod("MUPSyncNow", "MUPSyncNow");
-            sync.ClearQueues();
             Actions console = NewConsole();
             try
             {

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
@@ -19,8 +20,8 @@ using Xunit;
 namespace PELTERIA.Tests
 {
     /// <summary>
-    /// The sync engine as the service starts it (SyncInitializer: sync manager and data sender over
-    /// MSMQ), driven like the console through its queues, against the ACT! stand-in's file, the
+    /// The sync engine as the service starts it (Service1.OnStart: SyncInitializer with the sync
+    /// manager and data sender over MSMQ), driven like the console through its queues, against the ACT! stand-in's file, the
     /// Firebird sync log and the PELTERIA server stand-in started here.
     /// </summary>
     public class SyncEngineFixture : IDisposable
@@ -31,13 +32,14 @@ namespace PELTERIA.Tests
         public readonly ConsoleSide Console = new ConsoleSide();
         private readonly Process server;
         private readonly MessageDispatcher dispatcher;
-        private readonly SyncInitializer engine;
+        private readonly PELTERIAService.Service1 service = new PELTERIAService.Service1();
 
         public SyncEngineFixture()
         {
             server = Process.Start(new ProcessStartInfo("mono", "\"" + InstallDir + "PELTERIAServer.exe\" " + Port + " \"" + ServerDir + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
-            engine = new SyncInitializer();
+            typeof(PELTERIAService.Service1).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(service, new object[] { new string[0] });
             while (SyncInitializer.SyncManager == null || SyncInitializer.SyncManager.SyncTimer == null) Thread.Sleep(100);
             Thread.Sleep(1000);
             dispatcher = new MessageDispatcher(SenderType.MUP, Console, true);
@@ -57,7 +59,7 @@ namespace PELTERIA.Tests
         public void Dispose()
         {
             dispatcher.Dispose();
-            engine.Dispose();
+            service.Dispose();
             server.Kill();
         }
     }
@@ -251,6 +253,16 @@ namespace PELTERIA.Tests
         {
             WriteSettings(null, null);
             Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+        }
+
+        [Fact]
+        public void Service_StartsAnEngineThatAnswersTheConsole_AndWritesItsLogs()
+        {
+            WriteSettings(null, null);
+
+            Assert.Contains(Run("MUPSyncNow").Key, new[] { "SyncInProcess", "SyncFailed" });
+            Assert.True(new FileInfo(env.InstallDir + "Log/syncengine.log").Length > 0);
+            Assert.True(new FileInfo(env.InstallDir + "Log/hhcservice.log").Length > 0);
         }
 
         [Fact]
