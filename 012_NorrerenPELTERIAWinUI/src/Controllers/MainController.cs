@@ -231,25 +231,25 @@ namespace Norreren.PELTERIA.Controllers
 				dbCache.OpportunityFieldStructTable = PELTERIAAppSettings.getOpportunityMapOptions(true, opportunityCustomFields, accountTypeName);
 				dbCache.DTOFieldInfoList = CreateDTOFieldInfoList(dbCache.FieldInfoList, dbCache.FieldStructTable);
 				dbCache.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+				// a configured user shows its own saved field maps (the grid rows are not saved)
+				for (int i = 0; dbSettings.UserList != null && i < dbSettings.UserList.Length; i++)
+				{
+					PELTERIAUser user = dbSettings.UserList[i];
+					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.FieldInfoList != null)
+						user.DTOFieldInfoList = CreateDTOFieldInfoList(user.FieldInfoList, dbCache.FieldStructTable);
+					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.OpportunityFieldInfoList != null)
+						user.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(user.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+				}
 				// the wizards and the main window take the new user's field maps from its cached user
 				for (int i = 0; dbCache.UserList != null && i < dbCache.UserList.Length; i++)
 				{
-					if (dbCache.UserList[i].DBUserName.ToUpper() == dbUserName.ToUpper())
+					if (dbCache.UserList[i].DBUserName.ToUpper() == dbUserName.ToUpper() && Array.IndexOf(dbSettings.UserList ?? new PELTERIAUser[0], dbCache.UserList[i]) < 0)
 					{
 						dbCache.UserList[i].FieldInfoList = FieldMapUtil.CloneFieldInfoList(dbCache.FieldInfoList);
 						dbCache.UserList[i].DTOFieldInfoList = FieldMapUtil.CreateNewFieldMappingDataSource(dbCache.DTOFieldInfoList);
 						dbCache.UserList[i].OpportunityFieldInfoList = FieldMapUtil.CloneOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList);
 						dbCache.UserList[i].DTOOpportunityFieldInfoList = FieldMapUtil.CreateNewOpportunityFieldMappingDataSource(dbCache.DTOOpportunityFieldInfoList);
 					}
-				}
-				// a configured user read from the settings file has its field maps but not their grid rows
-				for (int i = 0; dbSettings.UserList != null && i < dbSettings.UserList.Length; i++)
-				{
-					PELTERIAUser user = dbSettings.UserList[i];
-					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.DTOFieldInfoList == null && user.FieldInfoList != null)
-						user.DTOFieldInfoList = CreateDTOFieldInfoList(user.FieldInfoList, dbCache.FieldStructTable);
-					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.DTOOpportunityFieldInfoList == null && user.OpportunityFieldInfoList != null)
-						user.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(user.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
 				}
 			}
 			finally
