@@ -47,7 +47,6 @@ namespace PELTERIA.Tests
             PELTERIAUser chris;
             MainController controller = Console(out db, out chris);
             DTODBCache cache = controller.GetDBCache(db.CurrentDatabase);
-            controller.CreateFieldInfoListDataForUser(db, "Chris", "chris", cache, false, chris.AccountTypeName);
             using (ProfileEditorForm form = new ProfileEditorForm(db, cache, controller))
             {
                 form.Show();

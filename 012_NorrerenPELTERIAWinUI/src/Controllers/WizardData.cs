@@ -38,31 +38,17 @@ namespace Norreren.PELTERIA.Controllers
 		}
 	}
 
-	public class DTOMultipleUsersWizardData
+	public class DTOMultipleUsersWizardData : DTOUserWizardData
 	{
-		private HHCDBSettings m_currentDBSetting;
-		private ISyncFilter m_currentFilter = new PELTERIAUser();
 		private string m_dbAdminUserName = "";
 		private Password m_dbAdminPassword = new Password("");
 
 		/// <summary>
 		/// The wizard shows the handheld login of its user: empty for a new one.
 		/// </summary>
-		public DTOMultipleUsersWizardData()
+		public DTOMultipleUsersWizardData() : base(null, new PELTERIAUser())
 		{
-			((PELTERIAUser)m_currentFilter).PELTERIAPassword = new Password("");
-		}
-
-		public HHCDBSettings CurrentDBSetting
-		{
-			get { return m_currentDBSetting; }
-			set { m_currentDBSetting = value; }
-		}
-
-		public ISyncFilter CurrentFilter
-		{
-			get { return m_currentFilter; }
-			set { m_currentFilter = value; }
+			((PELTERIAUser)CurrentFilter).PELTERIAPassword = new Password("");
 		}
 
 		public string DBAdminUserName

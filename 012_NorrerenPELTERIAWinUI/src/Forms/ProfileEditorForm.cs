@@ -958,6 +958,9 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 profile.NHTypesToSync = this.GetDefaultNHTypes(dbCache.NHTypeList);
                 profile.ProcessesToSync = dbCache.ProcessList;
                 profile.AccountTypeName = m_accTypeName;
+                // the cache gets its field lists on first need, as for the field mapping links
+                if (dbCache.DTOFieldInfoList == null)
+                    m_mainController.CreateFieldInfoListDataForUser(dbSetting, dbSetting.AdminUserName, dbSetting.AdminPassword.getDecryptedText(), dbCache, false, m_accTypeName);
                 profile.DTOFieldInfoList = this.GetDTOFieldInfoList();
                 profile.FieldInfoList = this.GetFieldInfoList();
                 profile.DTOOpportunityFieldInfoList = this.GetDTOOpportunityFieldInfoList();
@@ -1055,9 +1058,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
                         user.UseProfile = false;
                     }
                 }
+                TreeNode dbNode = this.tvProfiles.SelectedNode.Parent;
                 this.tvProfiles.SelectedNode.Remove();
-                // The selection changes after Remove, so the list view is rebuilt for the node
-                // that is now selected.
+                // The database node is selected after Remove (Mono leaves no selection), and the
+                // list view is rebuilt for it.
+                this.tvProfiles.SelectedNode = dbNode;
                 this.InitUsersProfilesListView();
                 this.btnOKNext.Enabled = true;
                 this.IsFormDirty = true;
