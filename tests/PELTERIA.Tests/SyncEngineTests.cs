@@ -281,6 +281,52 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
+        public void SendAllData_UploadsAnOpportunityWithItsProductAndASecondaryContact_AndLogsThem()
+        {
+            const string Opp = "77777777-7777-7777-7777-777777777777", Line = "88888888-8888-8888-8888-888888888888";
+            const string Stage = "99999999-9999-9999-9999-999999999999", Sec = "44444444-4444-4444-4444-444444444444";
+            string old = D(DateTime.Now.AddDays(-3));
+            File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
+                "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process><Stage><F n=\"ID\" t=\"g\">" + Stage
+                + "</F><F n=\"ProcessId\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Lead</F></Stage><Opportunity><F n=\"ID\" t=\"g\">" + Opp
+                + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
+                + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
+                + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity>"
+                + "<OpportunityProduct><F n=\"ID\" t=\"g\">" + Line + "</F><F n=\"OpportunityId\" t=\"g\">" + Opp + "</F><F n=\"Name\">Widget</F>"
+                + "<F n=\"ItemNumber\">W-1</F><F n=\"Quantity\" t=\"m\">2</F><F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old
+                + "</F></OpportunityProduct>" + Contact(Sec, "Sue", "Second", "Person", old, old).Replace("</Contact>", "<F n=\"ParentId\" t=\"g\">" + Contact1
+                + "</F></Contact>") + "</ActDatabase>"));
+            WriteSettings(null, user =>
+            {
+                // as the console's wizard sets a user that syncs opportunities: processes, statuses, managers, field map
+                user.SyncOpportunities = user.SyncSecondaryContacts = true;
+                user.ProcessesToSync = new[] { new PELTERIAProcess() };
+                user.ProcessesToSync[0].ProcessName = "Sales";
+                user.StatusesToSync = new[] { "Open" };
+                user.OpportunityUserInfoList = new[] { new DBOpportunityUserInfo() };
+                user.OpportunityUserInfoList[0].UserID = MyRecord;
+                user.OpportunityFieldInfoList = PELTERIAAppSettings.getOpportunityInitFieldList(false, null, user.AccountTypeName);
+            });
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+
+            XmlElement ann = (XmlElement)Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']");
+            Assert.Equal("Deal", ann.SelectSingleNode("Opportunity[@ID='" + Opp + "'][OpportunityProduct/@ID='" + Line + "']/Name").InnerText);
+            Assert.Equal("Sue", ann.SelectSingleNode("SecondaryContact[@ID='" + Sec + "']/FirstName").InnerText);
+            using (FbConnection connection = new FbConnection(new FbSyncLogger().ConnectionString))
+            {
+                connection.Open();
+                FbCommand command = new FbCommand("select (select list(salesoppguid) from salesopportunities where salesoppguid = @o) || ' ' || (select "
+                    + "list(oppproductguid) from opportunityproducts where oppproductguid = @l) || ' ' || (select list(secondarycontactguid) "
+                    + "from secondarycontact where secondarycontactguid = @s) from rdb$database", connection);
+                command.Parameters.AddWithValue("@o", Opp);
+                command.Parameters.AddWithValue("@l", Line);
+                command.Parameters.AddWithValue("@s", Sec);
+                Assert.Equal(Opp + " " + Line + " " + Sec, command.ExecuteScalar());
+            }
+        }
+
+        [Fact]
         public void SyncNow_SendsOnlyTheChangedContact_AndAppliesTheHandheldChange()
         {
             SendAll();
