@@ -77,6 +77,19 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 	public class FormattableBooleanColumn : DataGridBoolColumn
 	{
 		public event BoolValueChangedEventHandler BoolValueChanged;
+		private bool m_painted;
+
+		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
+			// Mono's DataGridBoolColumn starts as if row 0 were being edited and draws it unchecked
+			// whatever its value; ending that edit before the first paint draws row 0 from its value.
+			if (!m_painted)
+			{
+				m_painted = true;
+				Abort(0);
+			}
+			base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
+		}
 
 		protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible)
 		{

@@ -146,7 +146,6 @@ namespace Norreren.PELTERIA.WinUI.Forms
             nudWaitMinutes.Name = "nudWaitMinutes";
             nudWaitMinutes.Size = new Size(56, 21);
             nudWaitMinutes.TabIndex = 5;
-            nudWaitMinutes.TextAlign = HorizontalAlignment.Right;
             nudWaitMinutes.Value = new decimal(new int[] {
                                                              15,
                                                              0,
@@ -165,7 +164,6 @@ namespace Norreren.PELTERIA.WinUI.Forms
             nudWaitHours.Name = "nudWaitHours";
             nudWaitHours.Size = new Size(56, 21);
             nudWaitHours.TabIndex = 3;
-            nudWaitHours.TextAlign = HorizontalAlignment.Right;
             nudWaitHours.Validating += new CancelEventHandler(OnWaitHours_Validating);
             // 
             // lblminutes
