@@ -316,9 +316,11 @@ namespace PELTERIA.Tests
             using (FbConnection connection = new FbConnection(new FbSyncLogger().ConnectionString))
             {
                 connection.Open();
-                FbCommand command = new FbCommand("select (select list(salesoppguid) from salesopportunities where salesoppguid = @o) || ' ' || (select "
-                    + "list(oppproductguid) from opportunityproducts where oppproductguid = @l) || ' ' || (select list(secondarycontactguid) "
-                    + "from secondarycontact where secondarycontactguid = @s) from rdb$database", connection);
+                string mine = " cid in (select c.cid from contacts c join users u on u.uid = c.uid where u.hhcusername = @n)";
+                FbCommand command = new FbCommand("select (select list(salesoppguid) from salesopportunities where salesoppguid = @o and" + mine + ") || ' ' || (select "
+                    + "list(oppproductguid) from opportunityproducts where oppproductguid = @l and soid in (select soid from salesopportunities where" + mine + ")) || ' ' || (select list(secondarycontactguid) "
+                    + "from secondarycontact where secondarycontactguid = @s and" + mine + ") from rdb$database", connection);
+                command.Parameters.AddWithValue("@n", name);
                 command.Parameters.AddWithValue("@o", Opp);
                 command.Parameters.AddWithValue("@l", Line);
                 command.Parameters.AddWithValue("@s", Sec);
