@@ -788,17 +788,11 @@ namespace Act.Framework.Histories
         public string Details { get { return Rec.S("Details"); } set { Rec["Details"] = value; } }
     }
 
-    public class HistoryList
+    public class HistoryList : Act.Framework.CustomEntities.CustomEntityList<History>
     {
-        private readonly List<History> m_items;
-
-        internal HistoryList(List<History> items)
+        internal HistoryList(List<History> items) : base(items)
         {
-            m_items = items;
         }
-
-        public int Count { get { return m_items.Count; } }
-        public History this[int index] { get { return m_items[index]; } }
     }
 
     public class HistoryFieldDescriptor : MutableEntityFieldDescriptor
@@ -920,17 +914,11 @@ namespace Act.Framework.Notes
         public string NoteText { get { return Rec.S("NoteText"); } set { Rec["NoteText"] = value; } }
     }
 
-    public class NoteList
+    public class NoteList : Act.Framework.CustomEntities.CustomEntityList<Note>
     {
-        private readonly List<Note> m_items;
-
-        internal NoteList(List<Note> items)
+        internal NoteList(List<Note> items) : base(items)
         {
-            m_items = items;
         }
-
-        public int Count { get { return m_items.Count; } }
-        public Note this[int index] { get { return m_items[index]; } }
     }
 
     public class NoteFieldDescriptor : MutableEntityFieldDescriptor

@@ -743,17 +743,11 @@ namespace Act.Framework.CalendarDelegates
         public CalendarAccessLevel CalendarAccessLevel { get; private set; }
     }
 
-    public class GrantorList
+    public class GrantorList : Act.Framework.CustomEntities.CustomEntityList<CalendarDelegateGrantor>
     {
-        private readonly List<CalendarDelegateGrantor> m_items;
-
-        internal GrantorList(List<CalendarDelegateGrantor> items)
+        internal GrantorList(List<CalendarDelegateGrantor> items) : base(items)
         {
-            m_items = items;
         }
-
-        public int Count { get { return m_items.Count; } }
-        public CalendarDelegateGrantor this[int index] { get { return m_items[index]; } }
     }
 
     public class CalendarDelegateManager

@@ -219,17 +219,11 @@ namespace Act.Framework.Database
             }
         }
 
-        public class FieldDescriptorAttributeCollection
+        public class FieldDescriptorAttributeCollection : Act.Framework.CustomEntities.CustomEntityList<FieldDescriptorAttribute>
         {
-            private readonly List<FieldDescriptorAttribute> m_items;
-
-            internal FieldDescriptorAttributeCollection(List<FieldDescriptorAttribute> items)
+            internal FieldDescriptorAttributeCollection(List<FieldDescriptorAttribute> items) : base(items)
             {
-                m_items = items;
             }
-
-            public int Count { get { return m_items.Count; } }
-            public FieldDescriptorAttribute this[int index] { get { return m_items[index]; } }
         }
     }
 
@@ -369,17 +363,11 @@ namespace Act.Framework.PickLists
         public object Value { get; private set; }
     }
 
-    public class PickListItemCollection
+    public class PickListItemCollection : Act.Framework.CustomEntities.CustomEntityList<PickListItem>
     {
-        private readonly List<PickListItem> m_items;
-
-        internal PickListItemCollection(List<PickListItem> items)
+        internal PickListItemCollection(List<PickListItem> items) : base(items)
         {
-            m_items = items;
         }
-
-        public int Count { get { return m_items.Count; } }
-        public PickListItem this[int index] { get { return m_items[index]; } }
     }
 
     public class PickList

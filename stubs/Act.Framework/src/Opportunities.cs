@@ -232,17 +232,11 @@ namespace Act.Framework.Opportunities
         public decimal Price { get; private set; }
     }
 
-    public class ProductList
+    public class ProductList : Act.Framework.CustomEntities.CustomEntityList<Product>
     {
-        private readonly List<Product> m_items;
-
-        internal ProductList(List<Product> items)
+        internal ProductList(List<Product> items) : base(items)
         {
-            m_items = items;
         }
-
-        public int Count { get { return m_items.Count; } }
-        public Product this[int index] { get { return m_items[index]; } }
     }
 
     public class OpportunityManager : MutableEntityManager
