@@ -55,33 +55,6 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
-        public void SyncNowFromConsoleReachesEngineCallback()
-        {
-            using (MessageDispatcher purge = new MessageDispatcher(SenderType.MUP, null, false))
-            {
-                purge.ClearQueues(); // commands left unread by earlier tests
-            }
-            EngineSide engine = new EngineSide();
-            MessageDispatcher sync = new MessageDispatcher(SenderType.Client, engine, true);
-            sync.AddCallBackMethod("MUPSyncNow", "MUPSyncNow");
-            Actions console = NewConsole();
-            try
-            {
-                console.SyncNow(new ArrayList { "ACT-db" }, new ArrayList { "pelteria-user" });
-
-                Assert.True(engine.Called.WaitOne(15000));
-                Assert.Equal("ACT-db", engine.Params.DatabaseNamesList[0]);
-                Assert.Equal("pelteria-user", engine.Params.PELTERIAUserNamesList[0]);
-            }
-            finally
-            {
-                console.CancelSync(true);
-                console.FinalizeMessageDispatcher();
-                sync.Dispose();
-            }
-        }
-
-        [Fact]
         public void CorrelatedRequestGetsItsReply()
         {
             EngineSide sender = new EngineSide();

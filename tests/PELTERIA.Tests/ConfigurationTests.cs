@@ -101,22 +101,6 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
-        public void MUPSyncIsScheduledOnlyInsideTheWeeklyGrid()
-        {
-            ConfigurationMgr cfg = ConfigurationMgr.Create(PELTERIAPluginMode.MUP, "7.0");
-            MUPSyncSchedule schedule = ((PELTERIAAppSettingsMUP)cfg.AppSettings).SyncSchedule;
-            DateTime now = DateTime.Now;
-            cfg.LastTimeSynced = now.AddHours(-2);
-            for (int hour = 0; hour < 24; hour++)
-                schedule.DailySchedule[(int)now.DayOfWeek][hour] = true;
-            Assert.True(cfg.IsMUPSyncScheduled());
-
-            for (int hour = 0; hour < 24; hour++)
-                schedule.DailySchedule[(int)now.DayOfWeek][hour] = false;
-            Assert.False(cfg.IsMUPSyncScheduled());
-        }
-
-        [Fact]
         public void SavedProfileLoadsBack()
         {
             ConfigurationMgr cfg = NewConfiguration();

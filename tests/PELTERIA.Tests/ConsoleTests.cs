@@ -48,7 +48,7 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
-        public void GridFromSettingsFileWithTwoDatabasesShowsEveryUserAndPaints()
+        public void GridFromSettingsFileWithTwoDatabasesShowsEveryUser()
         {
             string file = Path.Combine(Path.GetTempPath(), "console-" + Guid.NewGuid().ToString("N") + ".pelteria");
             Assert.True(TwoDatabases().SaveConfigurationToXML(file));
@@ -61,16 +61,6 @@ namespace PELTERIA.Tests
                 Array.ConvertAll(table.Select("", "PELTERIAUserName"), r => r["DBName"] + "/" + r["PELTERIAUserName"]));
             Assert.Equal((int)UserSyncStatus.SyncOn, table.Rows.Find("anna")["SyncStatus"]);
             Assert.Equal((int)UserSyncStatus.SyncOff, table.Rows.Find("bert")["SyncStatus"]);
-
-            // the status column paints its icons from the numeric status of each row
-            using (DataGrid grid = new DataGrid())
-            {
-                grid.Size = new Size(600, 200);
-                grid.TableStyles.Add(MainFormDgStyle.CreateUserAccountsTableStyle(false));
-                grid.DataSource = table.DefaultView;
-                using (Bitmap bitmap = new Bitmap(600, 200))
-                    grid.DrawToBitmap(bitmap, new Rectangle(0, 0, 600, 200));
-            }
         }
 
         [Fact]

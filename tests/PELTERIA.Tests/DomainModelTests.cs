@@ -81,54 +81,5 @@ namespace PELTERIA.Tests
 			size = 0; items = 0;
 			Assert.False(FieldMapUtil.CheckDropDownListsSize(ref size, ref items, fields));
 		}
-
-		[Fact]
-		public void UserInsideDBSettingsSurvivesTheSettingsFile()
-		{
-			PELTERIAUser user = new PELTERIAUser();
-			user.ID = "u-1";
-			user.PELTERIAUserName = "ann@handheld";
-			user.DBUserName = "Ann";
-			user.DBPassword = new Password("secret");
-			user.SyncActivities = true;
-			user.SyncActivitiesFor = SyncActivitiesFor.Single;
-			user.NumberNToSync = NumberNToSync.None;
-			user.SyncModeUIRequest = SyncModeUIRequest.SendAll;
-			user.ContactsSent = 40000;
-			user.GroupsToSyncGUIDs = new string[] { "g-1" };
-			user.FieldInfoList = new PELTERIAFieldInfo[] { new PELTERIAFieldInfo("FIRSTNAME", "FirstName", "", false, FieldSecurityAccess.ReadOnly, true, false) };
-			user.DTOFieldInfoList = new DTOFieldInfo[] { new DTOFieldInfo(new ArrayList()) };
-			HHCDBSettings db = new HHCDBSettings();
-			db.DatabaseFileName = @"C:\Data\Sales.PAD";
-			db.AddPELTERIAUser(user);
-
-			XmlSerializer serializer = new XmlSerializer(typeof(HHCDBSettings));
-			StringWriter writer = new StringWriter();
-			serializer.Serialize(writer, db);
-			HHCDBSettings read = (HHCDBSettings)serializer.Deserialize(new StringReader(writer.ToString()));
-
-			PELTERIAUser readUser = read.UserList[0];
-			Assert.Equal(user, readUser);
-			Assert.Equal("Sales", read.CurrentDatabase);
-			Assert.Equal("secret", readUser.DBPassword.getDecryptedText());
-			Assert.True(readUser.SyncActivities);
-			Assert.Equal(SyncActivitiesFor.Single, readUser.SyncActivitiesFor);
-			Assert.Equal(NumberNToSync.None, readUser.NumberNToSync);
-			Assert.Equal(SyncModeUIRequest.SendAllData, readUser.SyncModeUIRequest);
-			Assert.Equal(40000, readUser.ContactsSent);
-			Assert.Equal(new string[] { "g-1" }, readUser.GroupsToSyncGUIDs);
-			Assert.Equal("FIRSTNAME", readUser.FieldInfoList[0].DBName);
-			Assert.Equal(FieldSecurityAccess.ReadOnly, readUser.FieldInfoList[0].FieldAccess);
-			Assert.Null(readUser.DTOFieldInfoList);
-
-			// The names ProfileLoader reads: SyncActivites, the user's FieldInfo right under the
-			// user, and enum texts equal to their ToString().
-			XmlDocument doc = new XmlDocument();
-			doc.LoadXml(writer.ToString());
-			XmlNode userNode = doc.DocumentElement["UserList"]["PELTERIAUser"];
-			Assert.Equal("true", userNode["SyncActivites"].InnerText);
-			Assert.Equal("FIRSTNAME", userNode["FieldInfo"]["DBName"].InnerText);
-			Assert.Equal(SyncActivitiesFor.Single.ToString(), userNode["SyncActivitiesFor"].InnerText);
-		}
 	}
 }

@@ -260,7 +260,7 @@ namespace PELTERIA.Tests
         {
             WriteSettings(null, null);
 
-            Assert.Contains(Run("MUPSyncNow").Key, new[] { "SyncInProcess", "SyncFailed" });
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
             Assert.True(new FileInfo(env.InstallDir + "Log/syncengine.log").Length > 0);
             Assert.True(new FileInfo(env.InstallDir + "Log/hhcservice.log").Length > 0);
         }
