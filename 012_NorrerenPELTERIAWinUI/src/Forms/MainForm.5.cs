@@ -278,7 +278,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     HHCDBSettings dbSetting = WizardHelper.RunUserWizard(dtoUserWizardData, m_mainController);
                     if (dbSetting == null)
                     {
-                        this.Close();
+                        this.BeginInvoke(new MethodInvoker(this.Close));
                         return;
                     }
                     if (!dbSettings.Contains(dbSetting))
