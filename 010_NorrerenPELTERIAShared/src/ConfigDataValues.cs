@@ -87,6 +87,9 @@ namespace Norreren.PELTERIA.Shared
         /// <summary>Options appended to the sync log's connection string ("" when not set).</summary>
         private static string m_fbConnectionOptions = null;
 
+        /// <summary>Scheme and host that replace those of the fixed server addresses ("" when not set).</summary>
+        private static string m_fixedServersHost = null;
+
         // Properties
 
         /// <summary>Property that returns the maximum file size as int.</summary>
@@ -346,6 +349,16 @@ namespace Norreren.PELTERIA.Shared
             }
         }
 
+        /// <summary>Returns the fixed server address on the host of the fixedServersHost setting, or unchanged when that is not set.</summary>
+        public static string FixedServerUrl(string url)
+        {
+            if (m_fixedServersHost == null)
+            {
+                LoadConfigDataValues();
+            }
+            return (m_fixedServersHost == "") ? url : m_fixedServersHost + new Uri(url).AbsolutePath;
+        }
+
         /// <summary>
         /// Reads the values from the config file ConfigurationManager.dll.config and stores them into static fields.
         /// <exception cref="Exceptions.ConfigDataValueNotFoundException">The Exception to throw.</exception>
@@ -376,6 +389,7 @@ namespace Norreren.PELTERIA.Shared
             m_maxFbPoolConnectionsNo = GetIntConfigValue(cfgReader, "maxFbPoolConnectionsNo");
             m_maxFbConnectionTimeout = GetIntConfigValue(cfgReader, "maxFbConnectionTimeout");
             m_fbConnectionOptions = (cfgReader["fbConnectionOptions"] != null) ? cfgReader["fbConnectionOptions"] : "";
+            m_fixedServersHost = (cfgReader["fixedServersHost"] != null) ? cfgReader["fixedServersHost"] : "";
         }
 
         /// <summary>

@@ -637,7 +637,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     cmbSelectServer.DataSource = ResourceUtils.createSyncServersList();
                     cmbSelectServer.DisplayMember = "Data";
                     cmbSelectServer.ValueMember = "EnumValue";
-                    tbOtherServerUrl.Text = "https://sync.default-server.example/PELTERIA2005/";
+                    tbOtherServerUrl.Text = ConfigDataValues.FixedServerUrl("https://sync.default-server.example/PELTERIA2005/");
                     EnableServerControls(false,false);
 
                 }

@@ -318,7 +318,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     PELTERIAHttpManager httpManager = new PELTERIAHttpManager();
                     
                     // first check the primary server
-                    response = httpManager.AccountStatusRequest("https://server-one.example/PELTERIA2005/", tbPELTERIAUserName.Text, tbPELTERIAPassword.Text);
+                    response = httpManager.AccountStatusRequest(ConfigDataValues.FixedServerUrl("https://server-one.example/PELTERIA2005/"), tbPELTERIAUserName.Text, tbPELTERIAPassword.Text);
                     // A null response counts the same as "not on this server".
                     if (response == null || (response != null && !response.IsAccountExistOnServer))
                     {
@@ -327,7 +327,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     }
 
                     // now check the german pelteria server
-                    response = httpManager.AccountStatusRequest("https://server-two.example/PELTERIA2007/", tbPELTERIAUserName.Text, tbPELTERIAPassword.Text);
+                    response = httpManager.AccountStatusRequest(ConfigDataValues.FixedServerUrl("https://server-two.example/PELTERIA2007/"), tbPELTERIAUserName.Text, tbPELTERIAPassword.Text);
                     MainController mainController = ((UserWizardController)this.Controller).GetMainController();
                     PELTERIAAppSettingsMUP m_config = (PELTERIAAppSettingsMUP)mainController.ConfigurationManager.AppSettings;
                     
@@ -356,11 +356,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
                         // where it was found, or at the primary server when it is on neither.
                         if (m_isUserExistInGermanServer)
                         {
-                            m_config.PELTERIAServer = "https://server-two.example/PELTERIA2007/";
+                            m_config.PELTERIAServer = ConfigDataValues.FixedServerUrl("https://server-two.example/PELTERIA2007/");
                         }
                         else
                         {
-                            m_config.PELTERIAServer = "https://server-one.example/PELTERIA2005/";
+                            m_config.PELTERIAServer = ConfigDataValues.FixedServerUrl("https://server-one.example/PELTERIA2005/");
                         }
 
                     }

@@ -483,12 +483,12 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				if (selectedIndex == 0)
 				{
 					this.EnableServerControls(false, true);
-					return "https://sync.hostone.example/PELTERIA2005/";
+					return ConfigDataValues.FixedServerUrl("https://sync.hostone.example/PELTERIA2005/");
 				}
 				else if (selectedIndex == 1)
 				{
 					this.EnableServerControls(false, true);
-					return "https://pelteria.hosttwo.example/PELTERIA2007/";
+					return ConfigDataValues.FixedServerUrl("https://pelteria.hosttwo.example/PELTERIA2007/");
 				}
 				this.EnableServerControls(true, true);
 				return this.tbOtherServerUrl.Text;
@@ -498,12 +498,12 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				if (selectedIndex == 0)
 				{
 					this.EnableServerControls(false, true);
-					return "http://sync.hostone.example/PELTERIA2005/";
+					return ConfigDataValues.FixedServerUrl("http://sync.hostone.example/PELTERIA2005/");
 				}
 				else if (selectedIndex == 1)
 				{
 					this.EnableServerControls(false, true);
-					return "http://pelteria.hosttwo.example/PELTERIA2007/";
+					return ConfigDataValues.FixedServerUrl("http://pelteria.hosttwo.example/PELTERIA2007/");
 				}
 				this.EnableServerControls(true, true);
 				return this.tbOtherServerUrl.Text;
