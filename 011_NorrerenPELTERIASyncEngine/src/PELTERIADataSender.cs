@@ -481,15 +481,22 @@ namespace Norreren.PELTERIA.SyncEngine
                         SendMessageToUI("SyncNow", ProcessingType.END, null);
                     }
 
-                    // SyncWithMWServ only records the mode for the summary; it sends no separate
-                    // END notification.
+                    // SyncWithMWServ and an erase only record the mode for the summary; they send
+                    // no separate END notification.
                     if (userXmlD.ExecuteSyncMode == SyncMode.SyncWithMWServ.ToString())
                     {
                         syncMode = SyncMode.SyncWithMWServ;
                     }
 
-                    // Summaries and errors reach the UI only in standalone plugin mode.
-                    if (SyncManager.PluginMode == PELTERIAPluginMode.Standalone)
+                    if (userXmlD.ExecuteSyncMode == SyncMode.EraseData.ToString())
+                    {
+                        syncMode = SyncMode.EraseData;
+                    }
+
+                    // Summaries reach the UI in standalone plugin mode, and in MUP mode once the
+                    // user's data went out; errors only in standalone mode.
+                    if (SyncManager.PluginMode == PELTERIAPluginMode.Standalone
+                        || SyncManager.PluginMode == PELTERIAPluginMode.MUP && user != null)
                     {
                         if (user != null)
                         {
@@ -512,6 +519,12 @@ namespace Norreren.PELTERIA.SyncEngine
                         syncSummary.LastTimeSync = DateTime.Now;
                         syncSummary.DatabaseName = userXmlD.DatabaseName;
                         syncSummary.SyncMode = syncMode;
+
+                        // The MUP console lists the data sent; an erase listed its own.
+                        if (SyncManager.PluginMode == PELTERIAPluginMode.MUP && syncMode != SyncMode.EraseData)
+                        {
+                            SendMessageToUI("SyncStatusInfo", ProcessingType.DataIsSent, syncSummary);
+                        }
 
                         // The same summary is published twice, first as END and then as END2.
                         SendMessageToUI("SyncStatusInfo", ProcessingType.END, syncSummary);

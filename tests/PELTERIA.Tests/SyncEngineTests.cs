@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -10,11 +11,13 @@ using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
 using Norreren.PELTERIA.CommunicationManager;
+using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.SyncEngine;
+using Norreren.PELTERIA.WinUI.Forms;
 using Xunit;
 
 namespace PELTERIA.Tests
@@ -98,6 +101,11 @@ namespace PELTERIA.Tests
         public UIMessage Seen(string action)
         {
             lock (seen) return seen.Find(pair => pair.Key == action).Value;
+        }
+
+        public List<UIMessage> SeenAll(string action)
+        {
+            lock (seen) return seen.FindAll(pair => pair.Key == action).ConvertAll(pair => pair.Value);
         }
 
         /// <summary>Waits for the first notification with one of the given actions other than a heartbeat.</summary>
@@ -278,6 +286,38 @@ namespace PELTERIA.Tests
             Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "config.xml")));
             Assert.Equal(new object[] { 3, 0, 1, 3L }, UserRow());
             Assert.True(SavedUser().IsConfigSent);
+        }
+
+        [Fact]
+        public void SendAllData_TheOpenConsolesRowOfTheUserShowsTheNewLastSyncedAndCounts()
+        {
+            WriteSettings(null, null);
+            MainController controller = new MainController();
+            MainForm form = new MainForm(controller);
+            controller.Dispose(); // the notifications go to the console side of the fixture, not to the window's own listener
+            try
+            {
+                Invoke(form, "InitializeUserAccountsDatagrid");
+                DateTime start = DateTime.Now.AddSeconds(-1);
+
+                Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+                // as the console's Actions hands the engine's notifications to the main window
+                foreach (UIMessage message in env.Console.SeenAll("SyncStatusInfo"))
+                    Invoke(form, "UpdateSyncStatusInvoked", message);
+
+                DataRow row = ((DataTable)form.GetType().GetField("m_userAccountsTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Rows.Find(name);
+                Assert.True(DateTime.Parse((string)row["LastTimeSynced"]) >= start);
+                Assert.Equal(new object[] { "3/0", "1/0", "1/0" }, new[] { row["ContactsNo"], row["ActivitiesNo"], row["NHNo"] });
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        private static void Invoke(object o, string name, params object[] args)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
         }
 
         [Fact]
