@@ -86,9 +86,14 @@ namespace PELTERIA.Tests
             lock (seen) { seen.Add(new KeyValuePair<string, UIMessage>(action, (UIMessage)body)); Monitor.PulseAll(seen); }
         }
 
-        public void Send(string action, object body)
+        public void Clear()
         {
             lock (seen) seen.Clear();
+        }
+
+        public void Send(string action, object body)
+        {
+            Clear();
             IPCMessage message = new IPCMessage();
             message.Action = action;
             message.Body = body;
@@ -440,6 +445,23 @@ namespace PELTERIA.Tests
             Assert.Equal(1, summary.NoteHistoryCount);
             Assert.False(Directory.Exists(Path.Combine(env.ServerDir, name)));
             Assert.Null(UserRow());
+        }
+
+        [Fact]
+        public void ReviewData_FromTheConsole_ReadsTheConfigurationTheConsoleSavedForIt_WithNoBackupFile()
+        {
+            WriteSettings(null, null);
+            MainController controller = new MainController();
+            controller.InitializeActionManager(null, null);
+            File.Delete(env.InstallDir + "review.pelteria");
+            File.Delete(env.InstallDir + "settings.pelteria.bkp");
+            env.Console.Clear();
+
+            controller.ReviewData(new ArrayList { name }, new ArrayList { name }, null);
+            controller.Dispose(); // the engine's answer goes to the console side of the fixture
+
+            Assert.Equal(ProcessingType.ReviewCompleted, env.Console.WaitFor("ReviewInProcess", "ReviewFailed").Value.Notification);
+            Assert.Equal(3, env.Console.Seen("ReviewData").SyncSummary.ContactCount);
         }
 
         [Fact]

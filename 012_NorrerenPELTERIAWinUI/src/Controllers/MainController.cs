@@ -370,8 +370,12 @@ namespace Norreren.PELTERIA.Controllers
 			m_actions.SyncNow(dbNames, pelteriaUserNames);
 		}
 
+		/// <summary>
+		/// The engine reviews from review.pelteria, so the configuration is written there first.
+		/// </summary>
 		public void ReviewData(ArrayList dbNames, ArrayList pelteriaUserNames, DelegateUpdateReviewFinished delUpdateReviewFinished)
 		{
+			m_configurationManager.SaveConfigurationFromUI(true);
 			m_actions.ReviewData(dbNames, pelteriaUserNames, delUpdateReviewFinished);
 		}
 
