@@ -93,7 +93,14 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				ShowCounts(uiMessage.SyncSummary);
 			}
 			else
+			{
+				// A failed review has no counts: its whole error summary takes their place, and the
+				// window grows when the summary needs more room.
+				lvCounts.Visible = false;
 				lblStatus.Text = WinUIUtils.getResourceString("review.failed") + " " + uiMessage.FormattedErrorDescription;
+				lblStatus.Height = lblStatus.GetPreferredSize(new Size(lblStatus.Width, 0)).Height;
+				Height += Math.Max(0, lblStatus.Bottom - lvCounts.Bottom);
+			}
 		}
 
 		private void ShowCounts(SyncSummary summary)
