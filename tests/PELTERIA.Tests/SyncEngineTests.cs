@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -10,11 +11,13 @@ using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
 using Norreren.PELTERIA.CommunicationManager;
+using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.SyncEngine;
+using Norreren.PELTERIA.WinUI.Forms;
 using Xunit;
 
 namespace PELTERIA.Tests
@@ -83,9 +86,14 @@ namespace PELTERIA.Tests
             lock (seen) { seen.Add(new KeyValuePair<string, UIMessage>(action, (UIMessage)body)); Monitor.PulseAll(seen); }
         }
 
-        public void Send(string action, object body)
+        public void Clear()
         {
             lock (seen) seen.Clear();
+        }
+
+        public void Send(string action, object body)
+        {
+            Clear();
             IPCMessage message = new IPCMessage();
             message.Action = action;
             message.Body = body;
@@ -98,6 +106,11 @@ namespace PELTERIA.Tests
         public UIMessage Seen(string action)
         {
             lock (seen) return seen.Find(pair => pair.Key == action).Value;
+        }
+
+        public List<UIMessage> SeenAll(string action)
+        {
+            lock (seen) return seen.FindAll(pair => pair.Key == action).ConvertAll(pair => pair.Value);
         }
 
         /// <summary>Waits for the first notification with one of the given actions other than a heartbeat.</summary>
@@ -281,6 +294,38 @@ namespace PELTERIA.Tests
         }
 
         [Fact]
+        public void SendAllData_TheOpenConsolesRowOfTheUserShowsTheNewLastSyncedAndCounts()
+        {
+            WriteSettings(null, null);
+            MainController controller = new MainController();
+            MainForm form = new MainForm(controller);
+            controller.Dispose(); // the notifications go to the console side of the fixture, not to the window's own listener
+            try
+            {
+                Invoke(form, "InitializeUserAccountsDatagrid");
+                DateTime start = DateTime.Now.AddSeconds(-1);
+
+                Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+                // as the console's Actions hands the engine's notifications to the main window
+                foreach (UIMessage message in env.Console.SeenAll("SyncStatusInfo"))
+                    Invoke(form, "UpdateSyncStatusInvoked", message);
+
+                DataRow row = ((DataTable)form.GetType().GetField("m_userAccountsTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Rows.Find(name);
+                Assert.True(DateTime.Parse((string)row["LastTimeSynced"]) >= start);
+                Assert.Equal(new object[] { "3/0", "1/0", "1/0" }, new[] { row["ContactsNo"], row["ActivitiesNo"], row["NHNo"] });
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        private static void Invoke(object o, string name, params object[] args)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+        }
+
+        [Fact]
         public void SendAllData_UploadsAnOpportunityWithItsProductAndASecondaryContact_AndLogsThem()
         {
             const string Opp = "77777777-7777-7777-7777-777777777777", Line = "88888888-8888-8888-8888-888888888888";
@@ -400,6 +445,23 @@ namespace PELTERIA.Tests
             Assert.Equal(1, summary.NoteHistoryCount);
             Assert.False(Directory.Exists(Path.Combine(env.ServerDir, name)));
             Assert.Null(UserRow());
+        }
+
+        [Fact]
+        public void ReviewData_FromTheConsole_ReadsTheConfigurationTheConsoleSavedForIt_WithNoBackupFile()
+        {
+            WriteSettings(null, null);
+            MainController controller = new MainController();
+            controller.InitializeActionManager(null, null);
+            File.Delete(env.InstallDir + "review.pelteria");
+            File.Delete(env.InstallDir + "settings.pelteria.bkp");
+            env.Console.Clear();
+
+            controller.ReviewData(new ArrayList { name }, new ArrayList { name }, null);
+            controller.Dispose(); // the engine's answer goes to the console side of the fixture
+
+            Assert.Equal(ProcessingType.ReviewCompleted, env.Console.WaitFor("ReviewInProcess", "ReviewFailed").Value.Notification);
+            Assert.Equal(3, env.Console.Seen("ReviewData").SyncSummary.ContactCount);
         }
 
         [Fact]
