@@ -42,6 +42,9 @@ namespace PELTERIAService
 
             // Blocks until every service in the array has stopped.
             System.ServiceProcess.ServiceBase.Run(ServicesToRun);
+            // The message queue client keeps threads that would hold the process open; ended once mono-service,
+            // after Main returns, has removed its lock file.
+            new System.Threading.Thread(() => { System.Threading.Thread.Sleep(1000); Environment.Exit(0); }) { IsBackground = true }.Start();
         }
 
         /// <summary>
