@@ -13,11 +13,18 @@ if ! rabbitmqctl status >/dev/null 2>&1; then
   (rabbitmq-server > /tmp/rabbitmq.log 2>&1 &)
   for i in $(seq 1 60); do rabbitmqctl status >/dev/null 2>&1 && break; sleep 2; done
 fi
-(mono "$inst/PELTERIAServer.exe" 8085 "$inst/PELTERIAServerData" > /tmp/pelteria-server.log 2>&1 &)
+# What already runs (the service, the stand-in on 8085, the Xvfb) is not started twice.
+if [ -f /tmp/pelteria-service.lock ] && kill -0 "$(cat /tmp/pelteria-service.lock)" 2>/dev/null; then
+  echo "PELTERIAService is already running (pid $(cat /tmp/pelteria-service.lock))"; exit 1
+fi
+(: < /dev/tcp/127.0.0.1/8085) 2>/dev/null ||
+  (mono "$inst/PELTERIAServer.exe" 8085 "$inst/PELTERIAServerData" > /tmp/pelteria-server.log 2>&1 &)
 # The engine turns note RTF into text with a WinForms control, which needs an X display.
 if [ -z "$DISPLAY" ]; then
-  (Xvfb :87 > /dev/null 2>&1 &)
+  [ -e /tmp/.X11-unix/X87 ] || (Xvfb :87 > /dev/null 2>&1 &)
   export DISPLAY=:87
 fi
 mono-service -l:/tmp/pelteria-service.lock -d:"$inst" PELTERIAService.exe
-echo "PELTERIAService started (pid $(sleep 1; cat /tmp/pelteria-service.lock)); logs in $inst/Log/"
+sleep 1
+kill -0 "$(cat /tmp/pelteria-service.lock 2>/dev/null)" 2>/dev/null || { echo "PELTERIAService did not start"; exit 1; }
+echo "PELTERIAService started (pid $(cat /tmp/pelteria-service.lock)); logs in $inst/Log/"
