@@ -9,6 +9,10 @@ cd "$(dirname "$0")/.."
 inst="$PWD/install/"
 export MONO_IOMAP=all
 [ -f "$inst/settings.pelteria" ] || sed "s#@INSTALL@#$inst#" example/settings.pelteria > "$inst/settings.pelteria"
+# The installed version, which setup writes: HKLM Software\Norreren\PELTERIA\Version (Mono's registry), when missing,
+# from the version the build stamps on PELTERIAService.exe.
+csharp -e 'var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Norreren\PELTERIA");
+  if (k.GetValue("Version") == null) k.SetValue("Version", System.Reflection.AssemblyName.GetAssemblyName("'"$inst"'PELTERIAService.exe").Version.ToString(3)); k.Close();'
 if ! rabbitmqctl status >/dev/null 2>&1; then
   (rabbitmq-server > /tmp/rabbitmq.log 2>&1 &)
   for i in $(seq 1 60); do rabbitmqctl status >/dev/null 2>&1 && break; sleep 2; done
