@@ -164,6 +164,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendConfigDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
             }
@@ -180,6 +181,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendConfigDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
             }
@@ -196,6 +198,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendConfigDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
                 httpConnectionError = syncError;
             }
             catch (PELTERIACommunicationException pelteriaEx)
@@ -354,6 +357,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 
@@ -378,6 +382,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 
@@ -399,6 +404,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "SendDataToMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 
@@ -599,6 +605,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "ReceiveDataFromMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 
@@ -619,6 +626,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "ReceiveDataFromMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 
@@ -637,6 +645,7 @@ namespace Norreren.PELTERIA.SyncEngine
                 syncError.ErrorMessage = ex.Message;
                 syncError.ClassName = "PELTERIADataSender";
                 syncError.MethodName = "ReceiveDataFromMWare";
+                syncError.DBUserName = userXmlD.UserName;
 
                 httpConnectionError = syncError;
 

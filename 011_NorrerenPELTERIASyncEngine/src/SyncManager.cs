@@ -1270,6 +1270,7 @@ namespace Norreren.PELTERIA.SyncEngine {
                 syncError.ClassName = "SyncManager";
                 syncError.MethodName = "StartDatabaseSync";
                 syncError.DatabaseName = pelteriaDBSettings.CurrentDatabase;
+                syncError.DBUserName = pelteriaUser.DBUserName;
 
                 syncStatusDescription = this.getResourceString("sync.status.description.failed") + thEx.Message;
                 status = this.getResourceString("sync.status.failed");
@@ -1343,6 +1344,7 @@ namespace Norreren.PELTERIA.SyncEngine {
                 syncError.ClassName = "SyncManager";
                 syncError.MethodName = "StartDatabaseSync";
                 syncError.DatabaseName = pelteriaDBSettings.CurrentDatabase;
+                syncError.DBUserName = pelteriaUser.DBUserName;
 
                 hhce.SyncError = syncError;
                 syncStatusDescription = this.getResourceString("sync.status.description.failed") + hhce.Message;
@@ -1370,6 +1372,7 @@ namespace Norreren.PELTERIA.SyncEngine {
                 syncError.ClassName = "SyncManager";
                 syncError.MethodName = "StartDatabaseSync";
                 syncError.DatabaseName = pelteriaDBSettings.CurrentDatabase;
+                syncError.DBUserName = pelteriaUser.DBUserName;
 
                 syncStatusDescription = this.getResourceString("sync.status.description.failed") + e.Message;
                 status = this.getResourceString("sync.status.failed");
@@ -3473,6 +3476,11 @@ namespace Norreren.PELTERIA.SyncEngine {
 						case SyncErrorCategory.AuthorizationFailedException:
 						case SyncErrorCategory.SubscriptionExpiredException:
 						case SyncErrorCategory.ForbiddenException:
+							err = string.Format(getResourceString("account.refused"),
+                                syncError.DBUserName,
+                                syncError.DatabaseName,
+                                syncError.ErrorMessage) + crlf;
+							break;
 						case SyncErrorCategory.SendDataToMWareError:
 						case SyncErrorCategory.SendConfigDataToMWareError:
 						case SyncErrorCategory.MwareCannotBeContacted:
