@@ -47,6 +47,21 @@ namespace PELTERIA.Tests
             Console.Dispatcher = dispatcher;
         }
 
+        /// <summary>
+        /// Sets a user's account on the server stand-in the way its data folder keeps it (read on every
+        /// request): <serverDir>/<user>/account.xml, a new user's record with the given field/value pairs,
+        /// e.g. "Password", "secret", "AccountTypeName", "Professional", "SecurityPurchased", "true".
+        /// </summary>
+        public static void SetAccount(string serverDir, string user, params string[] fieldsAndValues)
+        {
+            XmlDocument account = new XmlDocument();
+            account.LoadXml("<Account><Password/><AccountTypeName>Free</AccountTypeName><SecurityPurchased>false</SecurityPurchased>"
+                + "<PELTERIAPlusType>none</PELTERIAPlusType><Expired>false</Expired><IsMobileDisabled>false</IsMobileDisabled></Account>");
+            for (int i = 0; i < fieldsAndValues.Length; i += 2) account.DocumentElement[fieldsAndValues[i]].InnerText = fieldsAndValues[i + 1];
+            Directory.CreateDirectory(Path.Combine(serverDir, user));
+            account.Save(Path.Combine(serverDir, user, "account.xml"));
+        }
+
         public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -405,7 +420,7 @@ namespace PELTERIA.Tests
         [Fact]
         public void Sync_RefusedByTheServersAccountAnswer_EndsInTheErrorNotification()
         {
-            new WebClient().UploadString("http://127.0.0.1:" + env.Port + "/SetAccount?user=" + name + "&Password=secret&Expired=true", "");
+            SyncEngineFixture.SetAccount(env.ServerDir, name, "Password", "secret", "Expired", "true");
             WriteSettings(null, null);
 
             KeyValuePair<string, UIMessage> done = Run("MUPSendAllData");

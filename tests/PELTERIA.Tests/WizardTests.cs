@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -50,7 +49,7 @@ namespace PELTERIA.Tests
             server.StandardOutput.ReadLine();
             foreach (string user in new[] { "betty", "dan" })
             {
-                new WebClient().UploadString("http://127.0.0.1:" + port + "/SetAccount?user=" + user + "&Password=pw&AccountTypeName=Professional", "");
+                SyncEngineFixture.SetAccount(serverDir, user, "Password", "pw", "AccountTypeName", "Professional");
             }
 
             // the console as it runs with one database (Sales, user chris) already set up

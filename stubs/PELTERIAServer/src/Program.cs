@@ -47,7 +47,9 @@ namespace PELTERIAServer
                 catch (Exception ex)
                 {
                     Console.Error.WriteLine(ex);
-                    Reply(context, 500, ex.Message);
+                    // A reply that fails too (the listener may have answered and closed it already, e.g. 411
+                    // for a POST without a length) must not end the stand-in.
+                    try { Reply(context, 500, ex.Message); } catch (Exception) { }
                 }
             }
         }
@@ -63,23 +65,6 @@ namespace PELTERIAServer
                 body = reader.ReadToEnd();
             }
             Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + action + " " + body.Length + " bytes");
-
-            if (action == "SetAccount")
-            {
-                // A test's own call sets the account record (tier, purchase, expiry, mobile access).
-                string user = request.QueryString["user"];
-                XmlDocument account = LoadAccount(user, null);
-                foreach (string key in request.QueryString.AllKeys)
-                {
-                    if (key != "user")
-                    {
-                        SetField(account, key, request.QueryString[key]);
-                    }
-                }
-                account.Save(Path.Combine(UserDir(user), "account.xml"));
-                Reply(context, 200, "OK");
-                return;
-            }
 
             string userName, password;
             if (!ReadCredentials(request, out userName, out password))
