@@ -84,6 +84,19 @@ namespace SteepValley.Windows.Forms.ThemedControls
 				Expanded(this, EventArgs.Empty);
 		}
 
+		public override Rectangle DisplayRectangle
+		{
+			get
+			{
+				// While collapsed, the hidden controls keep the expanded layout: Mono measures and
+				// moves anchored controls against this rectangle, visible or not.
+				Rectangle rect = base.DisplayRectangle;
+				if (!m_isExpanded)
+					rect.Height += m_expandedHeight - Height;
+				return rect;
+			}
+		}
+
 		protected override void OnControlAdded(ControlEventArgs e)
 		{
 			base.OnControlAdded(e);
