@@ -49,15 +49,15 @@ namespace Norreren.PELTERIA.Shared.Resources
         /// <summary>NumberHToSync choices.</summary>
         public static ArrayList createNoHToSyncList()
         {
-            return CreateList(new string[] { "list.numberhtosync.2", "list.numberhtosync.5", "list.numberhtosync.10", "list.numberhtosync.25", "list.numberhtosync.50", "list.numberhtosync.100", "list.numberhtosync.500", "list.numberhtosync.1000", "list.numberhtosync.all" },
-                new int[] { (int)NumberHToSync._2, (int)NumberHToSync._5, (int)NumberHToSync._10, (int)NumberHToSync._25, (int)NumberHToSync._50, (int)NumberHToSync._100, (int)NumberHToSync._500, (int)NumberHToSync._1000, (int)NumberHToSync._ALL });
+            return CreateList(new string[] { "list.numberhtosync.none", "list.numberhtosync.2", "list.numberhtosync.5", "list.numberhtosync.10", "list.numberhtosync.25", "list.numberhtosync.50", "list.numberhtosync.100", "list.numberhtosync.500", "list.numberhtosync.1000", "list.numberhtosync.all" },
+                new int[] { (int)NumberHToSync.None, (int)NumberHToSync._2, (int)NumberHToSync._5, (int)NumberHToSync._10, (int)NumberHToSync._25, (int)NumberHToSync._50, (int)NumberHToSync._100, (int)NumberHToSync._500, (int)NumberHToSync._1000, (int)NumberHToSync._ALL });
         }
 
         /// <summary>NumberNToSync choices.</summary>
         public static ArrayList createNoNToSyncList()
         {
-            return CreateList(new string[] { "list.numberntosync.2", "list.numberntosync.5", "list.numberntosync.10", "list.numberntosync.25", "list.numberntosync.50", "list.numberntosync.100", "list.numberntosync.500", "list.numberntosync.1000", "list.numberntosync.allrecords" },
-                new int[] { (int)NumberNToSync._2, (int)NumberNToSync._5, (int)NumberNToSync._10, (int)NumberNToSync._25, (int)NumberNToSync._50, (int)NumberNToSync._100, (int)NumberNToSync._500, (int)NumberNToSync._1000, (int)NumberNToSync.AllRecords });
+            return CreateList(new string[] { "list.numberntosync.none", "list.numberntosync.2", "list.numberntosync.5", "list.numberntosync.10", "list.numberntosync.25", "list.numberntosync.50", "list.numberntosync.100", "list.numberntosync.500", "list.numberntosync.1000", "list.numberntosync.allrecords" },
+                new int[] { (int)NumberNToSync.None, (int)NumberNToSync._2, (int)NumberNToSync._5, (int)NumberNToSync._10, (int)NumberNToSync._25, (int)NumberNToSync._50, (int)NumberNToSync._100, (int)NumberNToSync._500, (int)NumberNToSync._1000, (int)NumberNToSync.AllRecords });
         }
 
         /// <summary>SMTPAuthenticationMode choices, in enum order (the form selects by index).</summary>
