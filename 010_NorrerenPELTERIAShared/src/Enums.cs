@@ -232,14 +232,19 @@ namespace Norreren.PELTERIA.Shared
         Average
     }
 
-    /// <summary>Whose activities are synced (ResourceUtils.createScheduledForList).</summary>
+    /// <summary>
+    /// Whose activities are synced (ResourceUtils.createScheduledForList). "All users involved" (All)
+    /// is the gateway's UserAndRecipient: organizer, user attendees and the scheduling contact;
+    /// "Organizer only" (Single) is its Organizer query and CorporateUser organizer test.
+    /// </summary>
     public enum SyncActivitiesFor
     {
         [XmlEnum("All")]
-        CorporateUser,
-        UserAndRecipient = CorporateUser,
-        All = CorporateUser,
+        UserAndRecipient,
+        All = UserAndRecipient,
+        [XmlEnum("Single")]
         Single,
+        CorporateUser = Single,
         Organizer = Single
     }
 
