@@ -205,6 +205,11 @@ namespace Norreren.PELTERIA.SyncEngine
                     filter.OpportunityUserInfoList[userInfo.UserID] = userInfo.UserName;
                 }
             }
+            // the user's own record is always one of the opportunity users, as the gateway's
+            // activity users hold it (CreateUserGuidsCollection)
+            string myRecordName = "";
+            string myRecordID = dbGateway.GetCurrentUserIDAndName(ref myRecordName);
+            filter.OpportunityUserInfoList[myRecordID] = myRecordName;
             filter.MaxContactsToSyncNo = ConfigDataValues.MaxContactsToSyncNo;
             filter.SyncActivities = syncFilter.SyncActivities;
             filter.AlwaysSyncContactsCreatedByPELTERIA = syncFilter.AlwaysSyncContactsCreatedByPELTERIA;
