@@ -328,6 +328,68 @@ namespace PELTERIA.Tests
             }
         }
 
+        /// <summary>The test's own change of the stand-in's account record of this user.</summary>
+        private void SetAccount(string fields)
+        {
+            new WebClient().UploadString("http://127.0.0.1:" + env.Port + "/SetAccount?user=" + name + "&Password=secret&" + fields, "");
+        }
+
+        [Fact]
+        public void SendAllData_WithOrganizerOnlyAndNoHistories_FromTheConsolesLists_SendsTheUsersActivityAndNoHistory()
+        {
+            File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
+                "<HistoryType><F n=\"ID\" t=\"i\">101</F><F n=\"Name\">Call Completed</F><F n=\"ActivityTypeID\" t=\"i\">1</F></HistoryType>"
+                + "<History><F n=\"ID\" t=\"g\">77777777-7777-7777-7777-777777777777</F><F n=\"HistoryTypeId\" t=\"i\">101</F><F n=\"Regarding\">Called Ann</F>"
+                + "<F n=\"StartTime\" t=\"d\">" + D(DateTime.Now.AddDays(-3)) + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></History></ActDatabase>"));
+            WriteSettings(null, user =>
+            {
+                // as the user wizard stores its combo choices: "Organizer only", and the first history count
+                foreach (EnumeratedDataSource item in Norreren.PELTERIA.Shared.Resources.ResourceUtils.createScheduledForList())
+                    if (item.Data == "Organizer only") user.SyncActivitiesFor = (SyncActivitiesFor)item.EnumValue;
+                user.NumberHToSync = (NumberHToSync)((EnumeratedDataSource)Norreren.PELTERIA.Shared.Resources.ResourceUtils.createNoHToSyncList()[0]).EnumValue;
+                user.NHTypesToSync = new[] { user.NHTypesToSync[0], new PELTERIANoteHistoryType() };
+                user.NHTypesToSync[1].NHistoryTypeName = "Call Completed";
+                user.NHTypesToSync[1].NHistoryTypeId = 101;
+            });
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+
+            XmlElement ann = (XmlElement)Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']");
+            Assert.Equal("Call Ann", ann.SelectSingleNode("Activity/Regarding").InnerText);
+            XmlNodeList notesHistories = ann.SelectNodes("NotesHistory/Regarding");
+            Assert.Equal(1, notesHistories.Count);
+            Assert.Equal("Met Ann", notesHistories[0].InnerText);
+        }
+
+        [Fact]
+        public void SendAllData_ForAnAccountWithTheSecurityPurchase_SendsTheUsersOwnOpenOpportunity()
+        {
+            const string Opp = "77777777-7777-7777-7777-777777777777", Stage = "99999999-9999-9999-9999-999999999999";
+            string old = D(DateTime.Now.AddDays(-3));
+            File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
+                "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process><Stage><F n=\"ID\" t=\"g\">" + Stage
+                + "</F><F n=\"ProcessId\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Lead</F></Stage><Opportunity><F n=\"ID\" t=\"g\">" + Opp
+                + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
+                + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
+                + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity></ActDatabase>"));
+            SetAccount("SecurityPurchased=true");
+            WriteSettings(null, user =>
+            {
+                // as the console's wizard leaves a user whose Advanced (opportunity users) button is disabled
+                user.SecurityPurchased = user.SyncOpportunities = true;
+                user.ProcessesToSync = new[] { new PELTERIAProcess() };
+                user.ProcessesToSync[0].ProcessName = "Sales";
+                user.StatusesToSync = new[] { "Open" };
+                user.OpportunityFieldInfoList = PELTERIAAppSettings.getOpportunityInitFieldList(false, null, user.AccountTypeName);
+            });
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSendAllData").Value.Notification);
+
+            XmlElement ann = (XmlElement)Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']");
+            Assert.Equal("Deal", ann.SelectSingleNode("Opportunity[@ID='" + Opp + "']/Name").InnerText);
+            Assert.True(SavedUser().SecurityPurchased);
+        }
+
         [Fact]
         public void SyncNow_SendsOnlyTheChangedContact_AndAppliesTheHandheldChange()
         {
