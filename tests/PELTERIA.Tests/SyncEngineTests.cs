@@ -388,12 +388,6 @@ namespace PELTERIA.Tests
             }
         }
 
-        /// <summary>The test's own change of the stand-in's account record of this user.</summary>
-        private void SetAccount(string fields)
-        {
-            new WebClient().UploadString("http://127.0.0.1:" + env.Port + "/SetAccount?user=" + name + "&Password=secret&" + fields, "");
-        }
-
         [Fact]
         public void SendAllData_WithOrganizerOnlyAndNoHistories_FromTheConsolesLists_SendsTheUsersActivityAndNoHistory()
         {
@@ -432,7 +426,7 @@ namespace PELTERIA.Tests
                 + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
                 + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
                 + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity></ActDatabase>"));
-            SetAccount("SecurityPurchased=true");
+            SyncEngineFixture.SetAccount(env.ServerDir, name, "Password", "secret", "SecurityPurchased", "true");
             WriteSettings(null, user =>
             {
                 // as the console's wizard leaves a user whose Advanced (opportunity users) button is disabled
