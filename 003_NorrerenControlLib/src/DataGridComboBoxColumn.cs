@@ -95,9 +95,16 @@ namespace Norreren.ControlLib
 				m_isChangeConfirmed = true;
 			}
 			SetColumnValueAtRow(m_source, m_rowNum, m_comboBox.SelectedItem);
-			// the picked name is the database field the row maps to
-			if (m_source.List[m_rowNum] is DTOFieldInfo)
-				((DTOFieldInfo)m_source.List[m_rowNum]).DBName = Convert.ToString(m_comboBox.SelectedItem);
+			// the picked name is the database field the row maps to, with that field's structure
+			DTOFieldInfo row = m_source.List[m_rowNum] as DTOFieldInfo;
+			if (row != null)
+			{
+				PELTERIAFieldStruct fs = m_dto.FieldStructTable == null ? null : m_dto.FieldStructTable[m_comboBox.SelectedItem] as PELTERIAFieldStruct;
+				row.DBName = Convert.ToString(m_comboBox.SelectedItem);
+				row.SetFieldStruct(fs);
+				row.SampleData = fs != null ? fs.SampleData : "";
+				row.DropDownListName = fs != null && fs.DropDown != null ? fs.DropDown.Name : "";
+			}
 			TextBox.Text = Convert.ToString(m_comboBox.SelectedItem);
 			OnDataChanged();
 		}

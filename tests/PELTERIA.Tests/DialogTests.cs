@@ -75,8 +75,10 @@ namespace PELTERIA.Tests
             HHCDBSettings db;
             PELTERIAUser chris;
             MainController controller = Console(out db, out chris);
+            // a configured user has its saved field map; the main window has MainController build
+            // the dialog's rows from it
+            chris.FieldInfoList = FieldMapUtil.CloneFieldInfoList(PELTERIAAppSettings.getInitFieldList(false, null, chris.AccountTypeName));
             controller.CreateFieldInfoListDataForUser(db, "Chris", "chris", controller.GetDBCache(db.CurrentDatabase), false, chris.AccountTypeName);
-            chris.DTOFieldInfoList = controller.GetDBCache(db.CurrentDatabase).DTOFieldInfoList;
             DTOFieldInfo[] mapped;
             using (FieldMappingForm form = new FieldMappingForm(controller.GetDBCache(db.CurrentDatabase), chris))
             {
@@ -99,6 +101,9 @@ namespace PELTERIA.Tests
                 (PELTERIAAppSettingsMUP)controller.ConfigurationManager.AppSettings);
             DatabaseManager.GetInstance().DBGateway.LogOff();
 
+            Assert.Equal("FIRSTNAME", Array.Find(sent.FieldInfoList, f => f.HHName == "FirstName").DBName);
+            Assert.Equal("LASTNAME", Array.Find(sent.FieldInfoList, f => f.HHName == "LastName").DBName);
+            Assert.Equal("COMPANYNAME", Array.Find(sent.FieldInfoList, f => f.HHName == "Company").DBName);
             Assert.Equal("MOBILE_PHONE", Array.Find(sent.FieldInfoList, f => f.HHName == "Title").DBName);
             Assert.Equal(ConfigUpdateType.SendConfigWithFieldInfoAndClearFieldLog, sent.UpdateType);
             controller.Dispose();

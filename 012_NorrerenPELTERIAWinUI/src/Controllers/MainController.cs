@@ -226,19 +226,21 @@ namespace Norreren.PELTERIA.Controllers
 				ArrayList customFields = gateway.GetContactCustomFields();
 				ArrayList opportunityCustomFields = gateway.GetOpportunityCustomFields();
 				dbCache.FieldInfoList = PELTERIAAppSettings.getInitFieldList(true, customFields, accountTypeName);
-				dbCache.FieldStructTable = PELTERIAAppSettings.getMapOptions(true, customFields, accountTypeName);
+				Hashtable mapOptions = PELTERIAAppSettings.getMapOptions(true, customFields, accountTypeName);
+				dbCache.FieldStructTable = CreateFieldStructTable(gateway, mapOptions, false);
 				dbCache.OpportunityFieldInfoList = PELTERIAAppSettings.getOpportunityInitFieldList(true, opportunityCustomFields, accountTypeName);
-				dbCache.OpportunityFieldStructTable = PELTERIAAppSettings.getOpportunityMapOptions(true, opportunityCustomFields, accountTypeName);
-				dbCache.DTOFieldInfoList = CreateDTOFieldInfoList(dbCache.FieldInfoList, dbCache.FieldStructTable);
-				dbCache.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+				Hashtable opportunityMapOptions = PELTERIAAppSettings.getOpportunityMapOptions(true, opportunityCustomFields, accountTypeName);
+				dbCache.OpportunityFieldStructTable = CreateFieldStructTable(gateway, opportunityMapOptions, true);
+				dbCache.DTOFieldInfoList = CreateDTOFieldInfoList(dbCache.FieldInfoList, mapOptions, dbCache.FieldStructTable);
+				dbCache.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(dbCache.OpportunityFieldInfoList, opportunityMapOptions, dbCache.OpportunityFieldStructTable);
 				// a configured user shows its own saved field maps (the grid rows are not saved)
 				for (int i = 0; dbSettings.UserList != null && i < dbSettings.UserList.Length; i++)
 				{
 					PELTERIAUser user = dbSettings.UserList[i];
 					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.FieldInfoList != null)
-						user.DTOFieldInfoList = CreateDTOFieldInfoList(user.FieldInfoList, dbCache.FieldStructTable);
+						user.DTOFieldInfoList = CreateDTOFieldInfoList(user.FieldInfoList, mapOptions, dbCache.FieldStructTable);
 					if (user.DBUserName.ToUpper() == dbUserName.ToUpper() && user.OpportunityFieldInfoList != null)
-						user.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(user.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+						user.DTOOpportunityFieldInfoList = CreateDTOOpportunityFieldInfoList(user.OpportunityFieldInfoList, opportunityMapOptions, dbCache.OpportunityFieldStructTable);
 				}
 				// the wizards and the main window take the new user's field maps from its cached user
 				for (int i = 0; dbCache.UserList != null && i < dbCache.UserList.Length; i++)
@@ -259,15 +261,34 @@ namespace Norreren.PELTERIA.Controllers
 		}
 
 		/// <summary>
-		/// The mapping rows of the fields: each field with the map options of its handheld name.
+		/// The structures of the database fields that the map options offer, by field name.
 		/// </summary>
-		internal static DTOFieldInfo[] CreateDTOFieldInfoList(PELTERIAFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		private static Hashtable CreateFieldStructTable(DBGateway gateway, Hashtable mapOptions, bool isOpportunity)
+		{
+			Hashtable fieldStructTable = new Hashtable();
+			foreach (ArrayList options in mapOptions.Values)
+				foreach (string dbName in options)
+					if (!fieldStructTable.ContainsKey(dbName))
+					{
+						PELTERIAFieldStruct fs = isOpportunity ? gateway.GetOpportunityFieldStruct(dbName) : gateway.GetContactFieldStruct(dbName);
+						if (fs != null)
+							fieldStructTable[dbName] = fs;
+					}
+			return fieldStructTable;
+		}
+
+		/// <summary>
+		/// The mapping rows of the fields: each field with the map options of its handheld name and
+		/// the structure of its database field.
+		/// </summary>
+		internal static DTOFieldInfo[] CreateDTOFieldInfoList(PELTERIAFieldInfo[] fieldInfoList, Hashtable mapOptions, Hashtable fieldStructTable)
 		{
 			DTOFieldInfo[] dtoList = new DTOFieldInfo[fieldInfoList.Length];
 			for (int i = 0; i < fieldInfoList.Length; i++)
 			{
 				PELTERIAFieldInfo fi = fieldInfoList[i];
 				dtoList[i] = new DTOFieldInfo(mapOptions[fi.HHName] as ArrayList ?? new ArrayList());
+				SetFieldStruct(dtoList[i], fieldStructTable[fi.DBName] as PELTERIAFieldStruct);
 				dtoList[i].RecNo = i + 1;
 				dtoList[i].HHName = fi.HHName;
 				dtoList[i].DBName = fi.DBName;
@@ -282,13 +303,14 @@ namespace Norreren.PELTERIA.Controllers
 			return dtoList;
 		}
 
-		internal static DTOOpportunityFieldInfo[] CreateDTOOpportunityFieldInfoList(PELTERIAOpportunityFieldInfo[] fieldInfoList, Hashtable mapOptions)
+		internal static DTOOpportunityFieldInfo[] CreateDTOOpportunityFieldInfoList(PELTERIAOpportunityFieldInfo[] fieldInfoList, Hashtable mapOptions, Hashtable fieldStructTable)
 		{
 			DTOOpportunityFieldInfo[] dtoList = new DTOOpportunityFieldInfo[fieldInfoList.Length];
 			for (int i = 0; i < fieldInfoList.Length; i++)
 			{
 				PELTERIAOpportunityFieldInfo fi = fieldInfoList[i];
 				dtoList[i] = new DTOOpportunityFieldInfo(mapOptions[fi.HHName] as ArrayList ?? new ArrayList());
+				SetFieldStruct(dtoList[i], fieldStructTable[fi.DBName] as PELTERIAFieldStruct);
 				dtoList[i].RecNo = i + 1;
 				dtoList[i].HHName = fi.HHName;
 				dtoList[i].DBName = fi.DBName;
@@ -301,6 +323,17 @@ namespace Norreren.PELTERIA.Controllers
 				dtoList[i].AllowMultiSelect = fi.AllowMultiSelect;
 			}
 			return dtoList;
+		}
+
+		/// <summary>
+		/// Gives a mapping row the structure of its database field, with the field's sample value
+		/// and drop-down list name (none for an unmapped row).
+		/// </summary>
+		internal static void SetFieldStruct(DTOFieldInfo row, PELTERIAFieldStruct fs)
+		{
+			row.SetFieldStruct(fs);
+			row.SampleData = fs != null ? fs.SampleData : "";
+			row.DropDownListName = fs != null && fs.DropDown != null ? fs.DropDown.Name : "";
 		}
 
 		public DBLoginInfo GetLastLoginInfo()

@@ -1820,7 +1820,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
                 // a profile read from the settings file has its field map but not its grid rows
                 m_mainController.CreateFieldInfoListDataForUser(dbSettings, dbSettings.AdminUserName, dbSettings.AdminPassword.getDecryptedText(), dbCache, false, profile.AccountTypeName);
-                profile.DTOFieldInfoList = MainController.CreateDTOFieldInfoList(profile.FieldInfoList ?? dbCache.FieldInfoList, dbCache.FieldStructTable);
+                profile.DTOFieldInfoList = MainController.CreateDTOFieldInfoList(profile.FieldInfoList ?? dbCache.FieldInfoList, PELTERIAAppSettings.getMapOptions(false, null, profile.AccountTypeName), dbCache.FieldStructTable);
             }
 
             FieldMappingForm fmForm = new FieldMappingForm(dbCache, profile);
@@ -2071,7 +2071,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if (profile.DTOOpportunityFieldInfoList == null && dbCache != null)
             {
                 m_mainController.CreateFieldInfoListDataForUser(dbSettings, dbSettings.AdminUserName, dbSettings.AdminPassword.getDecryptedText(), dbCache, false, profile.AccountTypeName);
-                profile.DTOOpportunityFieldInfoList = MainController.CreateDTOOpportunityFieldInfoList(profile.OpportunityFieldInfoList ?? dbCache.OpportunityFieldInfoList, dbCache.OpportunityFieldStructTable);
+                profile.DTOOpportunityFieldInfoList = MainController.CreateDTOOpportunityFieldInfoList(profile.OpportunityFieldInfoList ?? dbCache.OpportunityFieldInfoList, PELTERIAAppSettings.getOpportunityMapOptions(false, null, profile.AccountTypeName), dbCache.OpportunityFieldStructTable);
             }
 
             OpportunityFieldMappingForm fmForm = new OpportunityFieldMappingForm(dbCache, profile);
