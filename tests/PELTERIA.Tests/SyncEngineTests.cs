@@ -6,15 +6,18 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.ConfigurationManager;
+using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.PELTERIA.DomainModel;
 using Norreren.PELTERIA.Shared;
 using Norreren.PELTERIA.SyncEngine;
+using Norreren.PELTERIA.WinUI.Forms;
 using Xunit;
 
 namespace PELTERIA.Tests
@@ -357,6 +360,50 @@ namespace PELTERIA.Tests
             Assert.True(File.Exists(Path.Combine(env.ServerDir, name, "outbox", "acknowledged", "1.xml")));
             object[] row = UserRow();
             Assert.Equal(new object[] { 5, 2, 2, 4L }, row);
+        }
+
+        [Fact]
+        public void SyncNow_OfAUserAddedWithTheWizard_SendsItsContactsFieldsAndActivities()
+        {
+            // the console with this database (and a sales process, which the wizard lists) and no
+            // user yet; the Add User wizard adds Chris
+            File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
+                "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process></ActDatabase>"));
+            ConfigurationMgr config = ConfigurationMgr.Create(PELTERIAPluginMode.MUP, "1.0");
+            config.AppSettings.PELTERIAServer = "http://127.0.0.1:" + env.Port + "/PELTERIA2005/";
+            HHCDBSettings db = new HHCDBSettings(PELTERIAPluginMode.MUP);
+            db.DatabaseFileName = actFile;
+            db.AdminUserName = "Chris";
+            db.AdminPassword = new Password("pw");
+            config.DBSettingsList = new[] { db };
+            StringBuilder messages = new StringBuilder();
+            using (MainController controller = new MainController(config))
+            {
+                HHCDBSettings result = WizardTests.Drive<UserWizardForm>(delegate (UserWizardForm form)
+                {
+                    WizardTests.Call(form, "DoNext");
+                    WizardTests.Get<System.Windows.Forms.ListBox>(form, "lbUsers").SelectedIndex = 0;
+                    WizardTests.Set(form, "tbDBPassword", "pw");
+                    WizardTests.Call(form, "DoNext");
+                    WizardTests.Set(form, "tbPELTERIAUserName", name);
+                    WizardTests.Set(form, "tbPELTERIAPassword", "secret");
+                    WizardTests.Call(form, "DoNext");
+                    WizardTests.Call(form, "DoNext");
+                    WizardTests.Get<System.Windows.Forms.CheckBox>(form, "cbSyncActivities").Checked = true;
+                    while (WizardTests.State(form) != 8) WizardTests.Call(form, "DoNext");
+                    WizardTests.Call(form, "DoFinish");
+                }, () => Norreren.PELTERIA.WinUI.Wizard.WizardHelper.RunUserWizard(new DTOUserWizardData(), controller), messages);
+                Assert.True(result != null, messages.ToString());
+                config.DBSettingsList = new[] { result };
+                Assert.True(config.SaveConfigurationToXML(env.InstallDir + "settings.pelteria"));
+            }
+
+            Assert.Equal(ProcessingType.ProcessingContinues, Run("MUPSyncNow").Value.Notification);
+
+            XmlElement ann = (XmlElement)Handheld().SelectSingleNode("/handheld/ContactInfo[@ID='" + Contact1 + "']");
+            Assert.Equal("Ann", ann.SelectSingleNode("FirstName").InnerText);
+            Assert.Equal("Archer", ann.SelectSingleNode("LastName").InnerText);
+            Assert.NotNull(ann.SelectSingleNode("Activity"));
         }
 
         [Fact]

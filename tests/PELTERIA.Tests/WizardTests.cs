@@ -77,7 +77,7 @@ namespace PELTERIA.Tests
             Directory.Delete(serverDir, true);
         }
 
-        private static T Get<T>(object form, string field)
+        internal static T Get<T>(object form, string field)
         {
             for (Type t = form.GetType(); t != null; t = t.BaseType)
             {
@@ -87,7 +87,7 @@ namespace PELTERIA.Tests
             throw new MissingFieldException(field);
         }
 
-        private static object Call(object form, string method, params object[] args)
+        internal static object Call(object form, string method, params object[] args)
         {
             for (Type t = form.GetType(); t != null; t = t.BaseType)
             {
@@ -104,7 +104,7 @@ namespace PELTERIA.Tests
             throw new MissingMethodException(method);
         }
 
-        private static void Set(object form, string textBox, string text)
+        internal static void Set(object form, string textBox, string text)
         {
             Get<Control>(form, textBox).Text = text;
         }
@@ -113,7 +113,7 @@ namespace PELTERIA.Tests
         /// Runs the wizard as the console does (WizardHelper, modal) and, once it shows, drives it
         /// with the given steps; a message box that pops up is recorded and closed.
         /// </summary>
-        private static HHCDBSettings Drive<T>(Action<T> steps, Func<HHCDBSettings> run, StringBuilder messages) where T : Form
+        internal static HHCDBSettings Drive<T>(Action<T> steps, Func<HHCDBSettings> run, StringBuilder messages) where T : Form
         {
             Exception failure = null;
             bool started = false;
@@ -148,7 +148,7 @@ namespace PELTERIA.Tests
             }
         }
 
-        private static int State(Form form)
+        internal static int State(Form form)
         {
             return Get<WizardController>(form, "m_controller").CurrentState.ID;
         }

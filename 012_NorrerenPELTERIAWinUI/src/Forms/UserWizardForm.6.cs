@@ -532,6 +532,15 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					{
 						((PELTERIAUser)syncFilter).FullName = pelteriaUser.FullName;
 					}
+					// A user whose calendar users were never chosen (AdvancedCalendarForm, which
+					// preselects the user) syncs the activities of the user itself.
+					if (syncFilter.UserInfoList == null || syncFilter.UserInfoList.Length == 0)
+					{
+						DBUserInfo ownUserInfo = new DBUserInfo();
+						ownUserInfo.UserID = pelteriaUser.ID;
+						ownUserInfo.UserName = pelteriaUser.FullName;
+						syncFilter.UserInfoList = new DBUserInfo[] { ownUserInfo };
+					}
 					syncFilter.AccountTypeName = m_accountTypeName;
 					syncFilter.SecurityPurchased = m_securityPurchased;
 					((PELTERIAUser)syncFilter).PELTERIAUserName = tbPELTERIAUserName.Text.TrimStart();
