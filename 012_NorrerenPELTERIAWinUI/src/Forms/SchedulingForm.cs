@@ -86,6 +86,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
             // 
             pnlButtons.Location = new Point(0, 392);
             pnlButtons.Size = new Size(706, 40);
+            // Mono validates on the way into the button's panel too, so Cancel's panel must not cause it.
+            pnlButtons.CausesValidation = false;
             // 
             // btnOKNext
             // 
@@ -94,6 +96,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             // btnCancel
             // 
             btnCancel.Location = new Point(620, 8);
+            btnCancel.CausesValidation = false;
             // 
             // groupWaitTime
             // 
@@ -604,7 +607,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 			//if hour is zero and Minutes is < 15
 			if (nudWaitMinutes.Value < 15 && nudWaitHours.Value == 0)
 			{
-				GlobalUtils.Message(GetMinSyncingIntervalWarning(), MessageBoxIcon.Warning);
+				BeginInvoke(new MethodInvoker(ShowMinSyncingIntervalWarning));
 				e.Cancel = true;
 			}
 		}
@@ -619,11 +622,18 @@ namespace Norreren.PELTERIA.WinUI.Forms
 			//if hour is zero and Minutes is < 15
 			if (nudWaitHours.Value == 0 && nudWaitMinutes.Value < 15)
 			{
-				GlobalUtils.Message(GetMinSyncingIntervalWarning(), MessageBoxIcon.Warning);
+				BeginInvoke(new MethodInvoker(ShowMinSyncingIntervalWarning));
 				e.Cancel = true;
 			}
 		}
 		#endregion
+
+		// Shown once the focus is back in the box: a message shown while Mono moves the focus leaves
+		// it in the other box, so every later click validated again.
+		private void ShowMinSyncingIntervalWarning()
+		{
+			GlobalUtils.Message(GetMinSyncingIntervalWarning(), MessageBoxIcon.Warning);
+		}
 
 		private string GetMinSyncingIntervalWarning()
 		{
