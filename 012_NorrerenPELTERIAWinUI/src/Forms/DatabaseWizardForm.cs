@@ -728,6 +728,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 weekdayMorn = ((DTODBWizardData)(Controller.Data)).WeekdayMorn;
                 weekdayEve = ((DTODBWizardData)(Controller.Data)).WeekdayEve;
                 weekend = ((DTODBWizardData)(Controller.Data)).Weekend;
+                cultureInfoName = ((DTODBWizardData)(Controller.Data)).CultureInfoName;
+                ISOCurrencyCode = ((DTODBWizardData)(Controller.Data)).CurrencyISO;
                 dtoFieldInfoList = ((DTODBWizardData)(Controller.Data)).DTOFieldInfoList;
                 activityTypeList = ((DTODBWizardData)(Controller.Data)).ActivityTypeList;
                 priorities = ((DTODBWizardData)(Controller.Data)).Priorities;
@@ -749,8 +751,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 
                 // Field lists, culture and lookup lists come from the existing cache of the saved
-                // database, so a login change keeps its mappings. The culture and currency stay
-                // empty in add mode.
+                // database, so a login change keeps its mappings.
                 DTODBCache oldDBCache = ((DBWizardController)Controller).GetDBCache(dbSettings.CurrentDatabase);
 
                 dtoFieldInfoList = oldDBCache.DTOFieldInfoList;
