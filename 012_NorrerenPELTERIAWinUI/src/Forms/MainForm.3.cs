@@ -150,13 +150,15 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				// in the app settings, looking them up in the db caches.
 				this.UpdateDBCultureInfo(m_mainController);				
 
+				// Closed before the grid is rebuilt: under Mono the progress form's thread takes the
+				// X events that the grid waits for when it scrolls, and the console hung.
+				ProgressForm.CloseForm();
 				// The flag is set before OnForm_Load is called directly, so the form reload path
 				// rebuilds the user grid from the newly loaded settings.
 				m_isReloadGrid = true;
 				OnForm_Load(null, null);
-				ProgressForm.CloseForm();
 				// The progress form is detached only after it has been closed, so it stays
-				// subscribed to controller messages for the whole reload.
+				// subscribed to controller messages while the caches load.
 				m_mainController.DetachSubscriber(ProgressForm.progressForm);
 				xpAccountInfo.Expand();
 				// The update is raised last, with the tag "LoadSettings", once the settings, the
