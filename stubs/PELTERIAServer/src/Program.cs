@@ -82,7 +82,7 @@ namespace PELTERIAServer
             }
 
             string userName, password;
-            if (!ReadCredentials(request, out userName, out password))
+            if (!ReadCredentials(request, body, out userName, out password))
             {
                 Reply(context, 401, "No credentials");
                 return;
@@ -101,6 +101,9 @@ namespace PELTERIAServer
                     return;
                 case "TestLogin":
                     Reply(context, 200, "true");
+                    return;
+                case "SubscriberLoginServlet":
+                    Reply(context, 200, UserStatisticsXml(userName, record));
                     return;
                 case "ResetPassword":
                     SetField(record, "Password", body);
@@ -191,6 +194,24 @@ namespace PELTERIAServer
                 + "</SecurityPurchased><PELTERIAPlusType>" + GetField(record, "PELTERIAPlusType")
                 + "</PELTERIAPlusType><IsAccountExistOnServer>true</IsAccountExistOnServer><IsMobileDisabled>"
                 + GetField(record, "IsMobileDisabled") + "</IsMobileDisabled></DTOAccountStatusResponse>";
+        }
+
+        /// <summary>
+        /// The console's User Statistics page: the user's account and what the handheld's
+        /// copy of the data holds.
+        /// </summary>
+        private static string UserStatisticsXml(string userName, XmlDocument record)
+        {
+            string dir = UserDir(userName);
+            XmlDocument copy = LoadCopy(dir, false);
+            StringBuilder page = new StringBuilder("<UserStatistics>\n<User>" + userName + "</User>\n<AccountTypeName>"
+                + GetField(record, "AccountTypeName") + "</AccountTypeName>\n");
+            foreach (string item in new string[] { "ContactInfo", "Activity", "NotesHistory", "Opportunity", "SecondaryContact" })
+            {
+                page.Append("<" + item + "Count>" + copy.GetElementsByTagName(item).Count + "</" + item + "Count>\n");
+            }
+            page.Append("<Uploads>" + Directory.GetFiles(Path.Combine(dir, "uploads")).Length + "</Uploads>\n</UserStatistics>");
+            return page.ToString();
         }
 
         /// <summary>
@@ -382,11 +403,22 @@ namespace PELTERIAServer
             return reply.ToString();
         }
 
-        private static bool ReadCredentials(HttpListenerRequest request, out string userName, out string password)
+        private static bool ReadCredentials(HttpListenerRequest request, string body, out string userName, out string password)
         {
             userName = null;
             password = null;
             string header = request.Headers["Authorization"];
+            if (header == null && request.ContentType == "application/x-www-form-urlencoded")
+            {
+                // The console's User Statistics page posts the login as form fields.
+                foreach (string field in body.Split('&'))
+                {
+                    string[] nameValue = field.Split(new char[] { '=' }, 2);
+                    if (nameValue.Length == 2 && nameValue[0] == "Username") userName = Uri.UnescapeDataString(nameValue[1]);
+                    if (nameValue.Length == 2 && nameValue[0] == "Password") password = Uri.UnescapeDataString(nameValue[1]);
+                }
+                return userName != null && password != null;
+            }
             if (header == null || !header.StartsWith("Basic "))
             {
                 return false;
