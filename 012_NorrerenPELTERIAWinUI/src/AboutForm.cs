@@ -301,7 +301,7 @@ namespace Norreren.PELTERIA.WinUI
 		private void OnCompanyWebSite_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			// Process.Start hands the URL to the shell, which opens it in the default browser.
-			System.Diagnostics.Process.Start("http://www.vendor-site.example");
+			GlobalUtils.ProcessStart("http://www.vendor-site.example");
 		}
 		#endregion
 

@@ -304,7 +304,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 		private void OnHelp_Click(object sender, EventArgs e)
 		{
-			System.Diagnostics.Process.Start("http://help.example/resource.php?consoledocumentation");
+			GlobalUtils.ProcessStart("http://help.example/resource.php?consoledocumentation");
 		}		
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.IO;
-using System.Diagnostics;
 
 using Norreren.CommandManagement;
 using Norreren.PELTERIA.WinUI;
@@ -584,7 +583,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 		private void OnCommandKnowledgeBase(Command cmd)
 		{
-			Process.Start("http://www.sync-vendor.example/faqs.php");
+			GlobalUtils.ProcessStart("http://www.sync-vendor.example/faqs.php");
 
 		}
 		private void OnCommandRestartService(Command cmd)
