@@ -51,7 +51,8 @@
 //   Country      Name, CountryCode i, Mask
 //   Field        RecordType (Contact/Opportunity/Group), Table, Column, DisplayName, DataType (a FieldDataType
 //                name), IsCustom b, Length i, Mask, PickList, AccessType (ReadWrite/ReadOnly/Deny)
-//                (custom fields; the standard columns are built in, see MetaData.cs)
+//                (custom fields; the standard columns are built in, see MetaData.cs, and a Field record of one
+//                replaces it, e.g. CATEGORY with a pick list)
 //   PickList     Name, Items (values separated by '|')
 //   Delegation   GrantorId g (the user who grants), GranteeId g (the user granted), Level (AddEdit/ReadOnly)
 //   SyncDB       ID, LastSuccessSyncDate d, IsLocal b, IsSubscriber b (remote-sync databases; optional)

@@ -12,7 +12,7 @@ using Act.Framework.MutableEntities;
 
 namespace Act.Framework
 {
-    /// <summary>The columns of the database: the standard ones and the file's custom Field records.</summary>
+    /// <summary>The columns of the database: the standard ones and the file's Field records.</summary>
     internal static class Schema
     {
         private static readonly string[][] Standard =
@@ -51,7 +51,9 @@ namespace Act.Framework
             {
                 if (f.S("Table") == null) f["Table"] = "TBL_" + (f.S("RecordType") ?? "Contact").ToUpperInvariant();
                 if (f.S("DisplayName") == null) f["DisplayName"] = f.S("Column");
-                list.Add(f);
+                // a Field record of a standard column (e.g. a pick list for CATEGORY) takes its place
+                int i = list.FindIndex(r => r.S("Table") == f.S("Table") && r.S("Column") == f.S("Column"));
+                if (i >= 0) list[i] = f; else list.Add(f);
             }
             return list;
         }
