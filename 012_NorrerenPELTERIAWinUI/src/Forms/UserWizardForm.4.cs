@@ -52,7 +52,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if (fieldMapInfoList == null && dbCache != null)  
             {
 
-                for (int i = 0;i < dbCache.DBUserInfoList.Length;i++)
+                for (int i = 0;i < dbCache.UserList.Length;i++)
                 {
                     if (dbCache.UserList[i].PELTERIAUserName.ToUpper() == tbPELTERIAUserName.Text.ToUpper())
                     {
@@ -70,7 +70,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if (dtoFieldMapInfoList == null && dbCache != null)  
             {
 
-                for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+                for (int i = 0; i < dbCache.UserList.Length; i++)
                 {
                     if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
                     {
@@ -138,7 +138,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if (fieldMapInfoList == null && dbCache != null) 
             {
 
-                for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+                for (int i = 0; i < dbCache.UserList.Length; i++)
                 {
                     if (dbCache.UserList[i].PELTERIAUserName.ToUpper() == tbPELTERIAUserName.Text.ToUpper())
                     {
@@ -156,7 +156,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             if (dtoFieldMapInfoList == null && dbCache != null) 
             {
 
-                for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+                for (int i = 0; i < dbCache.UserList.Length; i++)
                 {
                     if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
                     {
