@@ -31,7 +31,7 @@ namespace Norreren.PELTERIA.DomainModel
 		private bool m_syncOpportunities;
 		private DTOOpportunityFieldInfo[] m_dtoOpportunityFieldInfoList;
 		private PELTERIAProcess[] m_processesToSync = new PELTERIAProcess[0];
-		private string[] m_statusesToSync = new string[0];
+		private string[] m_statusesToSync;
 		private bool m_isSyncingScopeChanged;
 		private bool m_isOneWaySyncChanged;
 		private bool m_isAllowExportChanged;
