@@ -71,13 +71,15 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 	}
 
 	/// <summary>
-	/// A check box column whose click on the current cell toggles the value at once and raises
-	/// BoolValueChanged with the new value.
+	/// A check box column of a grid whose Click handler toggles the clicked cell: an edit begun by
+	/// a left click makes Mono's column commit the toggled value and raises BoolValueChanged with
+	/// the value before the click.
 	/// </summary>
 	public class FormattableBooleanColumn : DataGridBoolColumn
 	{
 		public event BoolValueChangedEventHandler BoolValueChanged;
 		private bool m_painted;
+		private bool m_isRaising;
 
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
 		{
@@ -93,14 +95,22 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 
 		protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible)
 		{
+			// Mono edits a clicked cell twice, and again when a handler focuses a control inside
+			// the grid; every edit takes the value it finds as the value to commit.
+			if (m_isRaising)
+				return;
 			base.Edit(source, rowNum, bounds, readOnly, instantText, cellIsVisible);
 			if (readOnly || ReadOnly || Control.MouseButtons != MouseButtons.Left)
 				return;
 			object value = GetColumnValueAtRow(source, rowNum);
-			bool newValue = !(value is bool && (bool)value);
-			SetColumnValueAtRow(source, rowNum, newValue);
+			bool isChecked = value is bool && (bool)value;
+			SetColumnValueAtRow(source, rowNum, !isChecked);
+			base.Edit(source, rowNum, bounds, readOnly, instantText, cellIsVisible);
+			SetColumnValueAtRow(source, rowNum, isChecked);
+			m_isRaising = true;
 			if (BoolValueChanged != null)
-				BoolValueChanged(this, new BoolValueChangedEventArgs(rowNum, newValue));
+				BoolValueChanged(this, new BoolValueChangedEventArgs(rowNum, isChecked));
+			m_isRaising = false;
 		}
 	}
 
@@ -123,7 +133,11 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 			m_wizardData = wizardData;
 			m_comboBox = new ComboBox();
 			m_comboBox.Visible = false;
+			// The wizard binds the profile list before the combo is in the grid; without a binding
+			// context of its own Mono leaves the combo empty.
+			m_comboBox.BindingContext = new BindingContext();
 			m_comboBox.SelectionChangeCommitted += new EventHandler(OnComboSelectionChangeCommitted);
+			m_comboBox.VisibleChanged += new EventHandler(OnComboVisibleChanged);
 		}
 
 		public ComboBox ColumnComboBox
@@ -132,13 +146,34 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 		}
 
 		/// <summary>
-		/// Writes the default-settings text into the cell being edited.
+		/// Writes the default-settings text into the profile cell of the grid's current row.
 		/// </summary>
 		public void SetDefaultSettingsText()
 		{
+			TakeCurrentRow();
 			if (m_source != null && m_rowNum >= 0 && m_rowNum < m_source.Count)
 				SetColumnValueAtRow(m_source, m_rowNum, WinUIUtils.getResourceString("text.default.settings"));
 			strComboBoxOldText = "";
+		}
+
+		/// <summary>
+		/// The wizard shows the combo, or writes the default-settings text, for the row whose tick
+		/// was clicked: the grid's current row. The combo goes over that row's profile cell.
+		/// </summary>
+		private void TakeCurrentRow()
+		{
+			DataGrid grid = DataGridTableStyle == null ? null : DataGridTableStyle.DataGrid;
+			if (grid == null || grid.CurrentRowIndex < 0)
+				return;
+			m_source = (CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember];
+			m_rowNum = grid.CurrentRowIndex;
+			m_comboBox.Bounds = grid.GetCellBounds(m_rowNum, DataGridTableStyle.GridColumnStyles.IndexOf(this));
+		}
+
+		private void OnComboVisibleChanged(object sender, EventArgs e)
+		{
+			if (m_comboBox.Visible)
+				TakeCurrentRow();
 		}
 
 		protected override void SetDataGridInColumn(DataGrid value)
