@@ -342,6 +342,16 @@ namespace PELTERIA.Tests
             o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
         }
 
+        /// <summary>The user's own sales process with one stage and an open opportunity "Deal" of contact 1.</summary>
+        private static string OpenDeal(string Opp, string Stage, string old)
+        {
+            return "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process><Stage><F n=\"ID\" t=\"g\">" + Stage
+                + "</F><F n=\"ProcessId\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Lead</F></Stage><Opportunity><F n=\"ID\" t=\"g\">" + Opp
+                + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
+                + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
+                + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity>";
+        }
+
         [Fact]
         public void SendAllData_UploadsAnOpportunityWithItsProductAndASecondaryContact_AndLogsThem()
         {
@@ -349,11 +359,7 @@ namespace PELTERIA.Tests
             const string Stage = "99999999-9999-9999-9999-999999999999", Sec = "44444444-4444-4444-4444-444444444444";
             string old = D(DateTime.Now.AddDays(-3));
             File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
-                "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process><Stage><F n=\"ID\" t=\"g\">" + Stage
-                + "</F><F n=\"ProcessId\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Lead</F></Stage><Opportunity><F n=\"ID\" t=\"g\">" + Opp
-                + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
-                + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
-                + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity>"
+                OpenDeal(Opp, Stage, old)
                 + "<OpportunityProduct><F n=\"ID\" t=\"g\">" + Line + "</F><F n=\"OpportunityId\" t=\"g\">" + Opp + "</F><F n=\"Name\">Widget</F>"
                 + "<F n=\"ItemNumber\">W-1</F><F n=\"Quantity\" t=\"m\">2</F><F n=\"CreateDate\" t=\"d\">" + old + "</F><F n=\"EditDate\" t=\"d\">" + old
                 + "</F></OpportunityProduct>" + Contact(Sec, "Sue", "Second", "Person", old, old).Replace("</Contact>", "<F n=\"ParentId\" t=\"g\">" + Contact1
@@ -423,11 +429,7 @@ namespace PELTERIA.Tests
             const string Opp = "77777777-7777-7777-7777-777777777777", Stage = "99999999-9999-9999-9999-999999999999";
             string old = D(DateTime.Now.AddDays(-3));
             File.WriteAllText(actFile, File.ReadAllText(actFile).Replace("</ActDatabase>",
-                "<Process><F n=\"ID\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Sales</F></Process><Stage><F n=\"ID\" t=\"g\">" + Stage
-                + "</F><F n=\"ProcessId\" t=\"g\">" + MyRecord + "</F><F n=\"Name\">Lead</F></Stage><Opportunity><F n=\"ID\" t=\"g\">" + Opp
-                + "</F><F n=\"TBL_OPPORTUNITY.NAME\">Deal</F><F n=\"TBL_OPPORTUNITY.STATUSNUM\" t=\"i\">0</F><F n=\"TBL_OPPORTUNITY.CREATEDATE\" t=\"d\">"
-                + old + "</F><F n=\"TBL_OPPORTUNITY.EDITDATE\" t=\"d\">" + old + "</F><F n=\"TBL_OPPORTUNITY.MANAGEUSERID\" t=\"g\">" + MyRecord
-                + "</F><F n=\"StageId\" t=\"g\">" + Stage + "</F><F n=\"Contacts\" t=\"gl\">" + Contact1 + "</F></Opportunity></ActDatabase>"));
+                OpenDeal(Opp, Stage, old) + "</ActDatabase>"));
             SyncEngineFixture.SetAccount(env.ServerDir, name, "Password", "secret", "SecurityPurchased", "true");
             WriteSettings(null, user =>
             {
