@@ -478,6 +478,11 @@ namespace Norreren.PELTERIA.SyncEngine {
                 // Errors collected in the last run are dropped, so the summary and e-mail describe
                 // only this run.
                 SyncErrorFactory.SyncErrorList = null;
+                // So are the changes found in the last run: the save at the end of this run copies
+                // the account fields over the console's settings only when this run changed them.
+                this.m_isUserAccountTypeChanged = false;
+                this.m_isSecurityPurchasedChanged = false;
+                this.m_isSetForSendAllDataChanged = false;
 
                 UserSyncChunksTable = new Hashtable();
 
