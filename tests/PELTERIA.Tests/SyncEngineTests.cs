@@ -12,7 +12,6 @@ using System.Threading;
 using System.Xml;
 using FirebirdSql.Data.FirebirdClient;
 using Norreren.PELTERIA.CommunicationManager;
-using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.ConfigurationManager;
 using Norreren.PELTERIA.Controllers;
 using Norreren.PELTERIA.DBSyncLog;
