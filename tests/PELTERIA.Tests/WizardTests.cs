@@ -172,6 +172,16 @@ namespace PELTERIA.Tests
                     if (node.Text == "Customers") groups.SetChecked(node, Norreren.ControlLib.CheckState.Checked);
                 Call(form, "DoNext");
                 Get<CheckBox>(form, "cbSyncActivities").Checked = true;
+                while (State(form) != 6) Call(form, "DoNext");
+                // the contact mapping opened and cancelled: the opportunity map must still be saved
+                EventHandler cancel = delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f is FieldMappingForm && f.Visible) { f.DialogResult = DialogResult.Cancel; return; }
+                };
+                Application.Idle += cancel;
+                Call(form, "OnChangeFieldMapping_LinkClicked", null, null);
+                Application.Idle -= cancel;
                 while (State(form) != 8) Call(form, "DoNext");
                 Call(form, "DoFinish");
             }, () => Norreren.PELTERIA.WinUI.Wizard.WizardHelper.RunUserWizard(new DTOUserWizardData(), controller), messages);
@@ -185,6 +195,7 @@ namespace PELTERIA.Tests
             Assert.True(betty.SyncActivities);
             Assert.Equal(AccountTypeName.Professional, betty.AccountTypeName);
             Assert.NotEmpty(betty.FieldInfoList);
+            Assert.Contains(betty.OpportunityFieldInfoList, f => f.IsMapped);
         }
 
         [Fact]

@@ -129,9 +129,13 @@ namespace Norreren.PELTERIA.Controllers
 		{
 		}
 
+		/// <summary>
+		/// The user the wizard fills in; a blank one while the wizard still holds a profile.
+		/// </summary>
 		public PELTERIAUser GetNewUser()
 		{
-			return new PELTERIAUser();
+			PELTERIAUser user = ((DTOUserWizardData)Data).CurrentFilter as PELTERIAUser;
+			return user != null ? user : new PELTERIAUser();
 		}
 	}
 

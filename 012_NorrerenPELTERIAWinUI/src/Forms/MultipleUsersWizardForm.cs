@@ -1156,7 +1156,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					DTODBCache pelteriaDBCache = GetDatabaseCache();
 					if (pelteriaDBCache != null)
 					{
-						for (int i = 0; i < pelteriaDBCache.DBUserInfoList.Length; i++)
+						for (int i = 0; i < pelteriaDBCache.UserList.Length; i++)
 						{
 							// The database user name is compared without case. Setting i to the
 							// bound ends the loop at the first match.
@@ -1166,7 +1166,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 								dtoFieldInfoList = pelteriaDBCache.UserList[i].DTOFieldInfoList;
 								opporFieldInfoList = pelteriaDBCache.UserList[i].OpportunityFieldInfoList;
 								dtoOpporFieldInfoList = pelteriaDBCache.UserList[i].DTOOpportunityFieldInfoList;
-								i = pelteriaDBCache.DBUserInfoList.Length;
+								i = pelteriaDBCache.UserList.Length;
 							}
 						}
 

@@ -1835,7 +1835,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 //look for the adim user's ID
                 if (dbCache != null)
                 {
-                    for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+                    for (int i = 0; i < dbCache.UserList.Length; i++)
                     {
                         if (dbCache.UserList[i].DBUserName.ToUpper() == dbSettings.AdminUserName.ToUpper())
                         {
@@ -2084,7 +2084,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 //look for the adim user's ID
                 if (dbCache != null)
                 {
-                    for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+                    for (int i = 0; i < dbCache.UserList.Length; i++)
                     {
                         if (dbCache.UserList[i].DBUserName.ToUpper() == dbSettings.AdminUserName.ToUpper())
                         {

@@ -376,16 +376,14 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					DTODBCache dbCache = GetDatabaseCache();
 					if (dbCache != null)
 					{
-						// Loops over DBUserInfoList's length but indexes UserList, so both arrays
-						// are assumed to be the same length. Setting i to the length stops at the
-						// first case-insensitive name match.
-						for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+						// Setting i to the length stops at the first case-insensitive name match.
+						for (int i = 0; i < dbCache.UserList.Length; i++)
 						{
 							if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
 							{
 								opportunityFieldInfoList =	dbCache.UserList[i].OpportunityFieldInfoList;
 								dtoOpportunityFieldInfoList = dbCache.UserList[i].DTOOpportunityFieldInfoList;
-								i = dbCache.DBUserInfoList.Length;
+								i = dbCache.UserList.Length;
 							}
 						}
 
@@ -431,13 +429,13 @@ namespace Norreren.PELTERIA.WinUI.Forms
 						DTODBCache dbCache = GetDatabaseCache();
 						if (dbCache != null)
 						{
-							for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+							for (int i = 0; i < dbCache.UserList.Length; i++)
 							{
 								if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
 								{
 									opportunityFieldInfoList =	dbCache.UserList[i].OpportunityFieldInfoList;
 									dtoOpportunityFieldInfoList = dbCache.UserList[i].DTOOpportunityFieldInfoList;
-									i = dbCache.DBUserInfoList.Length;
+									i = dbCache.UserList.Length;
 								}
 							}
 
@@ -493,13 +491,13 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					DTODBCache dbCache = GetDatabaseCache();
 					if (dbCache != null)
 					{
-						for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+						for (int i = 0; i < dbCache.UserList.Length; i++)
 						{
 							if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
 							{
 								fieldInfoList =	dbCache.UserList[i].FieldInfoList;
 								dtoFieldInfoList = dbCache.UserList[i].DTOFieldInfoList;
-								i = dbCache.DBUserInfoList.Length;
+								i = dbCache.UserList.Length;
 							}
 						}
 
@@ -537,13 +535,13 @@ namespace Norreren.PELTERIA.WinUI.Forms
 						DTODBCache dbCache = GetDatabaseCache();
 						if (dbCache != null)
 						{
-							for (int i = 0; i < dbCache.DBUserInfoList.Length; i++)
+							for (int i = 0; i < dbCache.UserList.Length; i++)
 							{
 								if (dbCache.UserList[i].DBUserName.ToUpper() == tbDBUserName.Text.ToUpper())
 								{
 									fieldInfoList =	dbCache.UserList[i].FieldInfoList;
 									dtoFieldInfoList = dbCache.UserList[i].DTOFieldInfoList;
-									i = dbCache.DBUserInfoList.Length;
+									i = dbCache.UserList.Length;
 								}
 							}
 
