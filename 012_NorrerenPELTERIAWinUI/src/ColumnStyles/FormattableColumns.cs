@@ -137,6 +137,9 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 			// context of its own Mono leaves the combo empty.
 			m_comboBox.BindingContext = new BindingContext();
 			m_comboBox.SelectionChangeCommitted += new EventHandler(OnComboSelectionChangeCommitted);
+			// Mono raises SelectionChangeCommitted only for a mouse pick from the list; the profile
+			// the combo shows is also stored when the combo is left and when the cell's edit ends.
+			m_comboBox.Leave += new EventHandler(OnComboSelectionChangeCommitted);
 			m_comboBox.VisibleChanged += new EventHandler(OnComboVisibleChanged);
 		}
 
@@ -199,6 +202,8 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 
 		protected override bool Commit(CurrencyManager dataSource, int rowNum)
 		{
+			if (m_comboBox.Visible)
+				OnComboSelectionChangeCommitted(m_comboBox, EventArgs.Empty);
 			m_comboBox.Visible = false;
 			return base.Commit(dataSource, rowNum);
 		}
