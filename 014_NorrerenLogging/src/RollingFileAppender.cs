@@ -64,7 +64,12 @@ namespace Norreren.Logging
                 {
                     Roll();
                 }
-                File.AppendAllText(m_filePath, line + Environment.NewLine, new UTF8Encoding(false));
+                // shared for writing, so a handle left open by an aborted thread does not shut the file
+                using (FileStream stream = new FileStream(m_filePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                {
+                    byte[] bytes = new UTF8Encoding(false).GetBytes(line + Environment.NewLine);
+                    stream.Write(bytes, 0, bytes.Length);
+                }
             }
         }
 
