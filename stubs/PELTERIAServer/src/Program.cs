@@ -246,7 +246,8 @@ namespace PELTERIAServer
 
         /// <summary>
         /// Applies one item (contact or child record) to the copy: D removes it, N and M replace
-        /// it, U keeps its fields and applies its child records. IDs are stored without the type
+        /// its fields and child records but keep the stored child records they do not carry, U
+        /// keeps its fields and applies its child records. IDs are stored without the type
         /// letter; an item the handheld created is stored under its BBID until the engine sends it
         /// back with its database ID.
         /// </summary>
@@ -305,6 +306,20 @@ namespace PELTERIAServer
             }
             if (existing != null)
             {
+                // the stored child records that the item does not carry stay
+                foreach (XmlNode old in existing.ChildNodes)
+                {
+                    bool carried = !(old is XmlElement) || !((XmlElement)old).HasAttribute("ID");
+                    foreach (XmlNode child in item.ChildNodes)
+                    {
+                        carried = carried || (child is XmlElement && child.Name == old.Name && ((XmlElement)child).HasAttribute("ID")
+                            && BareID((XmlElement)child) == ((XmlElement)old).GetAttribute("ID"));
+                    }
+                    if (!carried)
+                    {
+                        stored.AppendChild(old.CloneNode(true));
+                    }
+                }
                 parent.ReplaceChild(stored, existing);
             }
             else
