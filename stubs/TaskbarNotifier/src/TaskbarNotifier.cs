@@ -55,8 +55,9 @@ public class TaskbarNotifier : Form
 
     /// <summary>
     /// Shows the window for msShow + msStay + msHide milliseconds (the mouse over it keeps it up when
-    /// KeepVisibleOnMousOver is set). Called from a thread without a message loop, the window gets one
-    /// of its own.
+    /// KeepVisibleOnMousOver is set). Called from a thread without a message loop, the window is shown
+    /// by the loop of the application's open form (a loop of its own would keep the process alive
+    /// after the application exits); only without an open form does it get one of its own.
     /// </summary>
     public void Show(string title, string content, int msShow, int msStay, int msHide)
     {
@@ -71,6 +72,11 @@ public class TaskbarNotifier : Form
 
         if (!IsHandleCreated && !Application.MessageLoop)
         {
+            if (Application.OpenForms.Count > 0)
+            {
+                Application.OpenForms[0].BeginInvoke(new MethodInvoker(ShowWindow));
+                return;
+            }
             Thread popupThread = new Thread(delegate () { ShowWindow(); Application.Run(this); });
             popupThread.IsBackground = true;
             popupThread.SetApartmentState(ApartmentState.STA);
