@@ -141,6 +141,7 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 			// the combo shows is also stored when the combo is left and when the cell's edit ends.
 			m_comboBox.Leave += new EventHandler(OnComboSelectionChangeCommitted);
 			m_comboBox.VisibleChanged += new EventHandler(OnComboVisibleChanged);
+			m_comboBox.GotFocus += new EventHandler(OnComboGotFocus);
 		}
 
 		public ComboBox ColumnComboBox
@@ -176,6 +177,14 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 		private void OnComboVisibleChanged(object sender, EventArgs e)
 		{
 			if (m_comboBox.Visible)
+				TakeCurrentRow();
+		}
+
+		private void OnComboGotFocus(object sender, EventArgs e)
+		{
+			// A combo already shown for another row raises no VisibleChanged, but the tick handler
+			// focuses it; a click into the combo keeps the combo on its own row.
+			if (!m_comboBox.ClientRectangle.Contains(m_comboBox.PointToClient(Control.MousePosition)))
 				TakeCurrentRow();
 		}
 
