@@ -19,7 +19,7 @@ namespace PELTERIAService
     {
 
         /// <summary>
-        /// Assigned only in OnStart and released only in Dispose.
+        /// Assigned only in OnStart and released in OnStop or Dispose.
         /// </summary>
         SyncInitializer syncInitializer;
 
@@ -107,7 +107,12 @@ namespace PELTERIAService
         /// </summary>
         protected override void OnStop()
         {
-            // The engine is not shut down here; that happens only in Dispose.
+            // The engine is shut down here; OnStart creates a new one on the next start.
+            if (syncInitializer != null)
+            {
+                syncInitializer.Dispose();
+                syncInitializer = null;
+            }
             System.GC.Collect();
         }
     }
