@@ -62,7 +62,7 @@ namespace PELTERIAServiceMonitor
             }
             catch (Exception exc)
             {
-
+                GlobalUtils.WriteToApplicationLog("PELTERIAServiceMonitor RestartSyncService Error: " + exc.Message, EventLogEntryType.Error);
             }
         }
 
@@ -194,7 +194,7 @@ namespace PELTERIAServiceMonitor
         }
 
         /// <summary>
-        /// Failures are logged to the Application event log and not rethrown.
+        /// Failures are logged to the Application event log and rethrown.
         /// </summary>
         public override void Install(IDictionary stateSaver)
         {
@@ -205,6 +205,7 @@ namespace PELTERIAServiceMonitor
             catch (Exception exc)
             {
                 GlobalUtils.WriteToApplicationLog("PELTERIAServiceMonitor Install Error: " + exc.Message, EventLogEntryType.Error);
+                throw;
             }
         }
 
