@@ -27,6 +27,7 @@ namespace Norreren.ControlLib
         /// </summary>
         private int saveRow = -1;
         private bool beingEdited = false;
+        private bool heldDown = false;
         private DataGrid m_dataGrid;
         private String AppName = "";
         private String WarnMessage = "";
@@ -112,7 +113,12 @@ namespace Norreren.ControlLib
             // The toggle happens during Paint, only for the row Edit last recorded, and only while
             // the left button is down over the current cell or space is held with the grid
             // focused.
-            if ((bKeyDown && saveRow == rowNum))
+            bool bToggle = (bKeyDown && saveRow == rowNum && !heldDown);
+            if (saveRow == rowNum)
+            {
+                heldDown = bKeyDown;
+            }
+            if (bToggle)
             {
                 // If the drop down list has not be selected, then pop up a message box 
                 if (!isMappingContinued)
