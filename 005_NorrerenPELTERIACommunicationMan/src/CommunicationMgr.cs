@@ -514,7 +514,7 @@ namespace Norreren.PELTERIA.CommunicationManager
 			}
 			catch (Exception ex)
 			{
-
+				Norreren.PELTERIA.Shared.GlobalUtils.WriteToApplicationLog("Exception:DispatchMessage: " + ex.ToString(), System.Diagnostics.EventLogEntryType.Error);
 			}
 			finally
 			{
