@@ -33,6 +33,7 @@ namespace Norreren.PELTERIA.CommunicationManager
         private ApplicationUpdaterManager updater;
         private object UIDisplayMessage;
         private static DetectNewSoftware detectNewSoftware = null;
+        private SynchronizationContext uiContext;
         private bool bIsCalledFromService;
 
         public DetectNewSoftware()
@@ -84,6 +85,7 @@ namespace Norreren.PELTERIA.CommunicationManager
                 // This constructor shows a pop-up. The service constructor below never creates
                 // one, so DisplayMessage skips the pop-up there.
                 InitializeWindowsNofitication();
+                uiContext = SynchronizationContext.Current;
                 appSettings = AppSettings;
 
             }
@@ -345,7 +347,10 @@ namespace Norreren.PELTERIA.CommunicationManager
             if (taskbarNotifier1 != null)
             {
                 // Arguments: 400 ms to show, 7000 ms to stay, 400 ms to hide.
-                taskbarNotifier1.Show(Title, message, 400, 7000, 400);
+                if (uiContext != null)
+                    uiContext.Post(new SendOrPostCallback(ShowNotifier), new string[] { Title, message });
+                else
+                    taskbarNotifier1.Show(Title, message, 400, 7000, 400);
             }
             // we are not called from Agent service, but from PELTERIA application
             if (!bIsCalledFromService && !bOnlyOnce)
@@ -355,6 +360,12 @@ namespace Norreren.PELTERIA.CommunicationManager
                 auxForm oaux = new auxForm();
                 oaux.ShowDialog();
             }
+        }
+
+        private void ShowNotifier(object state)
+        {
+            string[] args = (string[])state;
+            taskbarNotifier1.Show(args[0], args[1], 400, 7000, 400);
         }
 
         public void SendUpdateAlert(string strMessage)
@@ -483,6 +494,7 @@ namespace Norreren.PELTERIA.CommunicationManager
                         // them. Activate only follows if the DownloadCompleted handler counted
                         // each one, so a single failed manifest blocks activation of the whole
                         // set.
+                        manifestDownloaded = 0;
                         updater.Download(manifests, TimeSpan.MaxValue);
                         if (manifestDownloaded == manifests.Length)
                         {
@@ -544,6 +556,7 @@ namespace Norreren.PELTERIA.CommunicationManager
                                 {
                                     manifest.Apply = true;
                                 }
+                                manifestDownloaded = 0;
                                 updater.Download(manifests, TimeSpan.MaxValue);
                                 if (manifestDownloaded == manifests.Length)
                                 {
@@ -605,6 +618,7 @@ namespace Norreren.PELTERIA.CommunicationManager
                                 manifest.Apply = true;
 
                             }
+                            manifestDownloaded = 0;
                             updater.Download(manifests, TimeSpan.MaxValue);
                             if (manifestDownloaded == manifests.Length)
                             {
