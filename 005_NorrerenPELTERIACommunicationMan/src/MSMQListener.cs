@@ -118,6 +118,7 @@ namespace Norreren.PELTERIA.CommunicationManager
         }
         else
         {
+          GlobalUtils.WriteToApplicationLog("Exception:IsQueueEmpty: " + ex.ToString(), EventLogEntryType.Error);
           return true;
         }
       }
