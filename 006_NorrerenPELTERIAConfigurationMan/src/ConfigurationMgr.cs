@@ -542,9 +542,8 @@ namespace Norreren.PELTERIA.ConfigurationManager
                     xmlSerializer = null;
                 }
                 // After a good write the timed copy is deleted. After a failed write it is copied
-                // back over the target, but File.CopyTo will not overwrite, so the restore only
-                // succeeds if the target no longer exists. When no copy was made, settingsCopy is
-                // empty and both helpers treat it as a missing file.
+                // back over the target, replacing whatever the failed write left there. When no
+                // copy was made, settingsCopy is empty and both helpers treat it as a missing file.
                 if (result)
                 {
                     RemoveSettingsFileCopy(settingsCopy);
@@ -574,7 +573,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
                     return "";
                 }
                 FileInfo fi = new FileInfo(startFileName);
-                fi.CopyTo(destFileName);
+                fi.CopyTo(destFileName, true);
                 return destFileName;
             }
             catch (Exception ex)
@@ -736,7 +735,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
             {
                 try
                 {
-                    if (File.Exists(backUpCopyName))
+                    if (!fullFileName.Equals(backUpCopyName) && File.Exists(backUpCopyName))
                     {
                         cm = loadConfigurationFromXML(backUpCopyName);
                         GlobalUtils.WriteToApplicationLog(
