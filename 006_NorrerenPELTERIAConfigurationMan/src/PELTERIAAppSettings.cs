@@ -26,12 +26,14 @@ namespace Norreren.PELTERIA.ConfigurationManager
         /// and the last load overwrites them for all callers.
         /// </summary>
         private static PELTERIAFieldInfo[] m_initFieldList;
+        private static bool m_fieldMapLoadedForMain = false;
         private Hashtable m_customContactFields = new Hashtable();
         private Hashtable m_fieldStructTable = new Hashtable();
 
         //Opportunity Field Info
         private static Hashtable m_hashOpportunityMapOptions = new Hashtable();
         private static PELTERIAOpportunityFieldInfo[] m_initOpportunityFieldList;
+        private static bool m_opportunityFieldMapLoadedForMain = false;
         private Hashtable m_customOpportunityFields = new Hashtable();
         private Hashtable m_opportunityFieldStructTable = new Hashtable();
 
@@ -152,10 +154,10 @@ namespace Norreren.PELTERIA.ConfigurationManager
         public static PELTERIAFieldInfo[] getInitFieldList(bool addCustomFields, ArrayList customFields, AccountTypeName accTypeName)
         {
 
-            // PELTERIA account types reuse the cached list unless custom fields are requested, while
-            // the other device types always reload, because their files differ from the PELTERIA one
-            // and the cache is shared.
-            if (m_initFieldList == null  || addCustomFields == true ||
+            // PELTERIA account types reuse the cached list unless custom fields are requested or it
+            // was loaded for another device type, while the other device types always reload, because
+            // their files differ from the PELTERIA one and the cache is shared.
+            if (m_initFieldList == null  || addCustomFields == true || !m_fieldMapLoadedForMain ||
                 accTypeName.Equals(AccountTypeName.Mup) ||
                 accTypeName.Equals(AccountTypeName.Bop) ||
                 accTypeName.Equals(AccountTypeName.WindowsMobile5) ||
@@ -204,6 +206,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
                 // Loading refills both m_initFieldList and m_hashMapOptions, so this also replaces
                 // the map options returned by getMapOptions.
                 loadInitFieldMapConfig(m_pelteriaFieldMapPath, addCustomFields, customFields);
+                m_fieldMapLoadedForMain = isMainAccountType(accTypeName);
             
             }
             return (m_initFieldList);
@@ -215,10 +218,10 @@ namespace Norreren.PELTERIA.ConfigurationManager
         public static Hashtable getMapOptions(bool addCustomFields, ArrayList customFields, AccountTypeName accTypeName)
         {
 
-            // Unlike getInitFieldList, this reuses a filled table for every account type, so it
-            // can return options from another device type's file if the last load was for a
-            // different type.
-            if (m_hashMapOptions == null || m_hashMapOptions.Count == 0 || addCustomFields == true)
+            // As in getInitFieldList, a filled table is reused only for PELTERIA account types and
+            // only when it was loaded for one; other device types always reload.
+            if (m_hashMapOptions == null || m_hashMapOptions.Count == 0 || addCustomFields == true ||
+                !m_fieldMapLoadedForMain || !isMainAccountType(accTypeName))
             {
                 if ( accTypeName.Equals(AccountTypeName.PelteriaA1) ||
                     accTypeName.Equals(AccountTypeName.PelteriaA2) ||
@@ -257,7 +260,20 @@ namespace Norreren.PELTERIA.ConfigurationManager
                 loadInitFieldMapConfig(m_pelteriaFieldMapPath, addCustomFields, customFields);
             
             }
+            m_fieldMapLoadedForMain = isMainAccountType(accTypeName);
             return (m_hashMapOptions);
+        }
+
+        /// <summary>Tells whether the account type uses the PELTERIA field map files.</summary>
+        private static bool isMainAccountType(AccountTypeName accTypeName)
+        {
+            return accTypeName.Equals(AccountTypeName.PelteriaA1) ||
+                accTypeName.Equals(AccountTypeName.PelteriaA2) ||
+                accTypeName.Equals(AccountTypeName.PelteriaA3) ||
+                accTypeName.Equals(AccountTypeName.PelteriaA4) ||
+                accTypeName.Equals(AccountTypeName.PelteriaA5) ||
+                accTypeName.Equals(AccountTypeName.PelteriaA6) ||
+                accTypeName.Equals(AccountTypeName.Hhca7);
         }
 
         /// <summary>Loads the Field Mapping config file and populates the map options table and the initial field list</summary>
@@ -444,8 +460,8 @@ namespace Norreren.PELTERIA.ConfigurationManager
         public static PELTERIAOpportunityFieldInfo[] getOpportunityInitFieldList(bool addCustomFields, ArrayList customFields, AccountTypeName accTypeName)
         {
             // As with the contact list, PELTERIA account types use the cached opportunity list unless
-            // custom fields are requested; other types always reload.
-            if (m_initOpportunityFieldList == null || addCustomFields == true ||
+            // custom fields are requested or it was loaded for another device type; other types always reload.
+            if (m_initOpportunityFieldList == null || addCustomFields == true || !m_opportunityFieldMapLoadedForMain ||
                 accTypeName.Equals(AccountTypeName.Mup) ||
                 accTypeName.Equals(AccountTypeName.Bop) ||
                 accTypeName.Equals(AccountTypeName.WindowsMobile5) ||
@@ -489,6 +505,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
                 }
                 // Loading refills both the opportunity field list and m_hashOpportunityMapOptions.
                 loadInitOpportunityFieldMapConfig(m_pelteriaOpportunityFieldMapPath, addCustomFields, customFields);
+                m_opportunityFieldMapLoadedForMain = isMainAccountType(accTypeName);
             }
             return (m_initOpportunityFieldList);
         }
@@ -500,9 +517,10 @@ namespace Norreren.PELTERIA.ConfigurationManager
         public static Hashtable getOpportunityMapOptions(bool addCustomFields, ArrayList customFields, AccountTypeName accTypeName)
         {
 
-            // A filled table is reused whatever the account type, so it can come from another
-            // device type's file.
-            if (m_hashOpportunityMapOptions == null || m_hashOpportunityMapOptions.Count == 0 || addCustomFields == true)
+            // A filled table is reused only for PELTERIA account types and only when it was loaded
+            // for one; other device types always reload.
+            if (m_hashOpportunityMapOptions == null || m_hashOpportunityMapOptions.Count == 0 || addCustomFields == true ||
+                !m_opportunityFieldMapLoadedForMain || !isMainAccountType(accTypeName))
             {
                 if (accTypeName.Equals(AccountTypeName.PelteriaA1) ||
                     accTypeName.Equals(AccountTypeName.PelteriaA2) ||
@@ -540,6 +558,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
                 }
                 loadInitOpportunityFieldMapConfig(m_pelteriaOpportunityFieldMapPath, addCustomFields, customFields);
             }
+            m_opportunityFieldMapLoadedForMain = isMainAccountType(accTypeName);
             return (m_hashOpportunityMapOptions);
         }
 
