@@ -1661,7 +1661,7 @@ namespace Norreren.PELTERIA.ConfigurationManager
 			if (xe.InnerText.Equals(SyncStartBefore.ThisDay.ToString()))
 				val = SyncStartBefore.ThisDay;
 			if (xe.InnerText.Equals(SyncStartBefore.Average.ToString()))
-				val = SyncStartBefore.ThisDay;
+				val = SyncStartBefore.Average;
 			return val;
 		}
 

@@ -115,6 +115,7 @@ namespace PELTERIA.Tests
             profile.ID = "p1";
             profile.Name = "Sales";
             profile.FilterActivitiesStartDate = new DateTime(2026, 3, 4);
+            profile.SyncActivitiesStarting = SyncStartBefore.Average;
             db.SyncProfilesList.Add(profile);
             string path = GlobalUtils.getInstallDir() + "test-profile.pelteria";
             cfg.SaveConfigurationToXML(path);
@@ -130,6 +131,7 @@ namespace PELTERIA.Tests
             Assert.True(loadedDb.UserList[0].SyncActivities);
             Assert.Equal(db.UserList[0].FieldInfoList.Length, loadedDb.UserList[0].FieldInfoList.Length);
             Assert.Equal(new DateTime(2026, 3, 4), loadedDb.SyncProfilesList[0].FilterActivitiesStartDate);
+            Assert.Equal(SyncStartBefore.Average, loadedDb.SyncProfilesList[0].SyncActivitiesStarting);
         }
 
         [Fact]
