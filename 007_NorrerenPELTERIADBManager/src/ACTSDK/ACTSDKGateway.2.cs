@@ -78,17 +78,15 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 
                     log.Debug("\tGet activities Scheduled For the current user");
                     // Scheduled-for activities are fetched only once and cached on the instance.
-                    // On later calls activityScheduledForArray stays null, so only the activities
-                    // scheduled with contacts take part.
+                    // On later calls the cached list is used.
                     if (this.ActivitiesScheduledForUsers == null)
                     {
                         this.ActivitiesScheduledForUsers =
                             GetActActivitiesScheduledForByUsers(
                             userGuids,
                             filter);
-
-                        activityScheduledForArray = this.ActivitiesScheduledForUsers;
                     }
+                    activityScheduledForArray = this.ActivitiesScheduledForUsers;
 
                     log.Debug("\tActivityArray");
                     if (activityArray != null)
@@ -899,7 +897,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 
                     syncError.DatabaseName = CurrentDatabaseName;
                     syncError.DBUserName = CurrentUserName;
-                    return null;
+                    continue;
                 }
 
 
