@@ -711,8 +711,8 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
             {
                 //build note type filter
                 var actHType = PELTERIAActFramework.Histories.GetFieldDescriptor("HistoryTypeID") as HistoryFieldDescriptor;
-                // filter.NHistoryTypes must be non-null. Otherwise the exception is caught below
-                // and no filters are returned at all.
+                // filter.NHistoryTypes must be non-null. Otherwise the exception is logged below
+                // and passed on to the caller.
                 var htypeIdArray = new int[filter.NHistoryTypes.Length];
                 for (int i = 0; i < filter.NHistoryTypes.Length; i++)
                 {
@@ -757,8 +757,8 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                     }
                 }
 
-                // With no criteria collected, null is returned rather than an empty array. Null is
-                // also returned after a failure.
+                // With no criteria collected, null is returned rather than an empty array. A
+                // failure is passed on to the caller instead.
                 if (historyFilterList.Count > 0)
                 {
                     hsc = (IFilterCriteria[]) historyFilterList.ToArray(typeof (IFilterCriteria));
@@ -777,6 +777,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
                 syncError.MethodName = "GetHistoryFilterByStartTime";
                 syncError.DatabaseName = CurrentDatabaseName;
                 syncError.DBUserName = CurrentUserName;
+                throw;
             }
             return hsc;
         }
