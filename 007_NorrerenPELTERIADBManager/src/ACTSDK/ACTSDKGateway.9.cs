@@ -65,7 +65,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 				syncErr.MethodName = "GetNotesFilter";
 				syncErr.DatabaseName = CurrentDatabaseName;
 				syncErr.DBUserName = CurrentUserName;
-				return null;										
+				throw;										
 			}
 			return notesFilters;
 		}
@@ -368,8 +368,9 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 				syncErr.MethodName = "setNoteProperties";
 				syncErr.DatabaseName = CurrentDatabaseName;
 				syncErr.DBUserName = CurrentUserName;
+				return;
 			}
-			// This runs even if the update above threw. The record is marked as updated and given
+			// This runs only if the update above succeeded. The record is marked as updated and given
 			// the database ID so the handheld can match it up.
 			if(pelteriaNoteHistory.BBID != -1)
 			{
@@ -500,6 +501,7 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 				syncErr.MethodName = "setHistoryProperties";
 				syncErr.DatabaseName = CurrentDatabaseName;
 				syncErr.DBUserName = CurrentUserName;
+				return;
 			}
 			if(pelteriaNoteHistory.BBID != -1)
 			{
