@@ -192,6 +192,18 @@ namespace PELTERIA.Tests
             XElement act = XElement.Load(path).Elements("Activity").Single(e => e.Elements().Any(f => f.Value == activity.ID));
             Assert.Contains(act.Elements(), f => f.Value == "Demo moved");
             Assert.Contains(act.Elements(), f => (string)f.Attribute("n") == "TypeId" && f.Value == "2");
+
+            // The handheld's Public is the inverse of ACT!'s ISPRIVATE, on insert and on update.
+            PELTERIASecondaryContact second = new PELTERIASecondaryContact(new Hashtable { { "FirstName", "Eli" }, { "LastName", "Diaz" },
+                { "Public", "True" }, { "BBID", 9 } });
+            gateway.InsertSecondaryContact(second, contact);
+            Func<string> isPrivate = () => XElement.Load(path).Elements("Contact").Single(e => e.Elements().Any(f => f.Value == second.ID))
+                .Elements().Single(f => (string)f.Attribute("n") == "TBL_CONTACT.ISPRIVATE").Value;
+            Assert.Equal("False", isPrivate());
+            second.Properties["Public"] = "False";
+            second.ETime = DateTime.Now.AddMinutes(1);
+            gateway.UpdateSecondaryContact(second, contact);
+            Assert.Equal("True", isPrivate());
         }
 
         [Fact]

@@ -194,11 +194,11 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 					filterValue = (string)filter.MappedFieldsList[key];
 					// Only the mapped business and personal e-mail fields produce an address. The
 					// Hashtable takes each key once, so if both are mapped and both hold a value,
-					// the second Add throws, the catch runs, and the method returns null.
+					// only the first address found is kept.
 					if(filterValue.Equals("BUSINESS_EMAIL") || filterValue.Equals("PERSONAL_EMAIL")) 
 					{
 						stringValue = GetPropertyForContact( contact, filterValue, PELTERIADataType.STRING, false ); 
-						if(!stringValue.Equals(""))
+						if(!stringValue.Equals("") && !htPELTERIAEmail.ContainsKey("EmailAddress"))
 						{
 							tableName = GetTableName("EDITDATE");
 							htPELTERIAEmail.Add( "MTime", contact.Fields[tableName + ".EDITDATE", true].ToString() );
@@ -706,14 +706,14 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 				actSecContact.Fields[tableName + ".BUSINESS_EMAIL", true] = resultString;
 			}
 			// getActFieldValue has already turned "Public" into a bool, so Convert.ToBoolean gets
-			// a bool here. The value is written to ISPRIVATE as it stands, without the inversion
-			// used when reading.
+			// a bool here. The value is inverted when written to ISPRIVATE, as it is when
+			// reading.
 			result = getActFieldValue(pelteriaSecondaryContact,"Public");
 			if(result != null)
 			{
 				bool resultBool = Convert.ToBoolean(result);
 				tableName = GetTableName( "ISPRIVATE" );
-				actSecContact.Fields[tableName + ".ISPRIVATE", true] = resultBool;
+				actSecContact.Fields[tableName + ".ISPRIVATE", true] = !resultBool;
 			}
 			#endregion
 			actSecContact.Update();
@@ -790,10 +790,10 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 			}
 		
 			tableName = GetTableName( "EDITDATE" );
-			// The timestamp compared is the parent contact's edit date, not the secondary
-			// contact's. Handheld changes are applied only when they are at least as recent. A
+			// The timestamp compared is the secondary contact's own edit date. Handheld changes
+			// are applied only when they are at least as recent. A
 			// null date always applies them.
-			result = actContact.Fields[tableName + ".EDITDATE", true];
+			result = updateContact.Fields[tableName + ".EDITDATE", true];
 
 			if( result != null )
 			{
@@ -943,12 +943,13 @@ namespace Norreren.PELTERIA.DBManager.ACTSDK
 			{
 				if(resultString.ToUpper() == "TRUE")
 				{
-					result = true;
+					result = false;
 				}
 				else
 				{
-					result = false;
+					result = true;
 				}
+				resultString = result.ToString();
 			}
 
 			string actContactPropertyValue = "";
