@@ -148,8 +148,8 @@ namespace Norreren.PELTERIA.DBManager.GMSDK
         /// <param name="sSqlPassword"> SQL password. </param>
         private bool LoadBDE( string sUserName ,  string sUserPassword ,  string sSysDir ,  string sGoldDir ,  string sComDir ,  string sSqlUser , string sSqlPassword )
         {
-            // Stays false: the method never sets it, and exceptions are swallowed, so the result
-            // is always false.
+            // Set to true once the command has been executed; exceptions are swallowed and leave
+            // it false.
             bool loaded= false;
             try
             {
@@ -163,6 +163,7 @@ namespace Norreren.PELTERIA.DBManager.GMSDK
                 gmCommand.AddCommandData("SQLPassword", sSqlPassword);
                 // Keeps only the latest result; each command overwrites the one before it.
                 m_executionResult = Execute(gmCommand);
+                loaded = true;
                 
             }
             catch (Exception)
@@ -184,7 +185,7 @@ namespace Norreren.PELTERIA.DBManager.GMSDK
         /// <param name="sSqlPassword"> SQL password. </param>
         private bool LoginUser( string sUserName ,  string sUserPassword ,  string sComDir ,  string sSqlUser , string sSqlPassword )
         {
-            // Never set to true here, so LoginUser always returns false.
+            // Set to true once the command has been executed; stays false if an exception occurs.
             bool logged= false;
             try
             {
@@ -195,6 +196,7 @@ namespace Norreren.PELTERIA.DBManager.GMSDK
                 gmCommand.AddCommandData("SQLUser", sSqlUser);
                 gmCommand.AddCommandData("SQLPassword", sSqlPassword);
                 m_executionResult = Execute(gmCommand);
+                logged = true;
                 
             }
             catch (Exception)
