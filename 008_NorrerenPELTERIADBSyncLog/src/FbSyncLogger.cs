@@ -135,8 +135,8 @@ namespace Norreren.PELTERIA.DBSyncLog
             // when the system table reports it missing, which lets this run repeatedly. DDL cannot
             // appear directly in PSQL, hence "execute statement". The names are compared exactly
             // as written in the query.
-            string commandText = "execute block as begin if (not exists(select 1 from rdb$relation_fields rf where rf.rdb$relation_name='users' and rf.rdb$field_name='secondarycontactsent')) then execute statement 'alter table Users add secondarycontactsent integer'; end";
-            string commandText1 = "execute block as begin if (not exists(select 1 from rdb$relation_fields rf where rf.rdb$relation_name='users' and rf.rdb$field_name='secondarycontactreceived')) then execute statement 'alter table Users add secondarycontactreceived integer'; end";
+            string commandText = "execute block as begin if (not exists(select 1 from rdb$relation_fields rf where rf.rdb$relation_name='USERS' and rf.rdb$field_name='SECONDARYCONTACTSENT')) then execute statement 'alter table Users add secondarycontactsent integer'; end";
+            string commandText1 = "execute block as begin if (not exists(select 1 from rdb$relation_fields rf where rf.rdb$relation_name='USERS' and rf.rdb$field_name='SECONDARYCONTACTRECEIVED')) then execute statement 'alter table Users add secondarycontactreceived integer'; end";
             myCommand.CommandText = commandText;
             myCommand.ExecuteNonQuery();
             myCommand.CommandText = commandText1;
@@ -732,6 +732,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             // An empty activity GUID is ignored and nothing is recorded.
             if (activityGUID == "")
             {
+                if (islast) flushBatch(builderA, "Error1 inserting activity for contact: " + contactGUID);
                 return;
             }
             log.Debug("Inserting activityGUID " + activityGUID);
@@ -744,6 +745,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             if (contactID == -1)
             {
                 log.Warn("Invalid contactID - InsertActivityGUIDForSendAllData: " + contactGUID);
+                if (islast) flushBatch(builderA, "Error1 inserting activity for contact: " + contactGUID);
                 return;
             }
             myCommand.Parameters.Clear();
@@ -892,6 +894,22 @@ namespace Norreren.PELTERIA.DBSyncLog
             return value.Replace("'", "''");
         }
 
+        private void flushBatch(StringBuilder batch, String errorMessage)
+        {
+            if (batch.Length == 0)
+                return;
+            try
+            {
+                myCommand.Parameters.Clear();
+                myCommand.CommandText = "execute block as begin" + batch.ToString() + "; end";
+                myCommand.ExecuteNonQuery();
+            }
+            catch (Exception e2)
+            {
+                log.Error(errorMessage, e2);
+            }
+        }
+
         // Used for singleSync
         public override void InsertActivityGUIDs(String[] activityGUIDs, bool[] isCleared, String contactGUID, String userGUID, String dbName, string pelteriaUserName)
         {
@@ -940,6 +958,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             if (contactID == -1)
             {
                 log.Warn("Invalid ContactID - InsertNHistoryGUIDForSendAllData: " + contactGUID);
+                if (isLast) flushBatch(builderNH, "Error1 inserting history for contact: " + contactGUID);
                 return;
             }
 
@@ -1054,6 +1073,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             if (contactID == -1)
             {
                 log.Warn("Invalid ContactID - InsertOpportunityGUIDForSendAllData: " + contactGUID);
+                if (isLast) flushBatch(builderOpp, "Error1 inserting opportunity for contact: " + contactGUID);
                 return;
             }
 
@@ -1197,6 +1217,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             if (soID == -1)
             {
                 log.Warn("Invalid OpportunityID - InsertOpportunityProductGUIDForSendAllData: " + salesOppGUID);
+                if (isLast) flushBatch(builderOppProducts, "Error1 inserting opportunity products for opportunity: " + salesOppGUID);
                 return;
             }
 
@@ -1261,6 +1282,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             if (contactID == -1)
             {
                 log.Warn("Invalid ContactID - InsertScGUIDForSendAllData: " + contactGUID);
+                if (isLast) flushBatch(builderSC, "Error1 inserting secondary contact for contact: " + contactGUID);
                 return;
             }
 
@@ -1941,14 +1963,15 @@ namespace Norreren.PELTERIA.DBSyncLog
             myCommand.ExecuteNonQuery();
         }
         /// <summary>
-        /// The activity keys are looked up by GUID alone, not restricted to this contact. Each GUID
-        /// therefore maps to the first matching aid in the table.
+        /// The activity keys are looked up by GUID within this contact, so each GUID maps to this
+        /// contact's aid.
         /// </summary>
         private void DeleteAllExceptions(String contactGUID, String userGUID, String dbName, String pelteriaUserName)
         {
             log.Debug("Deleting activities for contact");
 
             String[] activityGUIDs = GetActivityGUIDs(contactGUID, userGUID, dbName, pelteriaUserName);
+            long contactID = GetContactKey(contactGUID, GetUserKey(userGUID, GetDBKey(dbName), pelteriaUserName));
             long activityID;
             String commandText = "delete from Exceptions where (Exceptions.aid = @aID) ";
             myCommand.Parameters.Clear();
@@ -1957,7 +1980,7 @@ namespace Norreren.PELTERIA.DBSyncLog
             {
                 // The lookup replaces CommandText and parameters, so both are rebuilt on every
                 // iteration.
-                activityID = GetActivityKey(activityGUIDs[i]);
+                activityID = GetActivityKey(activityGUIDs[i], contactID);
                 if (activityID == -1)
                 {
                     continue;
@@ -2030,16 +2053,17 @@ namespace Norreren.PELTERIA.DBSyncLog
         {
             log.Debug("Deleting opportunity products for contact");
 
-            // Opportunity keys are found by GUID alone, the first matching soid in the table,
-            // before any opportunities are deleted.
+            // Opportunity keys are found by GUID within this contact, before any opportunities
+            // are deleted.
             String[] oppGUIDs = GetOpportunityGUIDs(contactGUID, userGUID, dbName, pelteriaUserName);
+            long contactID = GetContactKey(contactGUID, GetUserKey(userGUID, GetDBKey(dbName), pelteriaUserName));
             long soID;
             String commandText = "delete from OpportunityProducts where (OpportunityProducts.soid = @soID) ";
             myCommand.Parameters.Clear();
             myCommand.CommandText = commandText;
             for (int i = 0; i < oppGUIDs.Length; i++)
             {
-                soID = GetOpportunityKey(oppGUIDs[i]);
+                soID = GetOpportunityKey(oppGUIDs[i], contactID);
                 if (soID == -1)
                 {
                     continue;
