@@ -24,6 +24,7 @@ namespace Norreren.PELTERIA.DomainModel
 
         public void Dispose()
         {
+            Dispose(true);
             // Stops the finalizer running once the object has been disposed.
             GC.SuppressFinalize(this);
         }
@@ -34,7 +35,7 @@ namespace Norreren.PELTERIA.DomainModel
 
         ~DomainObject()
         {
-            Dispose();
+            Dispose(false);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Norreren.PELTERIA.DomainModel
 		        m_opportunityList = null;
 
 			}
-			base.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#endregion Dispose Pattern implementation

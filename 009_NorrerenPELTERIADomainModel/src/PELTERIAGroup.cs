@@ -26,7 +26,7 @@ namespace Norreren.PELTERIA.DomainModel
 				m_subGroupsList = null;
 				
 			}
-			base.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#endregion Dispose Pattern implementation

@@ -28,7 +28,7 @@ namespace Norreren.PELTERIA.DomainModel
 			{
 				m_oppProductList = null;
 			}
-			base.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#endregion Dispose Pattern implementation
