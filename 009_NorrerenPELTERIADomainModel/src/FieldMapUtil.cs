@@ -102,7 +102,7 @@ namespace Norreren.PELTERIA.DomainModel
 				totalDropDownsItems = totalDropDownsItems + temporaryDropDownsItemsSize;
 
 				//total drop down size
-				totalDropDownsSize = totalDropDownsSize + (dropDownsItemStringSize + miscellaneousInfoSize + (int)(totalDropDownsItems*emptyItemString.Length*1.5f));
+				totalDropDownsSize = totalDropDownsSize + (dropDownsItemStringSize + miscellaneousInfoSize + (int)(temporaryDropDownsItemsSize*emptyItemString.Length*1.5f));
 				
 				//check the valid config data size
 				b_IsValidConfigDataSize = ConfigDataValues.IsValidConfigDataSize(totalDropDownsSize);
@@ -111,9 +111,8 @@ namespace Norreren.PELTERIA.DomainModel
 			{
 			}
 
-			// The markup estimate uses the cumulative item total, so items from earlier calls are
-			// counted again: 10 items at the 46-character empty item string add (int)(10*46*1.5) =
-			// 690.
+			// The markup estimate uses only this call's items: 10 items at the 46-character empty
+			// item string add (int)(10*46*1.5) = 690.
 			return b_IsValidConfigDataSize;
 		}
 
@@ -151,7 +150,7 @@ namespace Norreren.PELTERIA.DomainModel
 				totalDropDownsItems = totalDropDownsItems + temporaryDropDownsItemsSize;
 
 				//total drop down size
-				totalDropDownsSize = totalDropDownsSize + (dropDownsItemStringSize + miscellaneousInfoSize + (int)(totalDropDownsItems*emptyItemString.Length*1.5f));
+				totalDropDownsSize = totalDropDownsSize + (dropDownsItemStringSize + miscellaneousInfoSize + (int)(temporaryDropDownsItemsSize*emptyItemString.Length*1.5f));
 				
 				//check the valid config data size
 				b_IsValidConfigDataSize = ConfigDataValues.IsValidConfigDataSize(totalDropDownsSize);
