@@ -193,14 +193,6 @@ namespace Norreren.PELTERIA.DomainModel
 					iLen += OpportunityList[i].getSize();
 				}
 			}
-			// ActivityList is added a second time, so activities count double in the total.
-			if (ActivityList != null)
-			{               
-               for (int i=0; i<ActivityList.Length; i++)
-				{
-					iLen += ActivityList[i].getSize();
-				}
-			}
 			if (SecondaryContactsList != null)
 			{               
                for (int i=0; i<SecondaryContactsList.Length; i++)
