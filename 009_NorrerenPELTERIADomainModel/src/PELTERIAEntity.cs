@@ -379,7 +379,7 @@ namespace Norreren.PELTERIA.DomainModel
 							m_htProperties.Add(fieldName, fieldValue);
 						}
 						else
-							m_htProperties.Add(fieldName, fieldValue.Substring(0,constFieldLength) + msg_Trunc);
+							m_htProperties.Add(fieldName, fieldValue.Substring(0,constFieldLength - msg_Trunc.Length) + msg_Trunc);
 					}
 
 				}

@@ -51,7 +51,7 @@ namespace PELTERIA.Tests
 
 			string msg = ResourceMgr.getResourceString("msg.note.truncated");
 			Assert.Equal(new string('x', 1985) + msg + "(RO)", note.getString("Details"));
-			Assert.Equal(new string('x', 2000) + msg, note.getString("Regarding"));
+			Assert.Equal(new string('x', 2000 - msg.Length) + msg, note.getString("Regarding"));
 			Assert.True(note.IsNote);
 		}
 
