@@ -107,12 +107,13 @@ namespace Norreren.PELTERIA.DomainModel
 		}
 
 		/// <summary>
-		/// The hash code is not based on ID, so groups that are equal can land in different hash
-		/// buckets.
+		/// The hash code is based on ID, so groups that are equal land in the same hash
+		/// bucket.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			object id = this.ID;
+			return id == null ? 0 : id.GetHashCode ();
 		}
 
 		#endregion public methods
