@@ -167,8 +167,12 @@ namespace Norreren.PELTERIA.DomainModel
 			if (product == null)
 				return false;
 			
-			// Casts to PELTERIAProduct, not PELTERIAOpportunityProduct, and compares only ID; arguments of
+			// Compares only ID with a PELTERIAOpportunityProduct or a PELTERIAProduct; arguments of
 			// other types throw.
+			PELTERIAOpportunityProduct opportunityProduct = product as PELTERIAOpportunityProduct;
+			if (opportunityProduct != null)
+				return opportunityProduct.ID == this.ID;
+
 			if (((PELTERIAProduct)product).ID == this.ID)
 				return true;
 
