@@ -126,10 +126,10 @@ namespace Norreren.PELTERIA.DomainModel
 		/// <remarks>object is equal only when all the properties are equal</remarks>
 		public override bool Equals(object stage) 
 		{
-			if (stage == null)
+			if (!(stage is PELTERIAStage))
 				return false;
 
-			// The cast throws InvalidCastException for a non-PELTERIAStage argument; StageDescription
+			// A null or non-PELTERIAStage argument is not equal; StageDescription
 			// and StageProcessID are left out of the comparison.
 			if (((PELTERIAStage)stage).ID==this.ID &&
 				((PELTERIAStage)stage).StageId == this.StageId &&
@@ -161,9 +161,9 @@ namespace Norreren.PELTERIA.DomainModel
 		#region ICloneable Members
 
 		/// <summary>
-		/// Copies only the name, description, ID and process ID, so StageOrdinal, StageId,
-		/// StageProbability and Tag fall back to their defaults and the clone is not Equal to the
-		/// source. A null string property throws.
+		/// Copies the name, description, ID, process ID, StageOrdinal, StageId,
+		/// StageProbability and Tag, so the clone is Equal to the
+		/// source. A null name, description, ID or process ID throws.
 		/// </summary>
 		public object Clone()
 		{
@@ -172,6 +172,10 @@ namespace Norreren.PELTERIA.DomainModel
 			stage.StageDescription=new string(this.StageDescription.ToCharArray());
 			stage.ID=new string(this.ID.ToCharArray());
 			stage.StageProcessID=new string(this.StageProcessID.ToCharArray());
+			stage.StageOrdinal=this.StageOrdinal;
+			stage.StageId=this.StageId;
+			stage.StageProbability=this.StageProbability;
+			stage.Tag=this.Tag;
 			return stage;
 		}
 
