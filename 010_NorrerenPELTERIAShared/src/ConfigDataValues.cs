@@ -279,6 +279,10 @@ namespace Norreren.PELTERIA.Shared
         {
             get
             {
+                if (m_keepFilesNDays == -1)
+                {
+                    LoadConfigDataValues();
+                }
                 return m_keepFilesNDays;
             }
         }
@@ -288,6 +292,10 @@ namespace Norreren.PELTERIA.Shared
         {
             get
             {
+                if (m_configFilePath == "")
+                {
+                    LoadConfigDataValues();
+                }
                 return m_syncLogType;
             }
         }
@@ -298,6 +306,10 @@ namespace Norreren.PELTERIA.Shared
         {
             get
             {
+                if (m_configFilePath == "")
+                {
+                    LoadConfigDataValues();
+                }
                 return m_syncRtfAsRO;
             }
         }
@@ -307,6 +319,10 @@ namespace Norreren.PELTERIA.Shared
         {
             get
             {
+                if (m_configFilePath == "")
+                {
+                    LoadConfigDataValues();
+                }
                 return m_requestResendAttemptsNo;
             }
         }
