@@ -1395,8 +1395,7 @@ namespace Norreren.PELTERIA.SyncEngine
                     XmlNode oneContactNode = contactList[i];
 				
 				    // Reads ID, BBID, CTime and ETime from the attributes. A node with both ID and
-				    // BBID attributes adds "UpdateType" twice, and Hashtable.Add throws
-				    // ArgumentException, which is not caught here.
+				    // BBID attributes takes "UpdateType" from the ID attribute.
 				    readAttributesFromNode(oneContactNode, htPropsFromContact);
                 
                     XmlNodeList children = oneContactNode.ChildNodes;
@@ -1512,7 +1511,10 @@ namespace Norreren.PELTERIA.SyncEngine
             if(attributeValue != null)
             {
                 htProperties.Add("BBID", attributeValue.Substring(1));
-                htProperties.Add("UpdateType", attributeValue.Substring(0,1));
+                if(!htProperties.ContainsKey("UpdateType"))
+                {
+                    htProperties.Add("UpdateType", attributeValue.Substring(0,1));
+                }
             }
 
 
