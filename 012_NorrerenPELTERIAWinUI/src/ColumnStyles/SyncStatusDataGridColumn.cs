@@ -82,7 +82,7 @@ namespace Norreren.PELTERIA.WinUI.ColumnStyles
 			object colValue = this.GetColumnValueAtRow(source, rowNum);
 			
 			// Null cells are skipped entirely, not even the background is filled.
-			if (colValue == null)
+			if (colValue == null || colValue == DBNull.Value)
 				return;
 			else
 				intColValue = Convert.ToInt16(colValue);
