@@ -615,6 +615,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					}
 				}
 			}
+			graphics.Dispose();
 		} // end DisplayDataGridToolTip
 
 

@@ -855,7 +855,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
             // A hit below the last bound row (for example row 5 when there are 5 rows) is ignored.
             // This also keeps the indexer below in range.
-            if (hitInfo.Row >= bindingManager.Count) return;
+            if (hitInfo.Row >= bindingManager.Count) { gfx.Dispose(); return; }
 
             if (hitInfo.Type == DataGrid.HitTestType.Cell || hitInfo.Type == DataGrid.HitTestType.ColumnHeader)
             {
@@ -952,7 +952,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     }
                 }
             }
-
+            gfx.Dispose();
         }
         #endregion supporting functions
     }

@@ -1926,6 +1926,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				// Hovering over the same cell or header again leaves the current tooltip as it is.
 				if (hitInfo.Row == hitRow && hitInfo.Column == hitColumn)
 				{
+					graphics.Dispose();
 					return;
 				}
 
@@ -1981,6 +1982,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					hitColumn = -1;
 				}
 			}
+			graphics.Dispose();
 		}
 		#endregion data grid tool tip
 

@@ -422,6 +422,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     }
                 }
             }
+            graphics.Dispose();
         }
 
         private void OnOpportunityFieldMapping_MouseMove(object sender, MouseEventArgs e)
