@@ -262,6 +262,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 		private void lvResults_DoubleClick(object sender, EventArgs e)
 		{
+			if( (lvResults.SelectedItems.Count == 0) ||
+				(lvResults.SelectedItems[0].SubItems[0].Text == String.Empty) )
+			{
+				return;
+			}
 			this.DialogResult = DialogResult.OK;
 			Close();
 			SelectedUserIndex = GetSelectedUserIndex();
