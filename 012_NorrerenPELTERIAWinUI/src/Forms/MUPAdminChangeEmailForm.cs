@@ -49,13 +49,13 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				(mupAppSettings.MUPPassword.getDecryptedText() != "") &&
 				(!mupAppSettings.MUPPassword.getDecryptedText().ToUpper().Equals("PASSWORD"))))
 			{
-				this.tbAdminEmail.Enabled = true;
+				this.tbAdminPwd.Enabled = true;
 				// The title must be set before SetFormTitle, which runs after it.
 				Text = WinUIUtils.getResourceString("text.adminemail.change");
 			}
 			else 
 			{
-				this.tbAdminEmail.Enabled = false;
+				this.tbAdminPwd.Enabled = false;
 				Text = WinUIUtils.getResourceString("text.adminpemail.add");
 			}
 			
