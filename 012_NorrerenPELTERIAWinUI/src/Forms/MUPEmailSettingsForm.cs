@@ -390,6 +390,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 }
                 else
                 {
+                    this.m_isTestMessageSent = false;
                     this.txtTestStatus.Text = WinUIUtils.getResourceString("smtp.test.unsuccessful");
                 }
             }
