@@ -704,11 +704,20 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     // _resetEvent happen on that thread, not here.
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
-                        StopServiceAndWait(sc);
+                        try
+                        {
+                            StopServiceAndWait(sc);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            log.Warn("RestartSyncService: " + ex.Message);
+                            _resetEvent.Set();
+                        }
                     }
                     );
                     // This work item only blocks on _resetEvent until StopServiceAndWait sets it
-                    // after restarting the service. Nothing else waits on this item's completion.
+                    // after restarting the service, or until the restart fails. Nothing else waits
+                    // on this item's completion.
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
                         ResetEvent();
