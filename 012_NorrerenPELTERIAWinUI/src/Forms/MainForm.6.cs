@@ -367,8 +367,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
                 DataRow dataRow = m_userAccountsTable.Rows[i];
                 String pelteriaUserName = (string)dataRow["PELTERIAUserName"];
-                m_selectedPELTERIAUser = GetSelectedUser(pelteriaUserName);
-                if (m_selectedPELTERIAUser == null)
+                if (GetSelectedUser(pelteriaUserName) == null)
                 {
                     String dbName = (string)dataRow["DBName"];
                     DTODBCache cache = m_mainController.GetDBCache(dbName);
