@@ -622,7 +622,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 		}
 
 		/// <summary>
-		/// ONLINE and every other state currently set the same text and icon.
+		/// ONLINE shows the online text and icon; every other state shows the offline ones.
 		/// </summary>
 		public void UpdateState(ConnectionState state) 
 		{
@@ -630,8 +630,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				sbpConnectionStatus.Text = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceString("connection.status.online");
 				sbpConnectionStatus.Icon = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceIcon("connection.icon.online");
 			} else {
-				sbpConnectionStatus.Text = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceString("connection.status.online");
-				sbpConnectionStatus.Icon = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceIcon("connection.icon.online");
+				sbpConnectionStatus.Text = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceString("connection.status.offline");
+				sbpConnectionStatus.Icon = Norreren.PELTERIA.Shared.Resources.ResourceMgr.getResourceIcon("connection.icon.offline");
 			}
 		}
 
