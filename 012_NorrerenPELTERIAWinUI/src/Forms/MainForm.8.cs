@@ -815,7 +815,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             
             // This runs for every case, including types not listed in the switch, which pass an
             // empty message.
-            UpdateSyncDisplay(message, syncSummaryDTO.UserName);
+            UpdateSyncDisplay(message, syncSummaryDTO != null ? syncSummaryDTO.UserName : null);
 
             log.Debug("/UpdateSyncStatusControls ended");
         }
