@@ -2359,8 +2359,11 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				lbActDatabases.Enabled = false;
 				
 				DBLoginInfo dbLoginInfo = mainController.GetLastLoginInfo();
-				tbDatabase.Text = dbLoginInfo.CurrentDBFileName;
-				tbDBAdminUserName.Text = dbLoginInfo.CurrentUserName;
+				if (dbLoginInfo != null)
+				{
+					tbDatabase.Text = dbLoginInfo.CurrentDBFileName;
+					tbDBAdminUserName.Text = dbLoginInfo.CurrentUserName;
+				}
 
 				HHCDBSettings dbSettings = new HHCDBSettings();
 
