@@ -274,9 +274,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
         /// </summary>
         private static void DisplayForm()
         {
+            ProgressForm form = null;
             try
             {
-                ProgressForm.progressForm = new ProgressForm(m_title, m_layoutType, m_defaultMessage, m_warningMessage);
+                ProgressForm.progressForm = form = new ProgressForm(m_title, m_layoutType, m_defaultMessage, m_warningMessage);
 
                 UpdateControls = true;
                 if (progressForm.m_displayModal)
@@ -304,11 +305,13 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
                 // Clears the shared state when the dialog ends, however it ends, so later calls
                 // see that no window exists.
-                if (progressForm != null)
+                if (form != null)
                 {
-                    progressForm.Close();
-                    progressForm = null;
-                    UpdateControls = false;
+                    form.Close();
+                    if (Interlocked.CompareExchange(ref progressForm, null, form) == form)
+                    {
+                        UpdateControls = false;
+                    }
                 }
             }
         }
@@ -357,7 +360,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
             }
             finally
             {
-                Close();                      
+                CloseForm();                      
             }
         }
         #endregion
