@@ -81,7 +81,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 						// no saved group was found. The other is when some saved GUIDs no longer
 						// match a node in the tree. Example: three saved GUIDs but two found
 						// groups gives 2 != 3, so the node is checked.
-						if( (dbCache.DBContactsNumber > maxContactsNo && pelteriaGroupList.Length == 0) || (alSelectedGroups.Count != ((DTOUserWizardData)Controller.Data).CurrentFilter.GroupsToSyncGUIDs.Length))
+						if( (dbCache.DBContactsNumber > maxContactsNo && pelteriaGroupList.Length == 0) || (((DTOUserWizardData)Controller.Data).CurrentFilter.GroupsToSyncGUIDs != null && alSelectedGroups.Count != ((DTOUserWizardData)Controller.Data).CurrentFilter.GroupsToSyncGUIDs.Length))
 						{
 							tstvGroups.SetChecked(node1, ControlLib.CheckState.Checked);
 						}
@@ -606,10 +606,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				}
 			}
 			// For Account Pro with no new-contacts group saved, the auto-sync group name built
-			// from the login user is shown. A null GroupForNewContactsGUID would throw here.
+			// from the login user is shown. A null GroupForNewContactsGUID counts as none saved.
 			if (IsAccountPro(profile.AccountTypeName))
 			{
-				if (profile.GroupForNewContactsGUID.Equals(""))
+				if (profile.GroupForNewContactsGUID == null || profile.GroupForNewContactsGUID.Equals(""))
 				{
 					this.tbGroupForNewContacts.Text = "-Auto-Sync-PELTERIA-" + loginUser;
 				}
