@@ -104,8 +104,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				{
 					cbSyncNH.Checked = true;
 				}
-				cmbNumberHToSync.SelectedValue = 1;
-				cmbNumberNToSync.SelectedValue = 1;
+				cmbNumberHToSync.SelectedValue = cbSyncNH.Checked ? (int)((DTOUserWizardData)Controller.Data).CurrentFilter.NumberHToSync : 1;
+				cmbNumberNToSync.SelectedValue = cbSyncNH.Checked ? (int)((DTOUserWizardData)Controller.Data).CurrentFilter.NumberNToSync : 1;
 				cbSyncOpportunities.Checked = ((DTOUserWizardData)Controller.Data).CurrentFilter.SyncOpportunities;
 
 				//check for Users in the Database
@@ -527,9 +527,9 @@ namespace Norreren.PELTERIA.WinUI.Forms
 						WizardData.CurrentDBSetting = (HHCDBSettings)lbActDatabases.SelectedItem;
 					}
 					PELTERIAUser pelteriaUser = GetPELTERIAUserFromCache(GetDatabaseCache().UserList, tbDBUserName.Text);
-					((PELTERIAUser)syncFilter).ID = pelteriaUser.ID;
 					if (pelteriaUser != null)
 					{
+						((PELTERIAUser)syncFilter).ID = pelteriaUser.ID;
 						((PELTERIAUser)syncFilter).FullName = pelteriaUser.FullName;
 					}
 					// A user whose calendar users were never chosen (AdvancedCalendarForm, which
@@ -545,6 +545,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					syncFilter.SecurityPurchased = m_securityPurchased;
 					((PELTERIAUser)syncFilter).PELTERIAUserName = tbPELTERIAUserName.Text.TrimStart();
 					((PELTERIAUser)syncFilter).PELTERIAPassword = new Password(tbPELTERIAPassword.Text);
+					bool wasUsingProfile = ((PELTERIAUser)syncFilter).UseProfile;
 					((PELTERIAUser)syncFilter).UseProfile = cbUseProfile.Checked;
 					((PELTERIAUser)syncFilter).OneWaySync = m_OneWaySync;
 					// With security purchased and app passwords in use, export and calendar export
@@ -577,7 +578,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
 					// Saving a user that had a profile asks to confirm detaching it; Cancel closes
 					// the dialog and returns the data without storing the remaining settings.
-					if (((PELTERIAUser)syncFilter).UseProfile &&
+					if (wasUsingProfile && !cbUseProfile.Checked &&
 						Norreren.PELTERIA.Shared.GlobalUtils.Dialog(ResourceMgr.getResourceString("warn.profile.detached"), MessageBoxButtons.OKCancel,
 						 MessageBoxIcon.Warning) != DialogResult.OK)
 					{
