@@ -726,8 +726,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
         /// <summary>
         /// Returns true when the login works, even if the account status lookup fails after that.
-        /// On an exception the error is kept in m_pelteriaConnectionErrorMessage; a failed login with no
-        /// exception leaves that message unchanged.
+        /// On an exception or a failed login the error is kept in m_pelteriaConnectionErrorMessage.
         /// </summary>
         private bool TestInternetConnection(string userName, string pwd, bool displayError) {
             bool isSuccessful = false;
@@ -783,6 +782,12 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     string dbName = (string)lbActDatabases.Text;
                     mainController.CreateFieldInfoListDataForUser((HHCDBSettings)lbActDatabases.SelectedItem, tbDBUserName.Text, tbDBPassword.Text, GetDatabaseCache(), false, m_accountTypeName);
                     
+                }
+                else
+                {
+                    connectionErrorMessage = WinUIUtils.getResourceString("msg.test.login.failed");
+                    m_pelteriaConnectionErrorMessage = connectionErrorMessage;
+                    displayErrorMessage = true;
                 }
             }
             catch (Exception ex) {
