@@ -74,6 +74,15 @@ namespace Norreren.PELTERIA.WinUI {
 
 		private void onAnimateTimerElapsed(object sender, ElapsedEventArgs e) {
 			try {
+				StatusBar parent = m_statusBarPanel.Parent;
+				if (parent != null && parent.InvokeRequired) {
+					parent.BeginInvoke(new ElapsedEventHandler(onAnimateTimerElapsed), new object[] { sender, e });
+					return;
+				}
+				if (!isStarted) {
+					return;
+				}
+
 				// Toggles by reference comparison with the two loaded icons.
 				if (currentIcon == animateIcon1) {
 					currentIcon = animateIcon2;
