@@ -119,6 +119,10 @@ namespace Norreren.MSMQInstaller
                     {
                         arguments = @" /online /enable-feature /all /featurename:MSMQ-Server";
                     }
+                    else if (System.Environment.OSVersion.Version >= new Version(6, 2))
+                    {
+                        arguments = @" /online /enable-feature /all /featurename:MSMQ-Server";
+                    }
                     else
                     {
                         arguments = @" MSMQ-Container;MSMQ-Server /unattendfile:""" + installDir + @"MSMQVistaUnattended.xml""";
@@ -128,10 +132,10 @@ namespace Norreren.MSMQInstaller
                     // nothing is launched, so the arguments built above go unused.
                     if (msmqCoreRegkey == null)
                     {
-                        // Product names are matched as substrings, so a null or blank name never
+                        // The tool follows the arguments chosen above, so a null or blank name never
                         // takes the Dism path and falls to ocsetup with the generic Vista settings
                         // file.
-                        if(prodName != null && (prodName.Contains("Windows 8") || prodName.Contains("Server 2012") || prodName.Contains("Windows 10") || prodName.Contains("Server 2016")))
+                        if (arguments.StartsWith(@" /online"))
                         {
                             string sys32Dir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), "system32");
                             if (System.Environment.Is64BitOperatingSystem && !System.Environment.Is64BitProcess)
