@@ -43,7 +43,7 @@ namespace Norreren.PELTERIA.DomainModel
 		        m_opportunityList = null;
 
 			}
-			base.Dispose();
+			base.Dispose(disposing);
 		}
 
 		#endregion Dispose Pattern implementation
@@ -191,14 +191,6 @@ namespace Norreren.PELTERIA.DomainModel
 				for (int i=0; i<OpportunityList.Length; i++)
 				{
 					iLen += OpportunityList[i].getSize();
-				}
-			}
-			// ActivityList is added a second time, so activities count double in the total.
-			if (ActivityList != null)
-			{               
-               for (int i=0; i<ActivityList.Length; i++)
-				{
-					iLen += ActivityList[i].getSize();
 				}
 			}
 			if (SecondaryContactsList != null)

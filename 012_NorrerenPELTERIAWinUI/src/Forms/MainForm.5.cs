@@ -704,11 +704,20 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     // _resetEvent happen on that thread, not here.
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
-                        StopServiceAndWait(sc);
+                        try
+                        {
+                            StopServiceAndWait(sc);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            log.Warn("RestartSyncService: " + ex.Message);
+                            _resetEvent.Set();
+                        }
                     }
                     );
                     // This work item only blocks on _resetEvent until StopServiceAndWait sets it
-                    // after restarting the service. Nothing else waits on this item's completion.
+                    // after restarting the service, or until the restart fails. Nothing else waits
+                    // on this item's completion.
                     ThreadPool.QueueUserWorkItem(_ =>
                     {
                         ResetEvent();
@@ -855,7 +864,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 
             // A hit below the last bound row (for example row 5 when there are 5 rows) is ignored.
             // This also keeps the indexer below in range.
-            if (hitInfo.Row >= bindingManager.Count) return;
+            if (hitInfo.Row >= bindingManager.Count) { gfx.Dispose(); return; }
 
             if (hitInfo.Type == DataGrid.HitTestType.Cell || hitInfo.Type == DataGrid.HitTestType.ColumnHeader)
             {
@@ -952,7 +961,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                     }
                 }
             }
-
+            gfx.Dispose();
         }
         #endregion supporting functions
     }
