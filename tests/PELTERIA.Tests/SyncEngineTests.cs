@@ -24,7 +24,7 @@ using Xunit;
 namespace PELTERIA.Tests
 {
     /// <summary>
-    /// The sync engine as the service starts it (Service1.OnStart: SyncInitializer with the sync
+    /// The sync engine as the service starts it (SyncEngineService.OnStart: SyncInitializer with the sync
     /// manager and data sender over MSMQ), driven like the console through its queues, against the ACT! stand-in's file, the
     /// Firebird sync log and the PELTERIA server stand-in started here.
     /// </summary>
@@ -36,13 +36,13 @@ namespace PELTERIA.Tests
         public readonly ConsoleSide Console = new ConsoleSide();
         private readonly Process server;
         private readonly MessageDispatcher dispatcher;
-        private readonly PELTERIAService.Service1 service = new PELTERIAService.Service1();
+        private readonly PELTERIAService.SyncEngineService service = new PELTERIAService.SyncEngineService();
 
         public SyncEngineFixture()
         {
             server = Process.Start(new ProcessStartInfo("mono", "\"" + InstallDir + "PELTERIAServer.exe\" " + Port + " \"" + ServerDir + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
-            typeof(PELTERIAService.Service1).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
+            typeof(PELTERIAService.SyncEngineService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(service, new object[] { new string[0] });
             while (SyncInitializer.SyncManager == null || SyncInitializer.SyncManager.SyncTimer == null) Thread.Sleep(100);
             Thread.Sleep(1000);

@@ -15,7 +15,7 @@ namespace PELTERIAService
     /// This allows scheduled maintenance tasks to run at logon.
     /// To shut down a service immediately, use the Stop method.
     /// </summary>
-    public class Service1 : System.ServiceProcess.ServiceBase
+    public class SyncEngineService : System.ServiceProcess.ServiceBase
     {
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace PELTERIAService
         /// </summary>
         SyncInitializer syncInitializer;
 
-        public Service1()
+        public SyncEngineService()
         {
             InitializeComponent();
         }
@@ -38,7 +38,7 @@ namespace PELTERIAService
             // More than one user Service may run within the same process. To add
             // another service to this process, change the following line to
             // create a second service object.
-            ServicesToRun = new System.ServiceProcess.ServiceBase[] { new Service1() };
+            ServicesToRun = new System.ServiceProcess.ServiceBase[] { new SyncEngineService() };
 
             // Blocks until every service in the array has stopped.
             System.ServiceProcess.ServiceBase.Run(ServicesToRun);
