@@ -112,8 +112,7 @@ namespace Norreren.PELTERIA.DomainModel
 		/// </summary>
 		public override int GetHashCode()
 		{
-			object id = this.ID;
-			return id == null ? 0 : id.GetHashCode ();
+			return this.ID == null ? 0 : this.ID.GetHashCode ();
 		}
 
 		#endregion public methods
