@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using Microsoft.Win32;
 using Norreren.PELTERIA.DBManager;
 using Norreren.PELTERIA.DBSyncLog;
 using Norreren.PELTERIA.DomainModel;
@@ -24,6 +25,7 @@ namespace PELTERIA.Tests
         private readonly string path = Path.Combine(Path.GetTempPath(), "DBManagerTests-" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly string logFile = "DBManagerTests-" + Guid.NewGuid().ToString("N") + ".fdb";
         private readonly StringBuilder db = new StringBuilder();
+        private const string Telephony = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Telephony";
 
         public DBManagerTests()
         {
@@ -58,6 +60,7 @@ namespace PELTERIA.Tests
         {
             File.Delete(path);
             File.Delete(GlobalUtils.getInstallDir() + logFile);
+            Registry.LocalMachine.DeleteSubKeyTree(Telephony, false);
         }
 
         private void Rec(string kind, params string[] f)
@@ -192,6 +195,17 @@ namespace PELTERIA.Tests
             XElement act = XElement.Load(path).Elements("Activity").Single(e => e.Elements().Any(f => f.Value == activity.ID));
             Assert.Contains(act.Elements(), f => f.Value == "Demo moved");
             Assert.Contains(act.Elements(), f => (string)f.Attribute("n") == "TypeId" && f.Value == "2");
+
+            // A handheld number without a [country code] takes the country of the dialing location.
+            using (RegistryKey location = Registry.LocalMachine.CreateSubKey(Telephony + @"\Locations\Location1"))
+                location.SetValue("Country", 44);
+            using (RegistryKey country = Registry.LocalMachine.CreateSubKey(Telephony + @"\Country List\44"))
+                country.SetValue("CountryCode", 44);
+            contact.Properties["BusinessPhone"] = "020 7946 0018";
+            contact.ETime = DateTime.Now.AddMinutes(2);
+            gateway.UpdateContact(ref contact, Mapped());
+            saved = XElement.Load(path).Elements("Contact").Single(e => e.Elements().Any(f => f.Value == contact.ID));
+            Assert.Equal("44", (string)saved.Elements().Single(f => (string)f.Attribute("n") == "TBL_CONTACT.BUSINESS_PHONE").Attribute("cc"));
 
             // The handheld's Public is the inverse of ACT!'s ISPRIVATE, on insert and on update.
             PELTERIASecondaryContact second = new PELTERIASecondaryContact(new Hashtable { { "FirstName", "Eli" }, { "LastName", "Diaz" },

@@ -32,11 +32,12 @@ namespace Norreren.PELTERIA.DomainModel
         public PhoneNumberHelper(string pelteriaPhoneNumber, PhoneManager pm)
         {
             m_pm = pm;
+            // Runs before getCountryCode, so a parse failure there falls back to the telephony
+            // location's code.
+            m_defaultCountryCode = this.getDefaultCountryCode();            
+            m_CTapi.Shutdown();
             m_countryCode = this.getCountryCode(pelteriaPhoneNumber);
             m_rawNumber = this.getRawNumber(pelteriaPhoneNumber);
-            // Runs after getCountryCode, so a parse failure there falls back to the field
-            // initializer 1, not the telephony location's code.
-            m_defaultCountryCode = this.getDefaultCountryCode();            
         }
 
         /// <summary>
@@ -99,8 +100,7 @@ namespace Norreren.PELTERIA.DomainModel
         /// <param name="pelteriaPhoneNumber"></param>
         private int getCountryCode(string pelteriaPhoneNumber)
         {
-            // On any parse failure this value is returned; it is still the field initializer at
-            // this point, because the constructor sets the real default afterwards.
+            // On any parse failure this value, the telephony location's code, is returned.
             int defCountryCode = m_defaultCountryCode;
             int indexStart = pelteriaPhoneNumber.IndexOf("[");
             int indexEnd = pelteriaPhoneNumber.IndexOf("]");

@@ -32,6 +32,12 @@ namespace Norreren.PELTERIA.Tapi2Lib
             }
         }
 
+        /// <summary>Ends the line application that the constructor initialized.</summary>
+        public void Shutdown()
+        {
+            Tapi.lineShutdown(m_lineApp);
+        }
+
         internal IntPtr LineApp
         {
             get { return m_lineApp; }
