@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Norreren.CommandManagement;
 using Norreren.PELTERIA.CommunicationManager;
 using Norreren.PELTERIA.ConfigurationManager;
@@ -92,6 +93,39 @@ namespace PELTERIA.Tests
             finally
             {
                 form.Dispose();
+                File.Delete(GlobalUtils.getInstallDir() + "settings.pelteria");
+            }
+        }
+
+        [Fact]
+        public void ColumnMissingFromTheSavedLayoutStaysInTheGrid()
+        {
+            Assert.True(TwoDatabases().SaveConfigurationToXML(GlobalUtils.getInstallDir() + "settings.pelteria"));
+            // a layout saved while the grid had no Secondary Contacts column
+            string[] saved = { "SyncStatus", "DBName", "DBUserName", "PELTERIAUserName", "LastTimeSynced", "LastTimeDataReceived",
+                "ContactsNo", "ActivitiesNo", "NHNo", "OpportunitiesNo", "LastSyncResult" };
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Norreren\HHCUI", false);
+            using (RegistryKey columns = Registry.CurrentUser.CreateSubKey(@"Software\Norreren\HHCUI\Columns"))
+            {
+                for (int i = 0; i < saved.Length; i++)
+                {
+                    columns.SetValue("Col_" + saved[i] + "_width", 90);
+                    columns.SetValue("Col_" + saved[i] + "_Pos", i);
+                }
+            }
+            MainForm form = new MainForm(new MainController());
+            try
+            {
+                Invoke(form, "InitializeUserAccountsDatagrid");
+                Invoke(form, "RestoreUISettings");
+                GridColumnStylesCollection grid = ((DataGrid)Field(form, "dgUserAccounts")).TableStyles["PELTERIAUsers"].GridColumnStyles;
+                Assert.Equal("LastSyncResult", grid[10].MappingName);
+                Assert.Equal("SecondaryContactsNo", grid[11].MappingName);
+            }
+            finally
+            {
+                form.Dispose();
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Norreren\HHCUI", false);
                 File.Delete(GlobalUtils.getInstallDir() + "settings.pelteria");
             }
         }

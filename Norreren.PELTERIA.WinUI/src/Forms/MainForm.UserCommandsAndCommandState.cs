@@ -197,12 +197,14 @@ namespace Norreren.PELTERIA.WinUI.Forms
 					for(int i=0; i < dtoDBCache.UserList.Length; i++)
 					{
 						// The match ignores case; when several cached users match, the last one
-						// wins, and when none matches dbUser stays null and the copy below throws.
+						// wins, and a user with no match keeps its own settings.
 						if(dtoDBCache.UserList[i].DBUserName.ToUpper().Equals(user.DBUserName.ToUpper()))
 						{
 							dbUser = dtoDBCache.UserList[i];
 						}
 					}
+					if (dbUser == null)
+						continue;
 
 					user.FieldInfoList = dbUser.FieldInfoList;
 					user.ActivityTypesToSync = dbUser.ActivityTypesToSync;
@@ -570,6 +572,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
 				}
 
 				DataGridColumnStyle[] columnStyles = new DataGridColumnStyle[15];
+				ArrayList unsavedColumns = new ArrayList();
 				DataGridTableStyle tableStyle = dgUserAccounts.TableStyles["PELTERIAUsers"];
 				// A Columns key without values (saved while the grid had no table style) restores nothing.
 				if ((regPELTERIACols != null) && (tableStyle != null) && (regPELTERIACols.ValueCount > 0))
@@ -597,10 +600,15 @@ namespace Norreren.PELTERIA.WinUI.Forms
 							// slot 0, since Convert.ToInt16 of null is 0.
 							columnStyles[(int)Convert.ToInt16(regObj)] = column;
 						}
+						else
+						{
+							unsavedColumns.Add(column);
+						}
 					}
 					// Only slots below the current column count are re-added, so a column whose
 					// saved position is at or past that count is dropped from the grid; two
-					// columns saved at the same position leave only the later one.
+					// columns saved at the same position leave only the later one. Columns with
+					// no saved width (e.g. added since the save) follow the restored ones.
 					int colCount = tableStyle.GridColumnStyles.Count;
 					tableStyle.GridColumnStyles.Clear();
 					for (int i = 0; i < colCount; i++)
@@ -609,6 +617,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
 						{
 							tableStyle.GridColumnStyles.Add(columnStyles[i]);
 						}
+					}
+					foreach (DataGridColumnStyle column in unsavedColumns)
+					{
+						tableStyle.GridColumnStyles.Add(column);
 					}
 				}
 
