@@ -731,6 +731,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 cultureInfoName = ((DTODBWizardData)(Controller.Data)).CultureInfoName;
                 ISOCurrencyCode = ((DTODBWizardData)(Controller.Data)).CurrencyISO;
                 dtoFieldInfoList = ((DTODBWizardData)(Controller.Data)).DTOFieldInfoList;
+                dtoOppFieldInfoList = ((DTODBWizardData)(Controller.Data)).DTOOpportunityFieldInfoList;
                 activityTypeList = ((DTODBWizardData)(Controller.Data)).ActivityTypeList;
                 priorities = ((DTODBWizardData)(Controller.Data)).Priorities;
                 processList = ((DTODBWizardData)(Controller.Data)).ProcessList;
@@ -1157,10 +1158,10 @@ namespace Norreren.PELTERIA.WinUI.Forms
                 DTOFieldInfo[] dtoFieldInfoList = (DTOFieldInfo[])e.Data;
                 InitializeFieldMappingSummary(dtoFieldInfoList);
             }
-            // The opportunity field list is only cast and then dropped; nothing stores it.
             if (e.SubjectName.Equals("opportunityfieldmapping"))
             {
                 DTOOpportunityFieldInfo[] dtoFieldInfoList = (DTOOpportunityFieldInfo[])e.Data;
+                ((DTODBWizardData)Controller.Data).DTOOpportunityFieldInfoList = dtoFieldInfoList;
             }
             // Begin capturing data from a custom DB
             if (e.SubjectName.Equals("CurrentHost"))
@@ -1273,14 +1274,14 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {
                 // The cache is looked up by CurrentDatabase, not by the file name. The values are
                 // then pushed through the controller event so that OnControllerDataUpdated copies
-                // them into the wizard data. The order follows the event list; CultureInfoName is
-                // never published here.
+                // them into the wizard data. The order follows the event list.
                 DTODBCache dtoCache = ((DBWizardController)Controller).GetDBCache(dbSettings.CurrentDatabase);
 
                 DTOFieldInfo[] dtoFieldInfoList = dtoCache.DTOFieldInfoList;
                 DTOOpportunityFieldInfo[] dtoOppFieldInfoList = dtoCache.DTOOpportunityFieldInfoList;
                 Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("fieldmapping", dtoFieldInfoList));
                 Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("CurrentHost", dbSettings.CurrentHost));
+                Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("CultureInfoName", dtoCache.CultureInfoName));
                 Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("CurrencyISO", dtoCache.CurrencyISO));
                 Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("ActivityTypeList", dtoCache.ActivityTypeList));
                 Controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("Priorities", dtoCache.Priorities));
