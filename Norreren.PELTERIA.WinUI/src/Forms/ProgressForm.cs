@@ -42,6 +42,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
         private static LayoutType m_layoutType;
         private static String m_defaultMessage;
         private String m_methodName;
+        private Exception m_methodException;
         private TimelessProgressBar timelessProgressBar;
         private Thread executeMethodThread;
         public static UpdateProgressFormDelegate UpdateFormDel = null;
@@ -235,6 +236,8 @@ namespace Norreren.PELTERIA.WinUI.Forms
             this.m_methodName= methodName;
             this.m_args      = args; 
             RunMethodThread();                         
+            if (m_methodException != null)
+                throw m_methodException;
         }
         #endregion
         #region RunMethodThread       
@@ -367,8 +370,7 @@ namespace Norreren.PELTERIA.WinUI.Forms
         #region CallMethod
         /// <summary>
         /// Looks up a public method by name on the target object's runtime type and calls it. Any
-        /// exception other than a thread interrupt is swallowed, so the caller is never told about
-        /// a failure.
+        /// exception other than a thread interrupt is kept, and RunMethod throws it to its caller.
         /// </summary>
         private void CallMethod()
         {
@@ -385,8 +387,9 @@ namespace Norreren.PELTERIA.WinUI.Forms
             {                
                 throw e;
             }            
-            catch (Exception)
+            catch (Exception e)
             {                
+                m_methodException = e;
             }
         }
         #endregion
