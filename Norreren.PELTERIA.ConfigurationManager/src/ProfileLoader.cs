@@ -1873,6 +1873,11 @@ namespace Norreren.PELTERIA.ConfigurationManager
 
 				syncConfig = new SyncConfigMUP();
 			}
+			else
+			{
+				scElement = (XmlElement)dbNode["SyncConfig"];
+				syncConfig = new SyncConfig();
+			}
 
 			// PluginName
 			XmlElement xe = (XmlElement)scElement["PluginName"];
